@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no behaviour beyond the shared decoration settings.
+/// </summary>
+[System.Serializable]
+public class EnvFire : EnvComponent {
+}

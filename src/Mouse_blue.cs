@@ -1,0 +1,14 @@
+using System;
+using Boo.Lang;
+using UnityEngine;
+
+/// <summary>
+/// Mouse variant with no behaviour of its own.
+/// </summary>
+[Serializable]
+public class Mouse_blue : Mouse
+{
+	public Mouse_blue()
+	{
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using Boo.Lang;
+using UnityEngine;
+
+/// <summary>
+/// Catbox variant with no behaviour of its own.
+/// </summary>
+[Serializable]
+public class catbox_green : catbox
+{
+	public catbox_green()
+	{
+	}
+}
