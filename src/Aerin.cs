@@ -19,7 +19,7 @@ public class Aerin : Unit
 		CurrentState = State.Wait;
 		speed = 250;
 	}
-	public override State CurrentState
+	public virtual State CurrentState
 	{
         get
         {
@@ -162,7 +162,7 @@ public class Aerin : Unit
 		base.StartWork(b);
 	}
 
-	public override IEnumerator AnimFX(BuildingComponent b)
+	public virtual IEnumerator AnimFX(BuildingComponent b)
 	{
 		yield return new WaitForSeconds (0.5f);
          var sfx = ((GameObject)GameObject.Instantiate(Res.instance.SFX_ActionAerin)).transform;
@@ -180,7 +180,7 @@ public class Aerin : Unit
         StartCoroutine(Wait());
     }
 	
-	public override IEnumerator Wait()
+	public virtual IEnumerator Wait()
     {
         // Skipped while the happy animation is running or the unit is out of control, so those
         // states are not overwritten by Idle.
@@ -198,19 +198,19 @@ public class Aerin : Unit
         if (CurrentState == State.Idle)
             Run(ownbuilding, false);
     }
-	public override void VoiceOver()
+	public virtual void VoiceOver()
 	{
 		// Random.value is in [0,1], so r is 1 or 2, and 3 only when value is exactly 1.
 		var r = (int)(UnityEngine.Random.value*2+1);
 		bgMusic.inst.play("aerin_voice"+r);
 	}
-	public override void unitClick()
+	public virtual void unitClick()
 	{
 		if (CurrentState == State.Wait)
 			bgMusic.inst.play("el5_aerin_hi");
 	}
 
-    public override GameObject Icon
+    public virtual GameObject Icon
     {
         get
         {
@@ -228,7 +228,7 @@ public class Aerin : Unit
             return icon;
         }
     }
-    public override void ShowIcon(bool show)
+    public virtual void ShowIcon(bool show)
     {
         if (show)
             this.Icon.transform.position = (Vector2)TargetBuilding.InfoPos - new Vector2(0, 26);

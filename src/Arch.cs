@@ -17,5 +17,5 @@ public class Arch : BuildingComponent
     /// <summary>
     /// The arch effect is shown only at level 1 and hidden at every other level.
     /// </summary>
-    public override void updateLevel() => ((Component)transform.FindChild("arch_effect")).active = Level == 1;
+    public virtual void updateLevel() => ((Component)transform.FindChild("arch_effect")).active = Level == 1;
 }

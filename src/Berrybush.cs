@@ -33,7 +33,7 @@ public class Berrybush : BuildingComponent {
 		animator.SetTrigger("growth");
 	}
 	
-	public override void updateLevel () {
+	public virtual void updateLevel () {
 		UpdateState = updateState;
 		InfoProgressHook = updateProgress;
 		// Timer and progress hook run only at level 0, while the bush regrows.
@@ -44,7 +44,7 @@ public class Berrybush : BuildingComponent {
 		if ( Level==0) bgMusic.inst.play("pickupres");
 	}
 	
-	public override void updateState () {
+	public virtual void updateState () {
 		if ( Blocked ) return;
 		time += Time.deltaTime;
 		// With the default maxTime of 6, regrowth takes just over six seconds of unblocked time.
@@ -58,7 +58,7 @@ public class Berrybush : BuildingComponent {
 		}
 	}
 
-	public override void updateProgress (Slider slider) {
+	public virtual void updateProgress (Slider slider) {
 		StartCoroutine(updateProgressAnim(slider));
 	}
 	

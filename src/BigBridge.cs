@@ -36,7 +36,7 @@ public class BigBridge : BuildingComponent
 		return result != 0;
 	}
 
-	public override IEnumerator AnimBigPlank(Unit unit)
+	public virtual IEnumerator AnimBigPlank(Unit unit)
 	{
 		SpriteRenderer plank = (SpriteRenderer)transform.FindChild("_skins/EL3/Level0/cover").GetComponent(typeof(SpriteRenderer));
 		while (unit.WorkProgress < 1)
@@ -53,7 +53,7 @@ public class BigBridge : BuildingComponent
 		plank.color = finalColor;
 	}
 
-	public override IEnumerator AnimShowPlanks(Unit unit)
+	public virtual IEnumerator AnimShowPlanks(Unit unit)
 	{
 		SpriteRenderer[] planks = new SpriteRenderer[4]
 		{

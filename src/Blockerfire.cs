@@ -23,7 +23,7 @@ public class Blockerfire : BuildingComponent
 		Del();
 	}
 	
-	public override void Del()
+	public virtual void Del()
 	{
 		BuildingsController.instance.Del(this, true);
 	}
@@ -36,7 +36,7 @@ public class Blockerfire : BuildingComponent
 		StartCoroutine_Auto(LateDel());
 	}
 	
-	public override IEnumerator LateDel()
+	public virtual IEnumerator LateDel()
 	{
 		yield return new WaitForSeconds(2);
 		Destroy(gameObject);

@@ -12,6 +12,7 @@ using System;
 
 using Boo.Lang.Runtime;
 using UnityScript.Lang;
+using Array = System.Array;
 
 [Serializable]
 public class BuildingComponent : MonoBehaviour  {
@@ -43,9 +44,9 @@ public class BuildingComponent : MonoBehaviour  {
 	private BuildingPlace _buildingPlace;
 	private float _cloudTimer;
 	public delegate void voidDelegate();
-	public voidDelegate UpdateState;
-	public voidDelegate UpdateLevel;
-	public delegate void delDelegate();
+	public CompilerGenerated.xn UpdateState;
+	public CompilerGenerated.xn UpdateLevel;
+	public delegate int delDelegate();
 	public delDelegate Delete;
 	public voidDelegate OwnEditor;
 	private AutoAnim autoAnim;
@@ -62,8 +63,8 @@ public class BuildingComponent : MonoBehaviour  {
 	private Transform[] _skins;
 	private int _skin = -1;
 	private Transform _skinRoot;
-	public delegate void InfoProgressDelegate();
-	public InfoProgressDelegate InfoProgressHook;
+	public delegate void InfoProgressDelegate(Slider slider);
+	public CompilerGenerated.xp InfoProgressHook;
 	private Building _building;
 	private UnitComponent unitComponent;
 	private HideOut _hideOutComponent;
@@ -1059,6 +1060,10 @@ public class BuildingComponent : MonoBehaviour  {
 		if (wPs.Length > 0) descT = RuntimeServices.op_Addition(descT, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Environment.NewLine, LanguageManager_js.GetText("REQUIRE")), ": "), (object) wPs.Length), workerSprite));
 
 		return new string[]{headT, descT};
+	}
+	public virtual System.Collections.IEnumerator updateProgressAnim(Slider slider)
+	{
+		yield break;
 	}
 	public virtual bool isAccessible {
 		get {

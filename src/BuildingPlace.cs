@@ -38,7 +38,7 @@ public class BuildingPlace : BuildingComponent {
 		IconCycle = transform.FindChild("Icons");
 	}
 	
-	public override string[] ExtractBuildingName ( string s ) {
+	public virtual string[] ExtractBuildingName ( string s ) {
 		string[] ns = new string[0];
 		int i = s.IndexOf("@");
 		int j = s.IndexOf(":");
@@ -82,13 +82,13 @@ public class BuildingPlace : BuildingComponent {
 		}
 	}
 	
-	public override void AddBuilding ( BuildingComponent b ) {
+	public virtual void AddBuilding ( BuildingComponent b ) {
 		// A null building is recorded as "?" so both arrays stay the same length.
 		allowedBuild = (string[])((string[])RuntimeServices.AddArrays(typeof(string), (System.Array)allowedBuild, new string[] {(!b ? "?" : b.building.Name)}));	
 		buildingsComponent = (BuildingComponent[])((BuildingComponent[])RuntimeServices.AddArrays(typeof(BuildingComponent), (System.Array)buildingsComponent, new BuildingComponent[] {b}));
 	}
 	
-	public override void DelBuilding ( int idx ) {
+	public virtual void DelBuilding ( int idx ) {
 		string[] n = new string[0];
 		BuildingComponent[] b = new BuildingComponent[0];
 		// Removes entry idx from both arrays and deletes its building; other entries keep their
@@ -103,11 +103,11 @@ public class BuildingPlace : BuildingComponent {
 		buildingsComponent=b;
 	}
 
-	public override void SetupBuilding ( BuildingComponent b, int maxlevel ) {
+	public virtual void SetupBuilding ( BuildingComponent b, int maxlevel ) {
 		SetupBuilding(b, maxlevel, string.Empty, string.Empty);
 	}
 	
-	public override void SetupBuilding ( BuildingComponent b, int maxlevel, string giveItems, string itemNeed) {
+	public virtual void SetupBuilding ( BuildingComponent b, int maxlevel, string giveItems, string itemNeed) {
 		if (!b) return;
 		b.ConnectedPoint = ConnectedPoint;
 		b.Angle = Angle;
@@ -138,7 +138,7 @@ public class BuildingPlace : BuildingComponent {
 		}
 	}
 	
-	public override void ResetBuilding ( BuildingComponent b ) {
+	public virtual void ResetBuilding ( BuildingComponent b ) {
 		bgMusic.inst.play("builddestroy");
 		((ParticleSystem)transform.FindChild("building_demolition").GetComponent(typeof(ParticleSystem))).Play();
 		// The slot takes the removed building's placement so the fresh candidate lands in the same
@@ -178,7 +178,7 @@ public class BuildingPlace : BuildingComponent {
 		return false;
 	}
 
-	public override IEnumerator AnimNoPath ( Transform nopath ) {
+	public virtual IEnumerator AnimNoPath ( Transform nopath ) {
 		bgMusic.inst.playforce("block_error");
 		float sc = .5f;
 		float tmr = 0;
@@ -208,7 +208,7 @@ public class BuildingPlace : BuildingComponent {
 		base.UnitStopWork(unit);
 	}
 	
-	public override void AddSaveResources ( int[] a ) {
+	public virtual void AddSaveResources ( int[] a ) {
 		// Both arrays must hold at least six entries.
 		restoreCost[0]+=a[0];
 		restoreCost[1]+=a[1];
@@ -218,7 +218,7 @@ public class BuildingPlace : BuildingComponent {
 		restoreCost[5]+=a[5];
 	}
 
-	public override void DelSaveResources ( int[] a ) {
+	public virtual void DelSaveResources ( int[] a ) {
 		restoreCost[0]-=a[0];
 		restoreCost[1]-=a[1];
 		restoreCost[2]-=a[2];
@@ -260,7 +260,7 @@ public class BuildingPlace : BuildingComponent {
 		return _Dictionary;
 	}
 	
-	public override void OnApplicationQuit () {
+	public virtual void OnApplicationQuit () {
 		quiting=true;
 	}
 	
@@ -272,13 +272,13 @@ public class BuildingPlace : BuildingComponent {
 		}
 	}
 	
-	public override void ResetIconCycle () {
+	public virtual void ResetIconCycle () {
 		// The icon is moved back under the slot and hidden.
 		IconCycle.SetParent(transform);
 		IconCycle.active = false;
 	}
 	
-	public override void SetIconCycle (BuildingComponent b) {
+	public virtual void SetIconCycle (BuildingComponent b) {
 		// The icon follows the built building so it shows on it.
 		IconCycle.SetParent(b.transform);
 		IconCycle.active = true;

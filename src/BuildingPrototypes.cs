@@ -773,3 +773,9 @@ public class GiveSecretItem
         set { _name = value; }
     }
 }
+
+// The kinds of GiveItem.CostType, as the GiveItem constructors set them: paid with resources, with an item, or giving resources.
+public static class CostTypeEnum
+{
+    public const int Energy = 0, Item = 1, Crystal = 2;
+}

@@ -22,7 +22,7 @@ public class CEBook : BuildingComponent
 		if (CESkin == -1) SetSkin((index == -1) ? 0 : (index-1) / 10);
 	}
 
-	public override void UpdateVis() { active = Visible(); }
+	public virtual void UpdateVis() { active = Visible(); }
 
 	
 	public override void BuildingIn(GameObject ob) {}
@@ -37,7 +37,7 @@ public class CEBook : BuildingComponent
 
 
 	
-	public override bool Visible()
+	public virtual bool Visible()
 	{
 		// Shown in the editor, on unnumbered levels, or until this level's book is found.
 		return  (EditorController.instance && EditorController.instance.Active)
@@ -45,9 +45,9 @@ public class CEBook : BuildingComponent
 				 !CEController.instance.CollectObjects[index-1]);
 	}
 
-	public override int index { get { return GameController.instance.LevelNum; } }
+	public virtual int index { get { return GameController.instance.LevelNum; } }
 
-	public override void Delete()
+	public virtual void Delete()
 	{
 		// Only numbered levels record the find.
 		if (index > 0) CEController.instance.CollectObjects[index-1] = true;
@@ -58,7 +58,7 @@ public class CEBook : BuildingComponent
 	}
 
 
-	public override void SetSkin(int i)
+	public virtual void SetSkin(int i)
 	{
 		CESkin = i;
 		Transform[] all = {

@@ -21,7 +21,7 @@ public class CEMorph : BuildingComponent
         if (active) StartCoroutine(Anim());
     }
 
-    public override void UpdateVis()
+    public virtual void UpdateVis()
     {
         active = Visible();
         Color c = spr.color;
@@ -41,7 +41,7 @@ public class CEMorph : BuildingComponent
 	    return false;
     }
 
-    public override bool Visible()
+    public virtual bool Visible()
     {
         // Always visible in the editor or on an unnumbered level; otherwise only until found.
         return  (EditorController.instance && EditorController.instance.Active)
@@ -49,7 +49,7 @@ public class CEMorph : BuildingComponent
                  !CEController.instance.MorphObjects[index-1]);
     }
 
-    public override IEnumerator Anim()
+    public virtual IEnumerator Anim()
     {
         float tmr = 0;
         bool show = true;
@@ -82,12 +82,12 @@ public class CEMorph : BuildingComponent
         }
     }
 
-    public override int index
+    public virtual int index
     {
         get { return GameController.instance.LevelNum; }
     }
 
-    public override void Delete()
+    public virtual void Delete()
     {
         // Only numbered levels record the find.
         if (index > 0) CEController.instance.MorphObjects[index-1] = true;

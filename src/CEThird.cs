@@ -23,7 +23,7 @@ public class CEThird : BuildingComponent
 		if (CESkin == -1) SetSkin((index == -1) ? 0 : (index-1) / 10);
 	}
 
-	public override void UpdateVis() { active = Visible(); }
+	public virtual void UpdateVis() { active = Visible(); }
 
 	public override void BuildingIn(GameObject ob) { }
 	public override void BuildingOut(GameObject ob) { }
@@ -34,16 +34,16 @@ public class CEThird : BuildingComponent
 		return false;
 	}
 	
-	public override bool Visible()
+	public virtual bool Visible()
 	{
 		return  (EditorController.instance && EditorController.instance.Active)
 				|| ((index == -1) ||
 				 !CEController.instance.CollectThird[index-1]);
 	}
 
-	public override int index { get { return GameController.instance.LevelNum; } }
+	public virtual int index { get { return GameController.instance.LevelNum; } }
 
-	public override void Delete()
+	public virtual void Delete()
 	{
 		if (index > 0) CEController.instance.CollectThird[index-1] = true;
 		// Panel receives index / 10, e.g. level 15 gives group 1.
@@ -53,7 +53,7 @@ public class CEThird : BuildingComponent
 		Achievements.instance.CheckHiddenObjects();
 	}
     
-	public override void SetSkin(int i)
+	public virtual void SetSkin(int i)
 	{
 		CESkin = i;
 		Transform[] all = {

@@ -21,16 +21,16 @@ public class Crowd : BuildingComponent
 		base.Init();
 	}
 
-	public override void _print(object s)
+	public virtual void _print(object s)
 	{
 	}
 
-	public override void Run()
+	public virtual void Run()
 	{
 		StartCoroutine_Auto(_run());
 	}
 
-	public override IEnumerator _run()
+	public virtual IEnumerator _run()
 	{
 		WayPoint wp = WayPointsController.instance.GetByIndex(@out);
 		if (wp == null)

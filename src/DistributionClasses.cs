@@ -1,7 +1,6 @@
 using System;
 using UnityEngine.SceneManagement;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI; //UI
 using System.Net.Sockets; 
 

@@ -362,7 +362,7 @@ public partial class Dropbox : MonoBehaviour
 		case DropboxStatusType.folderselecting:
 
 			GUILayout.Box ("Select game folder");
-			if (folders != null && folders.entries != null) {
+			if (folders.entries != null) {
 				foreach (folderType fo in folders.entries) {
 					if (GUILayout.Button (fo.name)) {
 						folders.entries = new folderType[0];

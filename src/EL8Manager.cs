@@ -43,7 +43,7 @@ public class EL8Manager : GameManager
 	/// Empty arrays rather than null, so the boss attack loops can run before PrepareL38BossAnim
 	/// without failing.
 	/// </summary>
-	public override void Reset()
+	public virtual void Reset()
 	{
 		units = new Unit[0];
 		Stack = new BuildingComponent[0];
@@ -315,7 +315,7 @@ public class EL8Manager : GameManager
 	/// one level and send a buildingupgrade event so level scripts react to the change. Afterwards
 	/// the model goes back to a fixed resting rotation.
 	/// </summary>
-	public override IEnumerator l15_bossAnim(BuildingComponent mc, BuildingComponent b)
+	public virtual IEnumerator l15_bossAnim(BuildingComponent mc, BuildingComponent b)
 	{
 		Animator anim   = mc.GetComponentInChildren(typeof(Animator)) as Animator;
 		if (anim != null)
@@ -340,7 +340,7 @@ public class EL8Manager : GameManager
 		}
 	}
 
-	public override IEnumerator l45_bossAnim(BuildingComponent mc, BuildingComponent b)
+	public virtual IEnumerator l45_bossAnim(BuildingComponent mc, BuildingComponent b)
 	{
 			LayerMapController.instance.l45_bossAnim(b.ConnectedPoint.Index);
 			yield return new WaitForSeconds(1);
@@ -350,7 +350,7 @@ public class EL8Manager : GameManager
 			GameController.instance.UpdateGameState(GameState.buildingupgrade, new BuildingComponent[] { b });
 	}
 	
-	public override IEnumerator l35_monsterAnim(BuildingComponent mc, BuildingComponent b)
+	public virtual IEnumerator l35_monsterAnim(BuildingComponent mc, BuildingComponent b)
 	{
 		Animator anim   = mc.GetComponentInChildren(typeof(Animator)) as Animator;
 		if (anim != null) {
@@ -369,7 +369,7 @@ public class EL8Manager : GameManager
 	/// Sets up the level38 boss: collects the buildings to lock, starts the 30 s countdown, and
 	/// takes the unit snapshot.
 	/// </summary>
-	public override void PrepareL38BossAnim()
+	public virtual void PrepareL38BossAnim()
 	{
 		Stack = new BuildingComponent[] { 
 		Tutorial.instance.GetBuilding("l38_boss",		   0),
@@ -389,7 +389,7 @@ public class EL8Manager : GameManager
 		units = UnitsController.instance.AllUnits;
 	}
 	
-	public override void Resetl38BossTimer()
+	public virtual void Resetl38BossTimer()
 	{
 		l38BossTimer = 30;
 	}
@@ -400,7 +400,7 @@ public class EL8Manager : GameManager
 	/// It locks buildings and freezes units with x below 125 for 5 s, then undoes both and restarts
 	/// the timer.
 	/// </summary>
-	public override IEnumerator l38_bossAnim()
+	public virtual IEnumerator l38_bossAnim()
 	{
 		bool shift = true;
 	
@@ -440,7 +440,7 @@ public class EL8Manager : GameManager
 		}
 	}
 
-    public override void Update()
+    public virtual void Update()
     {
 		// Case-insensitive name match. The timer counts down only while positive; reaching zero
 		// starts one attack, and l38_bossAnim resets it.

@@ -16,7 +16,7 @@ public class Farm : BuildingComponent {
 		UpdateLevel=updateLevel;
 	}
 	
-	public override void updateLevel () {
+	public virtual void updateLevel () {
 		UpdateState = null;
 		InfoProgressHook = null;
 		// Production and the progress bar run only at level 1 or above.
@@ -38,7 +38,7 @@ public class Farm : BuildingComponent {
 		}
 	}
 	
-	public override void updateState () {
+	public virtual void updateState () {
 		if ( Blocked ) return;
 		time+=Time.deltaTime;
 		if ( time>10 ) {
@@ -54,7 +54,7 @@ public class Farm : BuildingComponent {
 		} else if (time<9 && highlighted) highlighted = false;
 	}
 	
-	public override int[] Res {
+	public virtual int[] Res {
 		// Produces Level units in the second slot, doubled while the building bonus is active,
 		// e.g. level 3 gives 6.
 		get { return new int[]{0,Level*((!BonusController.instance.IsActiveBonus(BonusType.buildings_x2))?1:2),0,0}; }
@@ -71,7 +71,7 @@ public class Farm : BuildingComponent {
 		return base.GetInfoDescValue(val);
 	}
 
-	public override void updateProgress (UnityEngine.UI.Slider slider) {
+	public virtual void updateProgress (UnityEngine.UI.Slider slider) {
 		StartCoroutine(updateProgressAnim(slider));
 	}
 	

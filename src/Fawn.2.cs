@@ -18,7 +18,7 @@ public class Fawn : Unit
         CurrentState = State.Wait;
         speed = 250;
     }
-    public override State CurrentState
+    public virtual State CurrentState
     {
         get
         {
@@ -169,7 +169,7 @@ public class Fawn : Unit
 		}
 		base.StartWork(b);
 	}
-	public override void AnimFX(BuildingComponent b)
+	public virtual void AnimFX(BuildingComponent b)
 	{
 	}
 	public override void StopWork(BuildingComponent b)
@@ -182,7 +182,7 @@ public class Fawn : Unit
 	/// Skipped while the happy animation runs or the unit is out of control; after about one second
 	/// still idle, the unit walks home.
 	/// </summary>
-	public override IEnumerator Wait()
+	public virtual IEnumerator Wait()
     {
         if (UnitsController.instance.AnimHappy) yield break;
         if (OutControl) yield break;
@@ -196,18 +196,18 @@ public class Fawn : Unit
         if (CurrentState == State.Idle)
             Run(ownbuilding, false);
     }
-    public override void VoiceOver()
+    public virtual void VoiceOver()
     {
         // r is 1 to 3, and 4 only when Random.value is exactly 1.
         var r = (int)(UnityEngine.Random.value * 3 + 1);
         bgMusic.inst.play("tillian_voice" + r);
     }
-    public override void unitClick()
+    public virtual void unitClick()
 	{
 		if (CurrentState == State.Wait)
 			bgMusic.inst.play("el5_tillian_hi");
 	}
-    public override GameObject Icon
+    public virtual GameObject Icon
     {
         get
         {
@@ -225,7 +225,7 @@ public class Fawn : Unit
             return icon;
         }
     }
-    public override void ShowIcon(bool show)
+    public virtual void ShowIcon(bool show)
     {
         if (show)
             this.Icon.transform.position = (Vector2)TargetBuilding.InfoPos - new Vector2(0, 26);

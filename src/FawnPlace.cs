@@ -15,7 +15,7 @@ public class FawnPlace : UnitComponent {
 		GameplayUnit = gpunit;
 	}
 	
-	public override void SetPosition () {
+	public virtual void SetPosition () {
 		gpunit.Pos = new Vector2(ob3D.position.x,ob3D.position.y);
 	}
 	
@@ -33,7 +33,7 @@ public class FawnPlace : UnitComponent {
 		}
 	}
 	
-	public override Unit gpunit {
+	public virtual Unit gpunit {
 		get {
 			// Lazily creates one fawn unit bound to this place and caches it.
 			if ( !_gpunit ) _gpunit = UnitsController.instance.SetUnits(UnitType.fawn,this,1)[0];
@@ -55,7 +55,7 @@ public class FawnPlace : UnitComponent {
 	/// Returns the animator of the first waiting Fawn, or null when none waits; CurrentState then
 	/// calls Play on null.
 	/// </summary>
-	public override Animator unitAnimator () {
+	public virtual Animator unitAnimator () {
 		int i = 0;
 		Unit[] u = UnitsController.instance.Units(this);
 		for (int l=u.Length ; i<l ; ++i) {

@@ -1275,7 +1275,7 @@ public class GameController : MonoBehaviour {
 	/// state. param layout depends on gs: building events use param[0], unit events use (unit,
 	/// building), itempickup uses an Item, and itemcraftcollect uses param[1] as the id.
 	/// </summary>
-	public void UpdateGameState (GameState gs, object[] param) {
+	public void UpdateGameState (GameState gs, params object[] param) {
 		
 		BuildingComponent b = null;
 		

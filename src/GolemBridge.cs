@@ -12,7 +12,7 @@ public class GolemBridge : BuildingComponent {
 		base.Start();
 	}
 
-	public override Golem golem {
+	public virtual Golem golem {
 		get {
 			// Uses the first golem in the scene and caches it; this throws when there is none.
 			if ( !_golem ) _golem = UnitsController.instance.GetAllUnits(UnitType.golem)[0] as Golem;

@@ -17,7 +17,7 @@ public class GolemPickup : BuildingComponent
 	{
 	}
 
-	public override Golem golem
+	public virtual Golem golem
 	{
 		get
 		{

@@ -51,7 +51,7 @@ public class GolemPlace : UnitComponent
 		base.LateInit();
 	}
 
-	public override void SetPosition()
+	public virtual void SetPosition()
 	{
 		gpunit.Pos = new Vector2((float)ob3D.position.x, (float)ob3D.position.y);
 	}
@@ -79,7 +79,7 @@ public class GolemPlace : UnitComponent
 		}
 	}
 
-	public override Unit gpunit
+	public virtual Unit gpunit
 	{
 		get
 		{
@@ -122,7 +122,7 @@ public class GolemPlace : UnitComponent
 		}
 	}
 
-	public override Animator unitAnimator()
+	public virtual Animator unitAnimator()
 	{
 		// An animator is returned only while the golem waits. In other states CurrentState records
 		// the name but plays nothing.
@@ -271,7 +271,7 @@ public class GolemPlace : UnitComponent
 		}
 	}
 
-	public override void SetupUIButtons()
+	public virtual void SetupUIButtons()
 	{
 		// Layouts are keyed by the number of visible buttons, 1 to 5. Three buttons, for example,
 		// sit at x -50, 0 and 50, with the outer two raised by 15. Six visible buttons would have
@@ -361,7 +361,7 @@ public class GolemPlace : UnitComponent
 		ShowUI = false;
 	}
 
-	public override IEnumerator FinishPreviousAnimation(Action f)
+	public virtual IEnumerator FinishPreviousAnimation(Action f)
 	{
 		// anim_switching blocks BuildingClick until AbilitySwitch.Invoke clears it, about one
 		// second later.
@@ -390,7 +390,7 @@ public class GolemPlace : UnitComponent
 		f();
 	}
 
-	public override void editor()
+	public virtual void editor()
 	{
 		Color a;
 		a = default(Color);
@@ -626,13 +626,13 @@ public class GolemPlace : UnitComponent
 		}
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		// The golem is shown only while the level is above 0.
 		golem.active = Level > 0;
 	}
 
-	public override void SetGolemSize(int i)
+	public virtual void SetGolemSize(int i)
 	{
 		bool flag1 = i == 0;
 		if (flag1)

@@ -15,7 +15,7 @@ public class GolemTarget : BuildingComponent
 	{
 	}
 
-	public override Golem golem
+	public virtual Golem golem
 	{
 		get
 		{
@@ -67,7 +67,7 @@ public class GolemTarget : BuildingComponent
 		return false;
 	}
 
-	public override void TargetReached(Golem golem)
+	public virtual void TargetReached(Golem golem)
 	{
 		GolemHolder holder = new GolemHolder();
 		holder.golem = golem;

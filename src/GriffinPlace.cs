@@ -44,7 +44,7 @@ public class GriffinPlace : BuildingComponent
 		}
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		// The griffin count equals the level, so level 0 has none.
 		UnitsController.instance.SetUnits(UnitType.griffin, this, Level);

@@ -13,13 +13,13 @@ public class hayStack : BuildingComponent
         UpdateLevel = CheckBook;
     }
 
-    public override void CheckBook()
+    public virtual void CheckBook()
     {
         // The "magicbook" child is shown at every level except 2.
         this.transform.FindChild("magicbook").active = !(base.Level == 2);
     }
 
-    public override IEnumerator Run(BuildingComponent place)
+    public virtual IEnumerator Run(BuildingComponent place)
     {
         base.DisableCloud();
         ((Animator)base.GetComponentInChildren(typeof(Animator))).Play("Sniff");

@@ -16,7 +16,7 @@ public class House : BuildingComponent{
 	/// Only a built house (level above zero) ticks and shows a progress bar; at level zero both
 	/// hooks stay null.
 	/// </summary>
-	public override void updateLevel(){
+	public virtual void updateLevel(){
 		UpdateState = null;
 		InfoProgressHook = null;
 		if(Level>0){
@@ -37,7 +37,7 @@ public class House : BuildingComponent{
 		}
 	}
 
-	public override void updateState(){
+	public virtual void updateState(){
 		if(Blocked)return;
 		time+=Time.deltaTime;
 		if(time>10){
@@ -55,7 +55,7 @@ public class House : BuildingComponent{
 			highlighted = false;
 	}
 
-	public override int[] Res{
+	public virtual int[] Res{
 		get{
 			// Level 3 with the x2 bonus gives 6 of the last resource.
 			return new int[]{0,0,0,0,0,Level * (BonusController.instance.IsActiveBonus(BonusType.buildings_x2)?2:1)};
@@ -70,7 +70,7 @@ public class House : BuildingComponent{
 		return val=="%gen"?iUI.instance.ResourcesToString(Res):base.GetInfoDescValue(val);
 	}
 
-	public override void updateProgress(Slider slider){
+	public virtual void updateProgress(Slider slider){
 		StartCoroutine(updateProgressAnim(slider));
 	}
 

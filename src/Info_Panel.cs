@@ -91,7 +91,7 @@ public class IconsController : UnityEngine.MonoBehaviour
             }
             // The first unit of each kind creates the icon; later units of the same kind are only
             // appended to that icon's unit list below.
-            if (!peltaviaTools.Contains((UnityScript.Lang.Array)array2, text))
+            if (!axiTools.Contains((UnityScript.Lang.Array)array2, text))
             {
                 array2 = (string[])RuntimeServices.AddArrays(typeof(string), (System.Array)array2, (System.Array)new string[1]
                 {
@@ -113,7 +113,7 @@ public class IconsController : UnityEngine.MonoBehaviour
                     unitIcon
                 });
                 // Icons go on the "UI" layer so that the camera drawing that layer renders them.
-                peltaviaTools.SetLayerRecursivelyWithIcons(gameObject, UnityEngine.LayerMask.NameToLayer("UI"));
+                axiTools.SetLayerRecursivelyWithIcons(gameObject, UnityEngine.LayerMask.NameToLayer("UI"));
                 continue;
             }
             num2 = 0;

@@ -69,8 +69,8 @@ public class Item {
 		s = "UI.Item_" + _id;
 		_c = _go.GetComponent("clickable") as clickable;
 		_c.command = s;
-		_c.OnIn = ItemIn;
-		_c.OnOut = ItemOut;
+		_c.OnIn = go => ItemIn();
+		_c.OnOut = go => ItemOut();
 
 		_counter = _go.transform.FindChild("counter/txt").GetComponent("Text") as Text;
 		_count = p.count;
@@ -116,7 +116,7 @@ public class ItemDropped : MonoBehaviour {
 	public virtual void Start () {
 		StartCoroutine(Animate());
 		var c = transform.GetChild(0).GetComponent("clickable") as clickable;
-		c.OnIn = MouseIn;
+		c.OnIn = go => MouseIn();
 	}
 	public virtual void SetItem(string i) {
 		item = Inventory.instance.GetItemParam(i);

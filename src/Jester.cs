@@ -17,7 +17,7 @@ public class Jester : BuildingComponent
 		base.Awake();
 	}
 
-	public override void delete()
+	public virtual void delete()
 	{
 		BuildingsController.instance.Del(this, true);
 	}

@@ -12,7 +12,7 @@ public class Laboratory : BuildingComponent{
 		UpdateLevel = updateLevel;
 	}
 
-	public override void updateLevel(){
+	public virtual void updateLevel(){
 		UpdateState = null;
 		InfoProgressHook = null;
 		if(Level>0){
@@ -36,7 +36,7 @@ public class Laboratory : BuildingComponent{
 		}
 	}
 
-	public override void updateState(){
+	public virtual void updateState(){
 		if(Blocked)return;
 		time+=Time.deltaTime;
 		if(time>10){
@@ -52,7 +52,7 @@ public class Laboratory : BuildingComponent{
 			highlighted = false;
 	}
 
-	public override int[] Res{ 
+	public virtual int[] Res{ 
 		get{
 			// Level 2 with the x2 bonus yields 4 of the fifth resource.
 			return new int[]{0,0,0,0,Level * (BonusController.instance.IsActiveBonus(BonusType.buildings_x2)?2:1),0};
@@ -67,7 +67,7 @@ public class Laboratory : BuildingComponent{
 		return val=="%gen"?iUI.instance.ResourcesToString(Res):base.GetInfoDescValue(val);
 	}
 
-	public override void updateProgress(Slider slider){
+	public virtual void updateProgress(Slider slider){
 		StartCoroutine(updateProgressAnim(slider));
 	}
 

@@ -86,7 +86,7 @@ public class LogoController : MonoBehaviour
             splash.name = "!SPLASH";
             splash.layer = LayerMask.NameToLayer("UI");
             splash.AddComponent(typeof(BoxCollider));
-            ((clickable)splash.AddComponent(typeof(clickable))).OnClick = SplashClose;
+            ((clickable)splash.AddComponent(typeof(clickable))).OnClick = go => SplashClose();
             spr = ((tk2dBaseSprite)splash.GetComponent(typeof(tk2dBaseSprite)));
             spr.color = Color.black;
             var scale_factor = default(float);

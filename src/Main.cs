@@ -32,7 +32,7 @@ public class Main : BuildingComponent{
 		}
 	}
 
-	public override void updateLevel(){
+	public virtual void updateLevel(){
 		// Worker count is level plus one, plus one more while a bonus worker exists; level 2 with
 		// a bonus gives 4.
 		UnitsController.instance.SetUnits(UnitType.worker,this,Level+1+(bonusWorker?1:0));
@@ -67,7 +67,7 @@ public class Main : BuildingComponent{
 		}
 	}
 
-	public override IEnumerator OpenDoor(){
+	public virtual IEnumerator OpenDoor(){
 		bgMusic.inst.play("door_open");
 		bgMusic.inst.playforce("running");
 		door.Play("door_anim");
@@ -83,14 +83,14 @@ public class Main : BuildingComponent{
 		doorTimer = 0;
 	}
 
-	public override IEnumerator WaitForClosing(Unit u){
+	public virtual IEnumerator WaitForClosing(Unit u){
 		while(doorTimer!=0)yield return null;
 		u.transform.localScale = Vector3.one;
 		if(icons)icons.Out(u);
 		StartCoroutine(OpenDoor());
 	}
 
-	public override bool IsDoorClosed{
+	public virtual bool IsDoorClosed{
 		get{ return doorTimer==0;}
 	}
 
@@ -102,7 +102,7 @@ public class Main : BuildingComponent{
 		return val=="%workers"?workers.ToString():base.GetInfoDescValue(val);
 	}
 
-	public override void AddBonusWorker(){ 
+	public virtual void AddBonusWorker(){ 
 		// At most one bonus worker; repeated calls do nothing.
 		if(bonusWorker)return;
 		bonusWorker = (Worker)UnitsController.instance.AddUnit(UnitType.worker,this);
@@ -114,7 +114,7 @@ public class Main : BuildingComponent{
 		workers = UnitsController.instance.GetUnits(this,UnitType.worker).Length;
 	}
 
-	public override void DelBonusWorker(){
+	public virtual void DelBonusWorker(){
 		Unit[] us = new Unit[0];
 		UnitsController.instance.DelUnit(bonusWorker);
 		foreach(Unit u in UnitsController.instance.Units(this))us=us.Concat(new Unit[]{u}).ToArray();
@@ -123,7 +123,7 @@ public class Main : BuildingComponent{
 		workers = UnitsController.instance.GetUnits(this,UnitType.worker).Length;
 	}
 
-	public override Vector2 HappyPos(Unit unit){
+	public virtual Vector2 HappyPos(Unit unit){
 		int i = 0;
 		// Slots are taken by the unit's order in Units(this); a sixth unit would index past these
 		// five offsets.

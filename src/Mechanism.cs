@@ -19,13 +19,13 @@ public class Mechanism : BuildingComponent
 		UpdateLevel = updateLevel;
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		if((this.Level == 1))
 			StartCoroutine_Auto(Animate());
 	}
 
-	public override IEnumerator Animate()
+	public virtual IEnumerator Animate()
 	{
 		// The two-second wait lets the animation play before the Jester is deleted.
 		yield return new WaitForSeconds(2);

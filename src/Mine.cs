@@ -12,7 +12,7 @@ public class Mine : BuildingComponent{
 		UpdateLevel = updateLevel;
 	}
 
-	public override void updateLevel(){
+	public virtual void updateLevel(){
 		UpdateState = null;
 		InfoProgressHook = null;
 		if(Level>0){
@@ -31,7 +31,7 @@ public class Mine : BuildingComponent{
 		}
 	}
 
-	public override void updateState(){
+	public virtual void updateState(){
 		// Blocked mines neither accumulate time nor drop.
 		if(Blocked)return;
 		time+=Time.deltaTime;
@@ -48,7 +48,7 @@ public class Mine : BuildingComponent{
 			highlighted = false;
 	}
 
-	public override int[] Res{ 
+	public virtual int[] Res{ 
 		get{
 			// Only four entries here, unlike the six in House and Laboratory; level 2 with the
 			// bonus gives 4 of the third resource.
@@ -64,7 +64,7 @@ public class Mine : BuildingComponent{
 		return val=="%gen"?iUI.instance.ResourcesToString(Res):base.GetInfoDescValue(val);
 	}
 
-	public override void updateProgress(Slider slider){
+	public virtual void updateProgress(Slider slider){
 		StartCoroutine(updateProgressAnim(slider));
 	}
 

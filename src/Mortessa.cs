@@ -20,7 +20,7 @@ public class Mortessa : Unit
 	}
 
 	//-------------------------------------------------
-	public override State CurrentState
+	public virtual State CurrentState
 	{
 		get { return _currentState; }
 		set
@@ -172,7 +172,7 @@ public class Mortessa : Unit
 	}
 
     //-------------------------------------------------
-	public override IEnumerator AnimFX(BuildingComponent b)
+	public virtual IEnumerator AnimFX(BuildingComponent b)
     {
         // The effect and sound start half a second after the work animation begins.
         yield return new WaitForSeconds(0.5f);
@@ -194,7 +194,7 @@ public class Mortessa : Unit
 	}
 
 	//-------------------------------------------------
-	public override IEnumerator Wait()
+	public virtual IEnumerator Wait()
 	{
 		// While the happy animation is running the unit neither idles nor walks home.
 		if (UnitsController.instance.AnimHappy)
@@ -216,7 +216,7 @@ public class Mortessa : Unit
 	}
 
 	//-------------------------------------------------
-	public override void VoiceOver()
+	public virtual void VoiceOver()
 	{
 		// Random.value lies in [0, 1], so this gives 1 or 2; it gives 3 only when the value is
 		// exactly 1.
@@ -225,14 +225,14 @@ public class Mortessa : Unit
 	}
 
 	//-------------------------------------------------
-	public override void unitClick()
+	public virtual void unitClick()
 	{
 		if (CurrentState == State.Wait)
 			bgMusic.inst.play("mortessa_voice3");
 	}
 
 	//-------------------------------------------------
-	public override GameObject Icon
+	public virtual GameObject Icon
 	{
 		get
 		{
@@ -252,7 +252,7 @@ public class Mortessa : Unit
 	}
 
 	//-------------------------------------------------
-	public override void ShowIcon(bool show)
+	public virtual void ShowIcon(bool show)
 	{
 		if( show )
 			Icon.transform.position = TargetBuilding.InfoPos-new Vector2(0, 26);

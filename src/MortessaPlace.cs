@@ -12,7 +12,7 @@ public class MortessaPlace : UnitComponent{
 		GameplayUnit = gpunit;
 	}
 
-	public override void SetPosition(){
+	public virtual void SetPosition(){
 		gpunit.Pos = new Vector2(ob3D.position.x, ob3D.position.y);
 	}
 
@@ -32,7 +32,7 @@ public class MortessaPlace : UnitComponent{
 		}
 	}
 
-	public override Unit gpunit{
+	public virtual Unit gpunit{
 		get{
 			// Lazily asks the controller for exactly one unit and caches it, so every access
 			// shares that unit.
@@ -52,7 +52,7 @@ public class MortessaPlace : UnitComponent{
 		}
 	}
 
-	public override Animator unitAnimator(){
+	public virtual Animator unitAnimator(){
 		foreach(Unit u in UnitsController.instance.Units(this)){
 			Mortessa m = u as Mortessa;
 			// Only a waiting mortessa's Animator is used; with none waiting this returns null.

@@ -23,7 +23,7 @@ public class Mouse : BuildingComponent
 		base.UnitStopWork(unit);
 	}
 	
-	public override void delete()
+	public virtual void delete()
 	{
 		SpriteRenderer key = (SpriteRenderer)transform.FindChild("Level0/img/key").GetComponent(typeof(SpriteRenderer));
         key.active = true;

@@ -249,7 +249,8 @@ public class MovingUnit : MonoBehaviour, ICinemaUnit {
 			if (i == state) this.CurrentState = UnitStates[i];
 		}
 	}
-	public virtual void Delete() {
+	public virtual int Delete() {
+		return 0;
 	}
 	public virtual void editor() {
 		GUILayout.Label("Точки по которым перемещать юнит");

@@ -57,7 +57,7 @@ public class NeutralWagon : UnitComponent
     /// state 1 marks the wagon as travelling, so GetReachable refuses clicks until it is Idle
     /// again.
     /// </summary>
-    public override void  Run(NeutralWagonPlace wp)
+    public virtual void  Run(NeutralWagonPlace wp)
     {
         state = 1;
         base.Run(wp.ConnectedPoint);
@@ -73,7 +73,7 @@ public class NeutralWagon : UnitComponent
         transform.FindChild("ModelHolder/l21_wagon/wagon/garbage").active = Level >= 2;
     }
 
-    public override Int32 IndexOfPlace(NeutralWagonPlace b)
+    public virtual Int32 IndexOfPlace(NeutralWagonPlace b)
     {
         return Radical.IndexOf(wps, b);
     }

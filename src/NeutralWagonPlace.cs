@@ -18,7 +18,7 @@ public class NeutralWagonPlace : BuildingComponent
     /// <summary>
     /// The wagon is looked up lazily and cached on first access.
     /// </summary>
-    public override NeutralWagon wagon
+    public virtual NeutralWagon wagon
     {
         get
         {

@@ -17,7 +17,7 @@ public class Pump : BuildingComponent
 		UpdateLevel = updateLevel;
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		if (Level == 1)
 		{
@@ -25,7 +25,7 @@ public class Pump : BuildingComponent
 		}
 	}
 
-    public override IEnumerator Animate()
+    public virtual IEnumerator Animate()
 	{
 		// This wait runs beside the rocking and does not hold it up.
 		StartCoroutine_Auto(WaterGone());
@@ -44,7 +44,7 @@ public class Pump : BuildingComponent
 		p.eulerAngles = rest;
 	}
 
-	public override IEnumerator WaterGone()
+	public virtual IEnumerator WaterGone()
 	{
 		yield return new WaitForSeconds(2f);
 	}

@@ -3,7 +3,6 @@ using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using Ionic.Zip;
-using Slash.Unity.DataBind.Core.Data;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 

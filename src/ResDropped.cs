@@ -20,7 +20,7 @@ public class ResDropped : MonoBehaviour
 	public virtual void Start()
 	{
 		var component = (clickable) transform.GetChild(0).GetComponent(typeof (clickable));
-		component.OnIn = MouseIn;
+		component.OnIn = go => MouseIn();
 	}
 
 	public virtual void Init(int r, bool sound, float d)

@@ -26,7 +26,7 @@ public class ResGen : BuildingComponent{
 		Level = 1; 
 	}
 
-	public override int resource{
+	public virtual int resource{
 		set{
 			_resource = value;
 			// One icon per resource; values outside 0..5 hide them all and leave res null.
@@ -55,7 +55,7 @@ public class ResGen : BuildingComponent{
 		Level = 0;
 	}
 
-	public override void updateLevel(){
+	public virtual void updateLevel(){
 		UpdateState = updateState;
 		InfoProgressHook = updateProgress;
 		// Level 0 fades the resource icon out; any other level fades it in.
@@ -74,7 +74,7 @@ public class ResGen : BuildingComponent{
 		}
 	}
 
-	public override void updateState(){
+	public virtual void updateState(){
 		if(Blocked)return;
 		time+=Time.deltaTime;
 		// Time resets to zero rather than carrying over, so each renewal takes at least maxTime.
@@ -92,7 +92,7 @@ public class ResGen : BuildingComponent{
 		}
 	}
 
-	public override int[] Resource{ 
+	public virtual int[] Resource{ 
 		get{
 			int[] r = new int[6];
 			// Always 2 of the selected resource; a resource outside 0..5 throws here.
@@ -109,7 +109,7 @@ public class ResGen : BuildingComponent{
 		return val=="%gen"?iUI.instance.ResourcesToString(Resource):base.GetInfoDescValue(val);
 	}
 
-	public override void updateProgress(Slider slider){
+	public virtual void updateProgress(Slider slider){
 		StartCoroutine(updateProgressAnim(slider));
 	}
 
@@ -139,7 +139,7 @@ public class ResGen : BuildingComponent{
 		return res;
 	}
 
-	public override IEnumerator ResIn(Transform t){
+	public virtual IEnumerator ResIn(Transform t){
 		float tmr = 0;
 		Vector3 s1 = Vector3.one*0.4f;
 		Vector3 s2 = Vector3.one*0.75f;
@@ -156,7 +156,7 @@ public class ResGen : BuildingComponent{
 		}
 	}
 
-	public override IEnumerator ResOut(Transform t){
+	public virtual IEnumerator ResOut(Transform t){
 		float tmr = 0;
 		Vector3 s1 = Vector3.one*0.75f;
 		Vector3 s2 = Vector3.one*0.4f;

@@ -43,7 +43,7 @@ public class Sawmill : BuildingComponent
 	/// <summary>
 	/// Level 0 leaves both hooks null, so the timer never runs and no progress bar is offered.
 	/// </summary>
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		UpdateState = (CompilerGenerated.xn) null;
 		InfoProgressHook = (CompilerGenerated.xp) null;
@@ -69,7 +69,7 @@ public class Sawmill : BuildingComponent
 		}
 	}
 
-	public override void updateState()
+	public virtual void updateState()
 	{
 		if (((BuildingComponent) this).Blocked) return;
 		time += Time.deltaTime;
@@ -90,7 +90,7 @@ public class Sawmill : BuildingComponent
 		else if (!(time >= (float) 9) && highlighted) highlighted = false;
 	}
 
-	public override int[] Res
+	public virtual int[] Res
 	{
 		// Only the first slot is produced: level times 2 while the buildings_x2 bonus is active,
 		// e.g. level 3 gives 6.
@@ -113,7 +113,7 @@ public class Sawmill : BuildingComponent
 		return !(val == "%gen") ? base.GetInfoDescValue(val) : iUI.instance.ResourcesToString(Res);
 	}
 
-	public override void updateProgress(Slider slider)
+	public virtual void updateProgress(Slider slider)
 	{
 		((BuildingComponent) this).StartCoroutine_Auto(((BuildingComponent) this).updateProgressAnim(slider));
 	}

@@ -20,7 +20,7 @@ public class Sluice : BuildingComponent
 		UpdateLevel = updateLevel;
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		if((this.Level > 1))
 		{
@@ -37,7 +37,7 @@ public class Sluice : BuildingComponent
 	/// <summary>
 	/// Over about one second the lever's z angle eases smoothly from 60 down to 0.
 	/// </summary>
-	public override System.Collections.IEnumerator AnimRichag(Transform t)
+	public virtual System.Collections.IEnumerator AnimRichag(Transform t)
 	{
 		float tmr = 0;
 		while(tmr < 1)

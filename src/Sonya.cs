@@ -20,7 +20,7 @@ public class Sonya : Unit
 	}
 
 	//-------------------------------------------------
-	public override State CurrentState
+	public virtual State CurrentState
 	{
 		get { return _currentState; }
 		set
@@ -198,7 +198,7 @@ public class Sonya : Unit
     }
 
     //-------------------------------------------------
-	public override IEnumerator AnimFX(BuildingComponent b)
+	public virtual IEnumerator AnimFX(BuildingComponent b)
     {
         yield return new WaitForSeconds(0.5f);
 
@@ -218,7 +218,7 @@ public class Sonya : Unit
 	}
 
 	//-------------------------------------------------
-	public override IEnumerator Wait()
+	public virtual IEnumerator Wait()
 	{
 		if (UnitsController.instance.AnimHappy)
 		    yield break;
@@ -240,7 +240,14 @@ public class Sonya : Unit
 	}
 
 	//-------------------------------------------------
-	public override void VoiceOver()
+	// Called by TillianHouse when its level changes; Sonya keeps no timer of her own to reset,
+	// so there is nothing to update.
+	public virtual void updateTimer()
+	{
+	}
+
+	//-------------------------------------------------
+	public virtual void VoiceOver()
 	{
 		// Gives 1 to 3; it gives 4 only when Random.value is exactly 1.
 		var rnd = (int)(Random.value * 3f + 1);
@@ -248,14 +255,14 @@ public class Sonya : Unit
 	}
 
 	//-------------------------------------------------
-	public override void unitClick()
+	public virtual void unitClick()
 	{
 		if (CurrentState == State.Wait)
 			bgMusic.inst.play("el5_aerin_hi");
 	}
 
 	//-------------------------------------------------
-	public override GameObject Icon
+	public virtual GameObject Icon
 	{
 		get
 		{
@@ -273,7 +280,7 @@ public class Sonya : Unit
 	}
 
 	//-------------------------------------------------
-	public override void ShowIcon(bool show)
+	public virtual void ShowIcon(bool show)
 	{
 		if( show )
 			Icon.transform.position = TargetBuilding.InfoPos-new Vector2(0, 26);

@@ -33,7 +33,7 @@ public class SonyaPlace : UnitComponent
 		((UnitComponent) this).GameplayUnit = (object) gpunit;
 	}
 
-	public override void SetPosition()
+	public virtual void SetPosition()
 	{
 		gpunit.Pos = new Vector2(((BuildingComponent) this).ob3D.position.x, ((BuildingComponent) this).ob3D.position.y);
 	}
@@ -56,7 +56,7 @@ public class SonyaPlace : UnitComponent
 		}
 	}
 
-	public override Unit gpunit
+	public virtual Unit gpunit
 	{ get {
 			// The Unity object bool test also treats a destroyed unit as missing, so a new one is
 			// requested.
@@ -80,7 +80,7 @@ public class SonyaPlace : UnitComponent
 	/// Returns the animator of the first waiting Sonya at this building, or null if none is
 	/// waiting.
 	/// </summary>
-	public override Animator unitAnimator()
+	public virtual Animator unitAnimator()
 	{
 		Unit[] units = UnitsController.instance.Units((BuildingComponent) this);
 		for (int i = 0; i < units.Length; i++)

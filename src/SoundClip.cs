@@ -62,3 +62,9 @@ public class SoundClip
 		set { _state = value; }
 	}
 }
+
+// The value of SoundClip.state that the Sound Manager sets once a clip is loaded.
+public static class SoundState
+{
+	public const int Loaded = 2;
+}

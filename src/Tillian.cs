@@ -18,7 +18,7 @@ public class Tillian : Unit {
 	/// Setting a state always re-enables the unit, model and shadow and hides the icon first, so
 	/// every case starts from a visible unit.
 	/// </summary>
-	public override State CurrentState {
+	public virtual State CurrentState {
 		get { return _currentState; }
 		set {
 			active = true;
@@ -125,7 +125,7 @@ public class Tillian : Unit {
 		base.StartWork (b);
 	}
 	
-	public override IEnumerator AnimFX(BuildingComponent b){
+	public virtual IEnumerator AnimFX(BuildingComponent b){
 		yield return new WaitForSeconds(0.5f);
 		Transform sfx = (Instantiate (Res.instance.SFX_ActionTillian) as GameObject).transform;
 		sfx.position = b.PosBuilding;
@@ -140,7 +140,7 @@ public class Tillian : Unit {
 		StartCoroutine (Wait ());
 	}
 	
-	public override IEnumerator Wait () {
+	public virtual IEnumerator Wait () {
 		// While AnimHappy is set, the unit stays in its current state and does not head home.
 		if (UnitsController.instance.AnimHappy) yield break;
 		CurrentState = State.Idle;
@@ -153,18 +153,23 @@ public class Tillian : Unit {
 		if (CurrentState == State.Idle) Run (ownbuilding,false);
 	}
 	
-	public override void VoiceOver () {
+	// Called by TillianHouse when its level changes; Tillian keeps no timer of his own to
+	// reset, so there is nothing to update.
+	public virtual void updateTimer () {
+	}
+	
+	public virtual void VoiceOver () {
 		// Random.value lies in 0 to 1, so n is 1, 2 or 3, or 4 in the rare case that the value is
 		// exactly 1.
 		int n = (int)(Random.value*3+1);
 		bgMusic.inst.play ("tillian_voice"+n);
 	}
    
-    public override void unitClick () {
+    public virtual void unitClick () {
 	    if (CurrentState==State.Wait) bgMusic.inst.play ("el5_tillian_hi");
 	}
 	
-	public override GameObject Icon {
+	public virtual GameObject Icon {
 		get { 
 			if(!icon){
 				icon = Instantiate (Res.instance.prefabUnitIcon) as GameObject;
@@ -180,7 +185,7 @@ public class Tillian : Unit {
 		}
 	}
 	
-	public override void ShowIcon(bool show){ 
+	public virtual void ShowIcon(bool show){ 
 		
 		if(show) 
 			Icon.transform.position = TargetBuilding.InfoPos - new Vector2(0,26);

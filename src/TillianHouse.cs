@@ -55,10 +55,10 @@ public class TillianHouse : BuildingComponent
 		((Transform) icon).localPosition = position;
 		// Unsubscribed in OnDestroy; Del_OnAdd receives a new delegate instance that must compare
 		// equal to this one.
-		Inventory.instance.Add_OnAdd(new CompilerGenerated.xn(((TillianHouse) this).ItemAdd));
+		Inventory.instance.Add_OnAdd(new System.Action(((TillianHouse) this).ItemAdd));
 	}
 
-	public override IEnumerator CloseUI()
+	public virtual IEnumerator CloseUI()
 	{
         // When the ingredient strip is showing, its hide animation plays for 0.3 s before the
         // panel closes.
@@ -77,14 +77,14 @@ public class TillianHouse : BuildingComponent
 
 	public override void OnDestroy()
 	{
-		Inventory.instance.Del_OnAdd(new CompilerGenerated.xn(((TillianHouse) this).ItemAdd));
+		Inventory.instance.Del_OnAdd(new System.Action(((TillianHouse) this).ItemAdd));
 	}
 
 	/// <summary>
 	/// Shows the craft icon when any recipe has all its ingredients in the inventory, and refreshes
 	/// the open panel.
 	/// </summary>
-	public override void ItemAdd()
+	public virtual void ItemAdd()
 	{
 		if(alchemyItems == null) return;
 		bool available;
@@ -112,7 +112,7 @@ public class TillianHouse : BuildingComponent
 		if((bool) (UnityEngine.Object) selected && ((Component)ui).active) uiIn(selected);
 	}
 
-	public override void TurnOnRightPatricles()
+	public virtual void TurnOnRightPatricles()
 	{
 		// Chooses the particle set according to whether the building is mirrored by its x scale.
 		if(((Transform)transform).localScale.x == 1) {
@@ -125,7 +125,7 @@ public class TillianHouse : BuildingComponent
 		}
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		// Reaching level 1 re-checks whether crafting is possible at once.
 		if(((BuildingComponent) this).Level == 1) ItemAdd();
@@ -156,7 +156,7 @@ public class TillianHouse : BuildingComponent
 		return ((BuildingComponent) this).LevelMax <= 0 ? base.GetInfoDesc() : string.Empty;
 	}
 
-	public override void itemsChange()
+	public virtual void itemsChange()
 	{
 		((TillianHouse) this).SetupUI();
 	}
@@ -165,7 +165,7 @@ public class TillianHouse : BuildingComponent
 	/// One child of UI per recipe is shown and centred; extra children are hidden and "mini" is
 	/// skipped.
 	/// </summary>
-	public override void SetupUI()
+	public virtual void SetupUI()
 	{
         clickable handler;
 		int num;
@@ -224,7 +224,7 @@ public class TillianHouse : BuildingComponent
 		if((bool) (UnityEngine.Object) icons) ((Component) icons.root).active = false;
 	}
 
-	public override IEnumerator AnimShow(Transform t)
+	public virtual IEnumerator AnimShow(Transform t)
 	{
 		float tmr = 0;
 		SpriteRenderer sprite = (SpriteRenderer) t.GetChild(0).GetComponent(typeof(SpriteRenderer));
@@ -261,7 +261,7 @@ public class TillianHouse : BuildingComponent
 		return false;
 	}
 
-	public override void uiIn(GameObject go)
+	public virtual void uiIn(GameObject go)
 	{
 		GameController.instance.BuildingIn((BuildingComponent) this, true);
 		iUI.instance.UpdateInfo((BuildingComponent) this);
@@ -298,13 +298,13 @@ public class TillianHouse : BuildingComponent
 		selected = go;
 	}
 
-	public override void uiOut(GameObject go)
+	public virtual void uiOut(GameObject go)
 	{
 		iUI.instance.UpdateInfo((BuildingComponent) this);
 		GameController.instance.BuildingOut((BuildingComponent) this, true);
 	}
 
-	public override void uiClick(GameObject go)
+	public virtual void uiClick(GameObject go)
 	{
 		if(alchemyItems == null) return;
 		for(int index = 0; index < alchemyItems.Length; index++)
@@ -337,7 +337,7 @@ public class TillianHouse : BuildingComponent
 	/// Runs for 5 seconds while driving the progress bar, then plays particles and flies the item
 	/// to the player.
 	/// </summary>
-	public override IEnumerator Crafting(string item)
+	public virtual IEnumerator Crafting(string item)
 	{
 		Transform childT;
 		int la;
@@ -372,7 +372,7 @@ public class TillianHouse : BuildingComponent
 		return info;
 	}
 
-	public override void DelAlchemyItem(AlchemyItem item)
+	public virtual void DelAlchemyItem(AlchemyItem item)
 	{
 		UnityScript.Lang.Array list = (UnityScript.Lang.Array) alchemyItems;
 		list.Remove(item);
@@ -381,7 +381,7 @@ public class TillianHouse : BuildingComponent
 		if(alchemyItems.Length == 0) alchemyItems = null;
 	}
 
-	public override void updateProgress(Slider slider)
+	public virtual void updateProgress(Slider slider)
 	{
 		((TillianHouse) this).StartCoroutine_Auto(((TillianHouse) this).updateProgressAnim(slider));
 	}

@@ -32,7 +32,7 @@ public class TillianPlace : UnitComponent
 		((UnitComponent) this).GameplayUnit = (object) gpunit;
 	}
 
-	public override void SetPosition()
+	public virtual void SetPosition()
 	{
 		gpunit.Pos = new Vector2(((BuildingComponent) this).ob3D.position.x, ((BuildingComponent) this).ob3D.position.y);
 	}
@@ -55,7 +55,7 @@ public class TillianPlace : UnitComponent
 		}
 	}
 
-	public override Unit gpunit
+	public virtual Unit gpunit
 	{ get {
 			// The Unity object bool test also treats a destroyed unit as missing, so a new one is
 			// requested.
@@ -79,7 +79,7 @@ public class TillianPlace : UnitComponent
 	/// Returns the animator of the first waiting Tillian at this building, or null if none is
 	/// waiting.
 	/// </summary>
-	public override Animator unitAnimator()
+	public virtual Animator unitAnimator()
 	{
 		Unit[] units = UnitsController.instance.Units((BuildingComponent) this);
 		for (int i = 0; i < units.Length; i++)

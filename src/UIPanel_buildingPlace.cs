@@ -19,7 +19,7 @@ public class UIPanel_buildingPlace : UIPanel {
 	// здание, для кторого покащан интерфейс
 	private BuildingPlace _bpshow;
 
-	public override void Awake() {
+	public virtual void Awake() {
 		instance = this;
 	}
 
@@ -122,7 +122,7 @@ public class UIPanel_buildingPlace : UIPanel {
 		OnMouseOut (ob);
 	}
 
-	public override BuildingComponent IsUpgrade (GameObject ob) {
+	public virtual BuildingComponent IsUpgrade (GameObject ob) {
 
 		int i = 0;
 		foreach (Transform bts in Buttons) {
@@ -141,7 +141,7 @@ public class UIPanel_buildingPlace : UIPanel {
 		return null;
 	}
 
-	public override GameObject GetButton (string s) {
+	public virtual GameObject GetButton (string s) {
 
 		foreach (Transform bts in Buttons) {
 			if(GetBuilding(bts.gameObject).building.Name == s)
@@ -150,7 +150,7 @@ public class UIPanel_buildingPlace : UIPanel {
 		return null;
 	}
 
-	public override GameObject EnableOnlyButton (string s) {
+	public virtual GameObject EnableOnlyButton (string s) {
 
 		GameObject cs = null;
 		foreach (Transform bts in Buttons) {
@@ -164,14 +164,14 @@ public class UIPanel_buildingPlace : UIPanel {
 		return cs;
 	}
 
-	public override void EnableAllButton(bool on){
+	public virtual void EnableAllButton(bool on){
 		foreach (Transform bts in ButtonsAll) {
 			CanvasGroup cg = (CanvasGroup)bts.GetComponent (typeof(CanvasGroup));
 			cg.blocksRaycasts = on;
 		}
 	}
 
-	public override BuildingComponent GetBuilding (GameObject ob) {
+	public virtual BuildingComponent GetBuilding (GameObject ob) {
 
 		int i = 0;
 
@@ -312,7 +312,7 @@ public class UIPanel_buildingPlace : UIPanel {
 		CheckInactive();
 	}
 
-	public override void CheckInactive () {
+	public virtual void CheckInactive () {
 		// не для BPшек, для них не выполняется
 		if(building.buildingPlace)
 			return;
@@ -346,17 +346,17 @@ public class UIPanel_buildingPlace : UIPanel {
 		base.HideUI ();
 	}
 
-	public override BuildingPlace IsBPShown {
+	public virtual BuildingPlace IsBPShown {
 		get {
 			return _bpshow;
 		}
 	}
 
-	public override void _ButtomZoomIn (GameObject go) {
+	public virtual void _ButtomZoomIn (GameObject go) {
 		this.StartCoroutine(this.ButtomZoomIn(go));
 	}
 
-	public override IEnumerator ButtomZoomIn (GameObject go) {
+	public virtual IEnumerator ButtomZoomIn (GameObject go) {
 
 		float tmr = 0;
 		while(tmr < 1){
@@ -370,7 +370,7 @@ public class UIPanel_buildingPlace : UIPanel {
 		}
 	}
 
-	public override void _ButtomZoomOut (GameObject go) {
+	public virtual void _ButtomZoomOut (GameObject go) {
 		this.StartCoroutine(this.ButtomZoomOut(go));
 	}
 
@@ -378,7 +378,7 @@ public class UIPanel_buildingPlace : UIPanel {
 	/// Zoom in and zoom out run as separate coroutines, and nothing stops the other one. A quick
 	/// exit during a zoom in lets both write the scale until each ends.
 	/// </summary>
-	public override IEnumerator ButtomZoomOut (GameObject go) {
+	public virtual IEnumerator ButtomZoomOut (GameObject go) {
 		float tmr = 0;
 		while(tmr < 1){
 			tmr += Time.deltaTime*10;

@@ -14,7 +14,7 @@ public class UIPanel_exchange : UIPanel {
 
 	private bool mouseClick = false;
 
-	public override void Awake() {
+	public virtual void Awake() {
 		instance = this;
 	}
 
@@ -74,7 +74,7 @@ public class UIPanel_exchange : UIPanel {
 	/*  сопоставление нажатого компонента в ob из массива кнопок
 	 * 	 возвращается компонент обмена ресурсами
 	*/
-	public override ExchangeResource GetRes (GameObject ob) {
+	public virtual ExchangeResource GetRes (GameObject ob) {
 
 
 		// The exchanges come from the current level, so a level change needs a fresh SetupUI to
@@ -195,7 +195,7 @@ public class UIPanel_exchange : UIPanel {
 		}
 	}
 
-	public override IEnumerator ButtomZoomIn (GameObject go) {
+	public virtual IEnumerator ButtomZoomIn (GameObject go) {
 		float tmr = 0;
 		while(tmr < 1){
 			tmr += Time.deltaTime*10;
@@ -207,7 +207,7 @@ public class UIPanel_exchange : UIPanel {
 		}
 	}
 	
-	public override IEnumerator ButtomZoomOut (GameObject go) {
+	public virtual IEnumerator ButtomZoomOut (GameObject go) {
 		float tmr = 0;
 		while(tmr < 1){
 			tmr += Time.deltaTime*10;

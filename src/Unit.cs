@@ -32,7 +32,7 @@ public class Unit : MonoBehaviour {
 	public virtual void Init () {}
 			
 	bool _freeze;
-	public UnitType unitType = UnitType.Worker;
+	public UnitType unitType = UnitType.worker;
 	public bool OutControl;
 	ParticleSystem _speedup_fx;
 	

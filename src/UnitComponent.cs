@@ -40,7 +40,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         UpdateState = updateState;
     }
 
-    public override object GameplayUnit
+    public virtual object GameplayUnit
     {
         [DuckTyped]
         get
@@ -53,7 +53,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         }
     }
 
-    public override object GameplayUnitType
+    public virtual object GameplayUnitType
     {
         [DuckTyped]
         get
@@ -66,7 +66,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         }
     }
 
-    public override object GameplayUnitBack
+    public virtual object GameplayUnitBack
     {
         [DuckTyped]
         get
@@ -79,7 +79,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         }
     }
 
-    public override int currentPoint
+    public virtual int currentPoint
     {
         get
         {
@@ -95,7 +95,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
     /// The base setter ignores the value. Subclasses override it to switch animations when the
     /// state changes.
     /// </summary>
-    public override string CurrentState
+    public virtual string CurrentState
     {
         get
         {
@@ -110,14 +110,14 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
     /// Per-frame movement pauses while the editor is active and no cinematic is playing.
     /// ForcedUpdateState runs regardless of this check.
     /// </summary>
-    public override void updateState()
+    public virtual void updateState()
     {
         if (!GameModes.instance.EditorDisabled && EditorController.instance && EditorController.instance.Active && !CinemaController.instance.IsPlaying)
             return;
         ForcedUpdateState();
     }
 
-    public override void ForcedUpdateState()
+    public virtual void ForcedUpdateState()
     {
 
         if (CurrentState != "Run")
@@ -196,7 +196,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
     /// <summary>
     /// The turn finishes after 1/speed seconds. A from value of -1 means start at the current yaw.
     /// </summary>
-    public override System.Collections.IEnumerator Rotate(int from, int to, float speed)
+    public virtual System.Collections.IEnumerator Rotate(int from, int to, float speed)
     {
         transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, 0);
         if (from == -1)
@@ -213,7 +213,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
     /// <summary>
     /// Only arrival at the last waypoint sets Idle and raises the "Name:REACHED:Index" task event.
     /// </summary>
-    public override System.Collections.IEnumerator Reach(WayPoint wp)
+    public virtual System.Collections.IEnumerator Reach(WayPoint wp)
     {
         if (Runtime.RuntimeServices.EqualityOperator(wp, this.path[this.path.Length - 1]))
         {
@@ -225,7 +225,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         return UnityScript.Lang.UnityRuntimeServices.EmptyEnumerator;
     }
 
-    public override void Stay(WayPoint wp)
+    public virtual void Stay(WayPoint wp)
     {
 
         if (!Runtime.RuntimeServices.ToBool(GameplayUnit) || Runtime.RuntimeServices.EqualityOperator(GameplayUnitType, 1))
@@ -237,13 +237,13 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
     /// <summary>
     /// Returns false whether or not a path was found.
     /// </summary>
-    public override Boolean Run(WayPoint to)
+    public virtual Boolean Run(WayPoint to)
     {
         Run(to, false);
         return false;
     }
 
-    public override Boolean Run(WayPoint to, Boolean forced)
+    public virtual Boolean Run(WayPoint to, Boolean forced)
     {
         this.path = WayPointsController.instance.GetShortestPath(this.ConnectedPoint, to, forced);
         bool flag;
@@ -261,7 +261,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         }
         return flag;
     }
-    public override Boolean Run(WayPoint from, WayPoint to)
+    public virtual Boolean Run(WayPoint from, WayPoint to)
     {
         Stay(from);
         this.path = WayPointsController.instance.GetShortestPath(from, to);
@@ -280,7 +280,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
         return flag;
     }
 
-    public override string[] GetStates()
+    public virtual string[] GetStates()
     {
         return UnitStates;
     }
@@ -288,7 +288,7 @@ public class UnitComponent : BuildingComponent, ICinemaUnit
     /// <summary>
     /// An index outside UnitStates leaves the state unchanged.
     /// </summary>
-    public override void SetState(int state)
+    public virtual void SetState(int state)
     {
         for (int i = 0; i < UnitStates.Length; i++)
         {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections;
 using UnityEngine;
 using UnityScript.Lang;
+using Debug = UnityEngine.Debug;
 
 [Serializable]
 public class UserSettings : MonoBehaviour

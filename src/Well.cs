@@ -33,7 +33,7 @@ public class Well : BuildingComponent
         UpdateLevel = this.updateLevel;
     }
 
-    public override void updateLevel()
+    public virtual void updateLevel()
     {
         // At level 0 both hooks stay null, so the well neither produces nor shows progress.
         UpdateState = null;
@@ -61,7 +61,7 @@ public class Well : BuildingComponent
         }
     }
 
-    public override void updateState()
+    public virtual void updateState()
     {
         if (Blocked) return;
         time += Time.deltaTime;
@@ -85,7 +85,7 @@ public class Well : BuildingComponent
     /// Only the fourth resource slot is produced, equal to Level, doubled while the buildings_x2
     /// bonus is active; e.g. level 3 gives 6.
     /// </summary>
-    public override	int[] Res { get { return new[] {0, 0, 0, Level*(BonusController.instance.IsActiveBonus(BonusType.buildings_x2) ? 2 : 1)}; } }
+    public virtual	int[] Res { get { return new[] {0, 0, 0, Level*(BonusController.instance.IsActiveBonus(BonusType.buildings_x2) ? 2 : 1)}; } }
 
     public override string GetInfoDesc()
     {
@@ -100,7 +100,7 @@ public class Well : BuildingComponent
         return base.GetInfoDescValue(val);
     }
 
-    public override void updateProgress(Slider slider) { StartCoroutine(this.updateProgressAnim(slider)); }
+    public virtual void updateProgress(Slider slider) { StartCoroutine(this.updateProgressAnim(slider)); }
 
     public override IEnumerator updateProgressAnim(Slider slider)
     {

@@ -30,19 +30,19 @@ public class windowLooser : ui_window
         base.Hide();
     }
 
-    public override void Map()
+    public virtual void Map()
     {
         SceneController.instance.SetScene(Scene.Map);
         Hide();
     }
     
-    public override void ContinueGame()
+    public virtual void ContinueGame()
     {
         TimerController.instance.ContinueGame();
         Hide();
     }
 
-    public override void Menu()
+    public virtual void Menu()
     {
         SceneController.instance.SetScene(Scene.MainMenu);
         Hide();
@@ -51,13 +51,13 @@ public class windowLooser : ui_window
     /// <summary>
     /// Hides first so the click lock is released before the loading scene takes over.
     /// </summary>
-    public override void Restart()
+    public virtual void Restart()
     {
         Hide();
         SceneController.instance.SetScene(Scene.Loading);
     }
     
-    public override void Continue()
+    public virtual void Continue()
     {
         Hide();
     }
@@ -65,7 +65,7 @@ public class windowLooser : ui_window
     /// <summary>
     /// Intentionally empty; this window does not load levels itself.
     /// </summary>
-    public override void LoadLevel()
+    public virtual void LoadLevel()
     {
     }
 }

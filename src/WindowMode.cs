@@ -24,7 +24,7 @@ public class windowMode : ui_window
     /// <summary>
     /// map chooses the scene Ok opens on first choice: true for Map, false for MapCE.
     /// </summary>
-    public override void Show (bool map)
+    public virtual void Show (bool map)
     {
         openRegularMap = map;
         Show();
@@ -53,7 +53,7 @@ public class windowMode : ui_window
     /// closes; a loaded level asks for a replay first; otherwise store, mark scores changed and
     /// save.
     /// </summary>
-    public override void Ok()
+    public virtual void Ok()
     {
         if (iUI.instance.Difficult == -1)
         {
@@ -90,7 +90,7 @@ public class windowMode : ui_window
     /// Runs only from the replay dialog's Ok, which then loads the Loading scene, so the open menus
     /// are closed here.
     /// </summary>
-    public override void OnReplay()
+    public virtual void OnReplay()
     {
         SetSelectedMode();
         Hide();
@@ -98,7 +98,7 @@ public class windowMode : ui_window
         windowOptions.instance.Hide();
     }
 
-    public override void SetSelectedMode()
+    public virtual void SetSelectedMode()
     {
         iUI.instance.Difficult = mode;
     }
@@ -107,14 +107,14 @@ public class windowMode : ui_window
     /// Each toggle's object name must parse as an int (0, 1, 2); any other name throws
     /// FormatException.
     /// </summary>
-    public override void UpdateSelect()
+    public virtual void UpdateSelect()
     {
         var toggles = GetComponentsInChildren<Toggle>(true);
         for (var i = 0; i < toggles.Length; i++)
             toggles[i].isOn = int.Parse(toggles[i].name) == mode;
     }
 
-    public override void Close()
+    public virtual void Close()
     {
         Hide();
     }
@@ -122,17 +122,17 @@ public class windowMode : ui_window
     /// <summary>
     /// Toggles call these with false when turned off; only the true call changes mode.
     /// </summary>
-    public override void setEasy(bool value)
+    public virtual void setEasy(bool value)
     {
         if (value) mode = 0;
     }
 
-    public override void setNormal(bool value)
+    public virtual void setNormal(bool value)
     {
         if (value) mode = 1;
     }
 
-    public override void setSetHard(bool value)
+    public virtual void setSetHard(bool value)
     {
         if (value) mode = 2;
     }

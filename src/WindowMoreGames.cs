@@ -17,7 +17,7 @@ public class windowMoreGames : ui_window
     /// <summary>
     /// m is the URL opened by Ok.
     /// </summary>
-    public override void Show(string m)
+    public virtual void Show(string m)
     {
         message = m;
         Show();
@@ -39,13 +39,13 @@ public class windowMoreGames : ui_window
     /// <summary>
     /// Hides before opening the URL so the click lock is released even if the app loses focus.
     /// </summary>
-    public override void Ok()
+    public virtual void Ok()
     {
         Hide();
         Application.OpenURL(message);
     }
 
-    public override void Cancel()
+    public virtual void Cancel()
     {
         Hide();
     }

@@ -43,7 +43,7 @@ public class windowNewPlayer : ui_window
     /// Focus is set one frame later, after the window is active; an inactive InputField does not
     /// take focus.
     /// </summary>
-    public override IEnumerator SetActive()
+    public virtual IEnumerator SetActive()
     {
         yield return null;
 
@@ -51,7 +51,7 @@ public class windowNewPlayer : ui_window
         inputText.Select();
     }
     
-    public override void ShowCapital()
+    public virtual void ShowCapital()
     {
         EnterCapital = true;
         Show();
@@ -84,7 +84,7 @@ public class windowNewPlayer : ui_window
     /// Names are trimmed; blank names show a notification, duplicates are silently ignored and the
     /// window stays open.
     /// </summary>
-    public override void Ok()
+    public virtual void Ok()
     {
         if (inputText.text.Trim() == string.Empty)
         {
@@ -111,7 +111,7 @@ public class windowNewPlayer : ui_window
         }
     }
 
-    public override void Cancel()
+    public virtual void Cancel()
     {
         Hide();
     }

@@ -55,11 +55,11 @@ public class windowOptions : ui_window
     /// <summary>
     /// Intentionally empty, so all Log calls in this class do nothing.
     /// </summary>
-    public override void Log(string s)
+    public virtual void Log(string s)
     {
     }
 
-    public override void LogStats()
+    public virtual void LogStats()
     {
         Log( "native: (" + native.width     +   ", " + native.height +   ")" );
         Log( "windowed: (" + windowed.width +   ", " + windowed.height + ")" );
@@ -67,12 +67,12 @@ public class windowOptions : ui_window
         Log( "full: " + full);
     }
 
-    public override void TestButton()
+    public virtual void TestButton()
     {
         print(1);
     }
 
-    public override void fullScreen(bool b)
+    public virtual void fullScreen(bool b)
     {
         if (b)
             StartCoroutine(changeResolution(native.width,native.height,true, true));
@@ -183,12 +183,12 @@ public class windowOptions : ui_window
     /// force false leaves changingRes as is, so Update keeps checking during these changes; only
     /// fullScreen(bool) passes true.
     /// </summary>
-    public override void changeResolution(int w, int h, bool fs)
+    public virtual void changeResolution(int w, int h, bool fs)
     {
         StartCoroutine(changeResolution(w,h,fs, false));
     }
 
-    public override IEnumerator changeResolution(int w, int h, bool fs, bool force)
+    public virtual IEnumerator changeResolution(int w, int h, bool fs, bool force)
     {
         if (force)
             changingRes = true;
@@ -228,7 +228,7 @@ public class windowOptions : ui_window
     /// Deletes all PlayerPrefs when GameModes.instance.EditorDisabled is set, then stores the
     /// current screen mode in the player XML.
     /// </summary>
-    public override void ClearReg()
+    public virtual void ClearReg()
     {
         if (Players.instance)
         {
@@ -264,7 +264,7 @@ public class windowOptions : ui_window
         base.Hide();
     }
 
-    public override void SaveSettings()
+    public virtual void SaveSettings()
     {
         restore_volMuz           = config.volMuz;
         restore_volSnd           = config.volSnd;
@@ -283,7 +283,7 @@ public class windowOptions : ui_window
         cursor.instance.UpdateCursor();
     }
     
-    public override void RestoreSettings()
+    public virtual void RestoreSettings()
     {
         config.volMuz           = restore_volMuz;
         config.volSnd           = restore_volSnd;
@@ -311,7 +311,7 @@ public class windowOptions : ui_window
         cursor.instance.UpdateCursor();
     }
 
-    public override void DrawCheckBox()
+    public virtual void DrawCheckBox()
     {
         ((Toggle)transform.FindChild("window/content/up/checkboxes/fullscreen").GetComponent(typeof(Toggle))).isOn = config.FullScreen;
         ((Toggle)transform.FindChild("window/content/up/checkboxes/customcursor").GetComponent(typeof(Toggle))).isOn = config.CustomCursor;
@@ -319,7 +319,7 @@ public class windowOptions : ui_window
         ((Toggle)transform.FindChild("window/content/up/checkboxes/showtutorial").GetComponent(typeof(Toggle))).isOn = Tutorial.instance.dontShowAgain;
     }
 
-    public override void DrawSliders()
+    public virtual void DrawSliders()
     {
         ((Slider)transform.FindChild("window/content/up/sliders/volume_sound").GetComponent(typeof(Slider))).value = config.volSnd;
         ((Slider)transform.FindChild("window/content/up/sliders/volume_music").GetComponent(typeof(Slider))).value = config.volMuz;
@@ -329,41 +329,41 @@ public class windowOptions : ui_window
     /// <summary>
     /// Slider floats are truncated to int, e.g. 7.9 becomes 7.
     /// </summary>
-    public override void setMusicVolume(float value)
+    public virtual void setMusicVolume(float value)
     {
         config.volMuz = (int) value;
         bgMusic.inst.setVolMus();
     }
 
-    public override void setSFXVolume(float value)
+    public virtual void setSFXVolume(float value)
     {
         config.volSnd = (int) value;
         bgMusic.inst.setVolMus();
     }
 
-    public override void setVoiceVolume(float value)
+    public virtual void setVoiceVolume(float value)
     {
         config.volVoi = (int) value;
         bgMusic.inst.setVolMus();
     }
 
-    public override void onSFXSliderDragEnd()
+    public virtual void onSFXSliderDragEnd()
     {
         bgMusic.inst.play("testSound");
     }
 
-    public override void onVoiceSliderDragEnd()
+    public virtual void onVoiceSliderDragEnd()
     {
         bgMusic.inst.play("testVoice");
     }
     
-    public override void setFullscreen(bool value)
+    public virtual void setFullscreen(bool value)
     {
         config.FullScreen = value;
         checkFullScreen();
     }
 
-    public override void checkFullScreen()
+    public virtual void checkFullScreen()
     {
         if (!config.FullScreen)
         {
@@ -377,33 +377,33 @@ public class windowOptions : ui_window
         }
     }
 
-    public override void setCustomCursor(bool value)
+    public virtual void setCustomCursor(bool value)
     {
         config.CustomCursor = value;
         cursor.instance.UpdateCursor();
     }
 
-    public override void setShowIntro(bool value)
+    public virtual void setShowIntro(bool value)
     {
         config.showIntro = value;
     }
 
-    public override void setShowTutorial(bool value)
+    public virtual void setShowTutorial(bool value)
     {
         Tutorial.instance.dontShowAgain = value;
     }
 
-    public override void GameMode()
+    public virtual void GameMode()
     {
         windowMode.instance.Show();
     }
 
-    public override void Credits()
+    public virtual void Credits()
     {
         windowCredits.instance.Show();
     }
 
-    public override void Ok()
+    public virtual void Ok()
     {
         // Turning the tutorial back on during a level asks to replay it; otherwise settings are
         // saved and the window closes.
@@ -418,7 +418,7 @@ public class windowOptions : ui_window
         }
     }
     
-    public override void Cancel()
+    public virtual void Cancel()
     {
         RestoreSettings();
         Hide();
@@ -427,7 +427,7 @@ public class windowOptions : ui_window
     /// <summary>
     /// Called from the replay dialog, which then loads the Loading scene.
     /// </summary>
-    public override void OnReplay()
+    public virtual void OnReplay()
     {
         Players.instance.SaveXml();
         Hide();

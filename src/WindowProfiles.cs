@@ -34,7 +34,7 @@ public class windowProfiles : ui_window
         base.Hide();
     }
         
-    public override void Add()
+    public virtual void Add()
     {
         // At most 10 players.
         if (Players.instance.UserCount < 10)
@@ -43,13 +43,13 @@ public class windowProfiles : ui_window
         iUI.instance.ShowNotification("UI.MaxPlayers");
     }
 
-    public override void Select()
+    public virtual void Select()
     {
         Players.instance.SetSelectedAsActive();
         Hide();
     }
 
-    public override void Delete()
+    public virtual void Delete()
     {
         // The last player cannot be deleted.
         if (Players.instance.UserCount == 1)
@@ -58,7 +58,7 @@ public class windowProfiles : ui_window
         windowAreYouDel.instance.Show();
     }
 
-    public override void Close()
+    public virtual void Close()
     {
         Hide();
     }

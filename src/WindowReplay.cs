@@ -19,7 +19,7 @@ public class windowReplay : ui_window
         instance = this;
     }
 
-    public override void Show(ui_window w, string s, System.Action f)
+    public virtual void Show(ui_window w, string s, System.Action f)
     {
         sender = w;
         func   = f;
@@ -54,7 +54,7 @@ public class windowReplay : ui_window
         base.Hide();
     }
     
-    public override void Ok()
+    public virtual void Ok()
     {
         if (func != null)
             func();
@@ -63,7 +63,7 @@ public class windowReplay : ui_window
         SceneController.instance.SetScene(Scene.Loading);
     }
     
-    public override void Cancel()
+    public virtual void Cancel()
     {
         Hide();
     }

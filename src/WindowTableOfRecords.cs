@@ -18,7 +18,7 @@ public class windowTableOfRecords : ui_window
      /// colon. Only the first 11 entries are read, and rows are placed 50 units apart by their list
      /// index, so a skipped zero score leaves a gap.
      /// </summary>
-     public override void CreateList()
+     public virtual void CreateList()
      {
          transform.localScale = Vector3.one;
          
@@ -71,7 +71,7 @@ public class windowTableOfRecords : ui_window
          base.Hide();
      }
 
-     public override void Close()
+     public virtual void Close()
      {
         Hide();
      }

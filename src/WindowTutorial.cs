@@ -34,7 +34,7 @@ public class windowTutorial : ui_window
      /// Only one highlight at a time: any previous button is cleared before the new one gets alpha
      /// 1.
      /// </summary>
-     public override void btnIn(GameObject ob)
+     public virtual void btnIn(GameObject ob)
      {
          if (btn)
             btnOut();
@@ -48,7 +48,7 @@ public class windowTutorial : ui_window
     /// <summary>
     /// Expects btn to be set by btnIn first.
     /// </summary>
-    public override void btnOut()
+    public virtual void btnOut()
     {
         var c = ((tk2dSprite)btn.FindChild("hl").GetComponent(typeof(tk2dSprite))).color;
         c.a = 0;
@@ -56,12 +56,12 @@ public class windowTutorial : ui_window
         btn = null;
     }
 
-    public override void Switch()
+    public virtual void Switch()
     {
         Check();
     }
 
-    public override void Check()
+    public virtual void Check()
     {
     }
 
@@ -88,7 +88,7 @@ public class windowTutorial : ui_window
         base.Hide();
     }
 
-     public override void Close()
+     public virtual void Close()
      {
      }
 }

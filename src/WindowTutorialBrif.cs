@@ -30,7 +30,7 @@ public class windowTutorialBrif : ui_window
     /// <summary>
     /// Ok only releases the click lock and leaves the window shown.
     /// </summary>
-    public override void Ok()
+    public virtual void Ok()
     {
         clickManager.instance.Unlock();
     }

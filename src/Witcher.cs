@@ -1,5 +1,3 @@
-using API;
-using Platform.Front;
 using UnityEngine;
 using System.Collections;
 
@@ -25,7 +23,7 @@ public class Witcher : Unit
 	}
 	
 	#region UNIT INHERITED
-	public override State CurrentState {
+	public virtual State CurrentState {
 		get {
 			return _currentState;
 		}
@@ -151,7 +149,7 @@ public class Witcher : Unit
 	/** 
 	Fires animation for the building b.
 	**/
-	public override IEnumerator AnimFX (BuildingComponent b) 
+	public virtual IEnumerator AnimFX (BuildingComponent b) 
 	{
 		// The spell sound is delayed half a second after the cast animation starts.
 		yield return new WaitForSeconds(0.5f);
@@ -165,7 +163,7 @@ public class Witcher : Unit
 	}
 	
 	
-	public override IEnumerator Wait() {
+	public virtual IEnumerator Wait() {
 		
 		// While the happy animation runs, the unit stays in its current state and does not head
 		// home.
@@ -182,20 +180,20 @@ public class Witcher : Unit
 		if(CurrentState == State.Idle)	Run(ownbuilding,false);
 	}
 	
-	public override void VoiceOver() {
+	public virtual void VoiceOver() {
 		// Random.value is in [0,1], so n is 1 or 2, and 3 only when Random.value is exactly 1.
 		int n = (int)(Random.value * 2.0f) + 1;		
 		bgMusic.inst.play("mortessa_voice" + n);
 	}
 	
-	public override void unitClick () {
+	public virtual void unitClick () {
 		if(CurrentState == State.Wait)
 			bgMusic.inst.play("mortessa_voice3");
 	}
 	
 
 	GameObject icon;
-	public override GameObject Icon { 
+	public virtual GameObject Icon { 
 		get {
 			// The icon is made once on first use and reused; OnDestroy removes it.
 			if(!icon)  {
@@ -210,7 +208,7 @@ public class Witcher : Unit
 		}
 	}
 
-	public override void ShowIcon(bool show) {		
+	public virtual void ShowIcon(bool show) {		
 		// The icon sits 26 units below the target building's info point.
 		if(show)	Icon.transform.position = TargetBuilding.InfoPos  - new Vector2(0,26);
 		Icon.SetActive(show);	

@@ -23,7 +23,7 @@ public class WitcherPlace : UnitComponent
         GameplayUnit = gpunit;
     }
 
-    public override void SetPosition() { gpunit.Pos = new Vector2(ob3D.position.x, ob3D.position.y); }
+    public virtual void SetPosition() { gpunit.Pos = new Vector2(ob3D.position.x, ob3D.position.y); }
 
     public override Vector2 Pos
     {
@@ -46,7 +46,7 @@ public class WitcherPlace : UnitComponent
         }
     }
 
-    public override Unit gpunit
+    public virtual Unit gpunit
     {
         get
         {
@@ -70,7 +70,7 @@ public class WitcherPlace : UnitComponent
         }
     }
 
-    public override Animator unitAnimator()
+    public virtual Animator unitAnimator()
     {
         foreach (var unit in UnitsController.instance.Units(this))
         {

@@ -1,4 +1,3 @@
-using API;
 using UnityEngine;
 using System.Collections;
 
@@ -23,7 +22,7 @@ public class Worker : Unit
 	State _currentState;
 
 	int[] _resources = new int[6];
-	public override int[] Resources { get {return _resources;} }
+	public virtual int[] Resources { get {return _resources;} }
 	
 	Transform _bag;
 	Transform _axe;
@@ -52,7 +51,7 @@ public class Worker : Unit
 	}
 
 	#region UNIT INHERITED
-	public override State CurrentState {
+	public virtual State CurrentState {
 		get {
 			return _currentState;
 		}
@@ -281,7 +280,7 @@ public class Worker : Unit
 	/** 
 	Fires animation for the building b.
 	**/
-	public override IEnumerator AnimFX (BuildingComponent b)
+	public virtual IEnumerator AnimFX (BuildingComponent b)
 	{
 		 State state = CurrentState;
 		 GameObject fx = null;		
@@ -330,7 +329,7 @@ public class Worker : Unit
 		}
 	}
 	
-	public override void UnStuck () {
+	public virtual void UnStuck () {
 	
 		if(CurrentState == State.StuckWithRes || CurrentState == State.StuckWithoutRes)		
 			Run(!ownbuilding ? BuildingsController.instance.GetBuilding(typeof(Main)) : ownbuilding,false);					
@@ -339,11 +338,11 @@ public class Worker : Unit
 		
 	}
 	
-	public override void _Wait() {		
+	public virtual void _Wait() {		
 		StartCoroutine(Wait());
 	}
 	
-	public override IEnumerator Wait() {
+	public virtual IEnumerator Wait() {
 		
 		if(UnitsController.instance.AnimHappy)
 			yield break;
@@ -362,7 +361,7 @@ public class Worker : Unit
 		}
 	}
 	
-	public override GameObject GetFXFor(BuildingComponent b) {
+	public virtual GameObject GetFXFor(BuildingComponent b) {
 		GameObject fx = null;
 		// Stone and crystal buildings use the stone effect, pits and wood blocks the wood effect;
 		// other buildings only get the repair effect while chopping.
@@ -416,12 +415,12 @@ public class Worker : Unit
 		
 	
 	
-	public override void VoiceOver() {
+	public virtual void VoiceOver() {
 		
 	}
 	
 	GameObject icon;
-	public override GameObject Icon { 
+	public virtual GameObject Icon { 
 		get {
 			if(!icon)  {
 				icon = (GameObject)Instantiate(Res.instance.prefabUnitIcon);
@@ -435,7 +434,7 @@ public class Worker : Unit
 		}
 	}
 
-	public override void ShowIcon(bool show) {
+	public virtual void ShowIcon(bool show) {
 		if(show)	Icon.transform.position = TargetBuilding.InfoPos  - new Vector2(0,26);
 		Icon.SetActive(show);	
 	}
@@ -443,7 +442,7 @@ public class Worker : Unit
 	
 	ParticleSystem sfx;
 
-	public override ParticleSystem CurrentParticles { 
+	public virtual ParticleSystem CurrentParticles { 
 		get {
 			// Reading the particles with none present starts the effect for the target; sfx may
 			// still be null on this read.
@@ -458,7 +457,7 @@ public class Worker : Unit
 		Destroy(icon);
 	}
 
-	public override Transform SFX { 
+	public virtual Transform SFX { 
 		get {
 			return sfx ? sfx.transform : null;
 		}

@@ -39,7 +39,7 @@ public class WorkerHouse : BuildingComponent
         }
     }
 
-    public override void updateLevel()
+    public virtual void updateLevel()
     {
         // Worker count follows Level, so level 0 leaves the house with no workers.
         UnitsController.instance.SetUnits(UnitType.worker, this, Level);
@@ -67,7 +67,7 @@ public class WorkerHouse : BuildingComponent
         // The door sound is skipped once the game has ended.
         if (!GameController.instance.gameEnd) bgMusic.inst.play("door_close");
     }
-    public override bool AllHome() { return icons && icons.AllHome(); }
+    public virtual bool AllHome() { return icons && icons.AllHome(); }
     public override void UnitOut(Unit u)
     {
         if (icons) icons.Out(u);

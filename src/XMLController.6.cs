@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-[Serializable]
 public partial class XmlController : MonoBehaviour {
 	
 	public virtual System.String ManipulatorToString (System.Collections.Generic.Dictionary<int,ManipulatedPoint[]> dict)
@@ -82,7 +81,7 @@ public partial class XmlController : MonoBehaviour {
 		return result;
 	}
 	
-	public virtual string ExchangeResourcesToString (System.Collections.Generic.Dictionary<int,XmlController.ExchangeResource[]> dict)
+	public virtual string ExchangeResourcesToString (System.Collections.Generic.Dictionary<int,ExchangeResource[]> dict)
 	{
 		string result = string.Empty;
 		foreach (int key in dict.Keys) {
@@ -95,7 +94,7 @@ public partial class XmlController : MonoBehaviour {
 		return result;
 	}
 	
-	public virtual System.Collections.Generic.Dictionary<int,XmlController.ExchangeResource[]> ExchangeResourcesFromString (String s)
+	public virtual System.Collections.Generic.Dictionary<int,ExchangeResource[]> ExchangeResourcesFromString (String s)
 	{
 		Dictionary<int, ExchangeResource[]> result = new Dictionary<int, ExchangeResource[]>();
 		try {
@@ -117,7 +116,7 @@ public partial class XmlController : MonoBehaviour {
 		return result;
 	}
 	
-	public virtual string GiveSecretItemToString (System.Collections.Generic.Dictionary<int,XmlController.GiveSecretItem[]> dict)
+	public virtual string GiveSecretItemToString (System.Collections.Generic.Dictionary<int,GiveSecretItem[]> dict)
 	{
 		string result = string.Empty;
 		foreach (int key in dict.Keys) {
@@ -130,7 +129,7 @@ public partial class XmlController : MonoBehaviour {
 		return result;
 	}
 	
-	public virtual System.Collections.Generic.Dictionary<int,XmlController.GiveSecretItem[]> GiveSecretItemFromString (String s)
+	public virtual System.Collections.Generic.Dictionary<int,GiveSecretItem[]> GiveSecretItemFromString (String s)
 	{
 		Dictionary<int, GiveSecretItem[]> result = new Dictionary<int, GiveSecretItem[]>();
 		try {

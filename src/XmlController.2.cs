@@ -405,7 +405,7 @@ public partial class XmlController : MonoBehaviour {
 						// Each entry carries the event types it belongs to, and only entries whose
 						// list holds cinev.type become attributes, so "length" is written for
 						// cameraMove events only.
-						if (peltaviaTools.Contains(Param.Value.type, cinev.type)) {
+						if (axiTools.Contains(Param.Value.type, cinev.type)) {
 							attr = doc.CreateAttribute(Param.Key);
 							attr.Value = Param.Value.param;
 							node.Attributes.Append(attr);

@@ -291,6 +291,6 @@ public partial class XmlController : UnityEngine.MonoBehaviour
             }
         }
     }
-    public virtual void LevelLoad() {LevelLoad(default(string));}
+    public virtual void LevelLoad() {LevelLoad(default(System.Action));}
 
 }

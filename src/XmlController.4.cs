@@ -83,9 +83,9 @@ public partial class XmlController : MonoBehaviour
 		}
 		
 		// /level/resources
-		iUI.instance.ResourcesLevel = this.FromString (level.SelectSingleNode ("resources").Attributes.GetNamedItem ("level").Value);
+		iUI.instance.ResourcesLevel = FromString (level.SelectSingleNode ("resources").Attributes.GetNamedItem ("level").Value);
 		// Both "level" and "limit" are required on the resources element.
-		iUI.instance.ResourcesLimit = this.FromString (level.SelectSingleNode ("resources").Attributes.GetNamedItem ("limit").Value);
+		iUI.instance.ResourcesLimit = FromString (level.SelectSingleNode ("resources").Attributes.GetNamedItem ("limit").Value);
 		
 		// default - equal to level
 		iUI.instance.Resources = iUI.instance.ResourcesLevel;

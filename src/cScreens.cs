@@ -56,5 +56,11 @@ public enum ReachableType : int
     notenoughunits,
     notenoughfreeunits,
     nofawn,
+    blocked,
+    nounits,
+    YesIfSource,
+    YesIfDestination,
+    ConstructionSite,
+    All_Spacetime,
     reachable,
 }

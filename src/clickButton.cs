@@ -28,8 +28,8 @@ public class clickButton : clickable
 	/// </summary>
 	public override void Start()
 	{
-		OnDown = go => { clickDown(); return null; };
-		OnUp = go => { clickUp(); return null; };
+		OnDown = go => { clickDown(); };
+		OnUp = go => { clickUp(); };
 		// Re-applies the serialized flag through the setter so the sprites match it at start.
 		Disabled = _disabled;
 		if ((bool)btnHighlight)

@@ -54,7 +54,7 @@ public class clickManager : MonoBehaviour
 
 	public clickable inWhileDrag;
 
-	public Func<GameObject, object> AfterClick;
+	public CompilerGenerated.xv AfterClick;
 
 	public dragable _drag;
 
@@ -107,7 +107,7 @@ public class clickManager : MonoBehaviour
 		}
 		else if ((bool)_drag && _drag.enabled)
 		{
-			Func<GameObject, object> onUp = ((clickable)ob.GetComponent(typeof(clickable))).OnUp;
+			CompilerGenerated.xv onUp = ((clickable)ob.GetComponent(typeof(clickable))).OnUp;
 			if (onUp != null)
 			{
 				onUp(CursorAt);

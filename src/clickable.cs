@@ -19,19 +19,19 @@ public class clickable : MonoBehaviour
 	/// Callbacks are not serialized and must be assigned again after loading.
 	/// </summary>
 	[DoNotSerialize]
-	public Func<GameObject, object> OnIn;
+	public CompilerGenerated.xv OnIn;
 
 	[DoNotSerialize]
-	public Func<GameObject, object> OnOut;
+	public CompilerGenerated.xv OnOut;
 
 	[DoNotSerialize]
-	public Func<GameObject, object> OnDown;
+	public CompilerGenerated.xv OnDown;
 
 	[DoNotSerialize]
-	public Func<GameObject, object> OnUp;
+	public CompilerGenerated.xv OnUp;
 
 	[DoNotSerialize]
-	public Func<GameObject, object> OnClick;
+	public CompilerGenerated.xv OnClick;
 
 	private GameObject _a;
 

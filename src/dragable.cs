@@ -27,7 +27,7 @@ public CompilerGenerated.xw OnDrag;
 		offset = Vector3.zero;
 	}
 
-	public override Vector2 clickPosition
+	public virtual Vector2 clickPosition
 	{
 		get
 		{
@@ -39,7 +39,7 @@ public CompilerGenerated.xw OnDrag;
 		}
 	}
 
-	public override Vector2 delta
+	public virtual Vector2 delta
 	{
 		get
 		{
@@ -47,7 +47,7 @@ public CompilerGenerated.xw OnDrag;
 		}
 	}
 
-	public override void BeginDrag(Vector2 p)
+	public virtual void BeginDrag(Vector2 p)
 	{
 		_delta = p;
 		clickOffset = Input.mousePosition - (Vector3)p;
@@ -66,7 +66,7 @@ public CompilerGenerated.xw OnDrag;
 		StartCoroutine_Auto(UpdatePosition());
 	}
 
-	public override void EndDrag()
+	public virtual void EndDrag()
 	{
 		// The guard makes repeated EndDrag calls harmless, so OnDragEnd fires only once per drag.
 		if (drag == dragType.End)

@@ -80,9 +80,9 @@ public class iUI : MonoBehaviour {
 		buildingSelect = root.FindChild("buildingSelect");
 		_UIPanelT = root.FindChild("UIPanel");		
 		workersIndicator = (UnityEngine.UI.Text)root.FindChild("upperPanel/panel/workers").GetComponent(typeof(UnityEngine.UI.Text));
-		(GameObject.Find("/Level/Background").GetComponent(typeof(clickable)) as clickable).OnClick = ClickBackground;
-		(GameObject.Find("/Level/Background").GetComponent(typeof(clickable)) as clickable).OnIn = InBackground;
-		(GameObject.Find("/Level/Background").GetComponent(typeof(clickable)) as clickable).OnOut = OutBackground;
+		(GameObject.Find("/Level/Background").GetComponent(typeof(clickable)) as clickable).OnClick = go => ClickBackground();
+		(GameObject.Find("/Level/Background").GetComponent(typeof(clickable)) as clickable).OnIn = go => InBackground();
+		(GameObject.Find("/Level/Background").GetComponent(typeof(clickable)) as clickable).OnOut = go => OutBackground();
 		LoadLanguage(Language);
 		_infoNoMoreItems = root.FindChild("InfoNoItems");
 		// These texts hold language keys in the scene and are swapped for translated strings once,

@@ -18,7 +18,7 @@ public class ill_master : BuildingComponent
 		UpdateLevel = updateLevel;
 	}
 
-	public override void updateLevel()
+	public virtual void updateLevel()
 	{
 		if((this.Level == 1))
 		{

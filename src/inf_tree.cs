@@ -46,7 +46,7 @@ public class inf_tree : BuildingComponent
 	/// Installing the update and progress hooks starts the regrowth timer and the info bar.
 	/// TreeRise removes both hooks.
 	/// </summary>
-	public override void TreeTake()
+	public virtual void TreeTake()
 	{
         animator.SetTrigger("makeEmpty");
 		notAccessable = true;
@@ -54,7 +54,7 @@ public class inf_tree : BuildingComponent
 		InfoProgressHook = updateProgress;
 	}
 
-	public override void TreeRise()
+	public virtual void TreeRise()
 	{
 		notAccessable = false;
 		UpdateState = null;
@@ -68,7 +68,7 @@ public class inf_tree : BuildingComponent
 	/// <summary>
 	/// The timer resets to zero before regrowth, so the next harvest starts counting fresh.
 	/// </summary>
-	public override void updateState()
+	public virtual void updateState()
 	{
 		time += Time.deltaTime;
 		if(time > maxTime)
@@ -83,7 +83,7 @@ public class inf_tree : BuildingComponent
 		}
 	}
 	
-	public override void updateProgress(Slider slider)
+	public virtual void updateProgress(Slider slider)
 	{
 		StartCoroutine_Auto(updateProgressAnim(slider));
     }

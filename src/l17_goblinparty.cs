@@ -13,7 +13,7 @@ public class l17_goblinparty : BuildingComponent {
 		}
 	}
 
-	public override void ShowCloud (BuildingComponent b, bool exclusive) {
+	public virtual void ShowCloud (BuildingComponent b, bool exclusive) {
 		Transform t = b.transform.FindChild ("cloud");
 		bool justSpawned;
 		justSpawned = false;

@@ -25,7 +25,7 @@ public class l26_miniboss : UnitComponent
         StartCoroutine_Auto(Anim());
     }
     // Use this for initialization
-    public override IEnumerator Anim()
+    public virtual IEnumerator Anim()
     {
         // Waits one frame so other components have run Start before the buildings are looked up.
         yield return null;
@@ -179,7 +179,7 @@ public class l26_miniboss : UnitComponent
         }
     }
 
-    public override void CheckIfResGenNear(WayPoint wp)
+    public virtual void CheckIfResGenNear(WayPoint wp)
     {
         // Cleared on every call so a match from an earlier stop does not carry over.
         wp_resGen = null;

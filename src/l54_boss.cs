@@ -27,7 +27,7 @@ public class l54_boss : UnitComponent
         StartCoroutine_Auto(Anim());
     }
     // Use this for initialization
-    public override IEnumerator Anim()
+    public virtual IEnumerator Anim()
     {
         yield return null;
 
@@ -145,7 +145,7 @@ public class l54_boss : UnitComponent
         }
     }
 
-    public override void CheckIfResGenNear(WayPoint wp)
+    public virtual void CheckIfResGenNear(WayPoint wp)
     {
         wp_resGen = null;
         

@@ -71,7 +71,7 @@ public class l7_bookshelf : BuildingComponent {
 		if ( OwnUI ) Destroy(OwnUI.gameObject);
 	}
 	
-	public override IEnumerator Anim ( bool show ) {
+	public virtual IEnumerator Anim ( bool show ) {
 		animating = true;
 		Animator anim = (Animator)icons[0].GetComponent(typeof(Animator));
 		Button btn = (Button)icons[0].GetComponent(typeof(Button));
@@ -87,7 +87,7 @@ public class l7_bookshelf : BuildingComponent {
 		animating = false;
 	}
 	
-	public override void OwnCloseUI () {
+	public virtual void OwnCloseUI () {
 		StartCoroutine(Anim(false));
 	}
 	

@@ -32,8 +32,8 @@ public class ui_button : MonoBehaviour
 		if (cl)
 		{
 			// Gives the clickable control its handlers for the pressed scale effect.
-			cl.OnDown = btnDown;
-			cl.OnUp = btnUp;
+			cl.OnDown = go => btnDown();
+			cl.OnUp = go => btnUp();
 		}
 	}
 	

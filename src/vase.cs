@@ -11,7 +11,7 @@ public class vase : BuildingComponent
 	{
 	}
 
-	public virtual  void Start()
+	public override  void Start()
 	{
 		base.Start();
 		// Each vase waits a random 0 to 4 seconds before showing its gloss, so vases placed
@@ -60,11 +60,11 @@ public class vase : BuildingComponent
 		BuildingsController.instance.Del(this, false);
 	}
 
-	public virtual  void BuildingIn(GameObject ob)
+	public override  void BuildingIn(GameObject ob)
 	{
 	}
 
-	public virtual  bool BuildingClick(GameObject ob)
+	public override  bool BuildingClick(GameObject ob)
 	{
 		// The counter is incremented before the test, so it is at least 1 here and the shake
 		// branch never runs; the first click always breaks the vase, later clicks do nothing.

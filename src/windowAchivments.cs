@@ -38,7 +38,7 @@ public class windowAchivments : ui_window
         slider = (Slider)transform.FindChild("window/content/sliderMenu").GetComponent(typeof(Slider));
     }
  
-    public override void Setup()
+    public virtual void Setup()
     {
         if (!Application.isPlaying) return;
         // Cells are built only once. A panel that already has children is reused as it is.
@@ -79,19 +79,19 @@ public class windowAchivments : ui_window
         }
     }
  
-    public override Sprite GetIcon(string s)
+    public virtual Sprite GetIcon(string s)
     {
         // Looks the cell up by the element name, so Setup must have run and names must be unique
         // among the children.
         return ((Image)transform.FindChild("window/content/List/ScrollPanel").FindChild(s).FindChild("window/open/img").GetComponent(typeof(Image))).sprite;
     }
  
-    public override void Close()
+    public virtual void Close()
     {
         Hide();
     }
  
-    public override void Drag(float value)
+    public virtual void Drag(float value)
     {
         float t = value;
         Vector2 temp = scroll.anchoredPosition;

@@ -31,13 +31,13 @@ public class windowAreYou : ui_window
     /// <summary>
     /// Hide runs first so the click lock is released before quitting.
     /// </summary>
-    public override void Ok()
+    public virtual void Ok()
     {
         Hide();
         Application.Quit();
     }
  
-    public override void Cancel()
+    public virtual void Cancel()
     {
         Hide();
     }

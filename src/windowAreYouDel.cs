@@ -28,14 +28,14 @@ public class windowAreYouDel : ui_window
         base.Hide();
     }
  
-    public override void Ok()
+    public virtual void Ok()
     {
         // Hide runs before the delete so the click lock is released even if Delete throws.
         Hide();
         Players.instance.Delete();
     }
  
-    public override void Cancel()
+    public virtual void Cancel()
     {
         Hide();
     }

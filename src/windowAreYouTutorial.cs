@@ -28,7 +28,7 @@ public class windowAreYouTutorial : ui_window
         base.Hide();
     }
  
-    public override void Ok()
+    public virtual void Ok()
     {
         // Hide runs first. Ok agrees to stop showing the tutorial, and Cancel only closes the
         // prompt.
@@ -36,7 +36,7 @@ public class windowAreYouTutorial : ui_window
         Tutorial.instance.DontShowAgainAgree();
     }
  
-    public override void Cancel()
+    public virtual void Cancel()
     {
         Hide();
     }

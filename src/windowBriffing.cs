@@ -81,13 +81,13 @@ public class windowBriffing : ui_window
         base.Hide();
     }
  
-    public override void Ok()
+    public virtual void Ok()
     {
         Hide();
         GameController.instance.StartGame();
     }
  
-    public override void BonusIn(GameObject ob)
+    public virtual void BonusIn(GameObject ob)
     {
         tk2dTextMesh txt=(tk2dTextMesh)info.FindChild("text").GetComponent(typeof(tk2dTextMesh));
         // The object name must have its 1-based bonus index after the third character. For
@@ -102,7 +102,7 @@ public class windowBriffing : ui_window
         info.active=true;
     }
  
-    public override void BonusOut(GameObject ob)
+    public virtual void BonusOut(GameObject ob)
     {
         info.active = false;
     }

@@ -29,7 +29,7 @@ public class windowCredits : ui_window
         base.Hide();
     }
  
-    public override void Ok()
+    public virtual void Ok()
     {
         Hide();
     }

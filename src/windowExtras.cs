@@ -186,12 +186,12 @@ public class windowExtras : ui_window
 		base.Hide();
 	}
 	
-	public override void Ok ()
+	public virtual void Ok ()
 	{
 		Hide();
 	}
 
-	public override void Back ()
+	public virtual void Back ()
 	{
 		if(GameController.instance.levelLoaded){
 			Hide();
@@ -201,7 +201,7 @@ public class windowExtras : ui_window
 			btnSelect(root_buttons.FindChild("ui/wallpaper").gameObject);
 		}
 	}
-	public override IEnumerator UpdateCycle ()
+	public virtual IEnumerator UpdateCycle ()
 	{	
 		var morphSlider = (Slider)root_content.FindChild("morph/slider").GetComponent(typeof(Slider));
 		var guideSlider1 = (Slider)root_buttons.FindChild("guideSlider").GetComponent(typeof(Slider));
@@ -235,7 +235,7 @@ public class windowExtras : ui_window
 		}
 	}
 
-	public override bool HideAllMenus ()
+	public virtual bool HideAllMenus ()
 	{
 		bool returnValue=false;
 		// Returns true if any page was visible before hiding; every name here must exist under
@@ -248,7 +248,7 @@ public class windowExtras : ui_window
 		return returnValue;
 	}
 
-	public override void btnSelect (GameObject ob)
+	public virtual void btnSelect (GameObject ob)
 	{
 		bool musicPlay = HideAllMenus();
 		// The button object's name must match a content child name, since it is used as the page
@@ -290,7 +290,7 @@ public class windowExtras : ui_window
 		
 	}
 	
-	public override void wpClick (GameObject ob)
+	public virtual void wpClick (GameObject ob)
 	{
 		// The folder is the grandparent of the thumbnail, "wallpaper" or "conceptart", because
 		// thumbnails sit under "<folder>/root".
@@ -355,12 +355,12 @@ public class windowExtras : ui_window
 		transform.FindChild("window/big").active = true;
 	}
 	
-	public override void wallpaperClose (GameObject ob)
+	public virtual void wallpaperClose (GameObject ob)
 	{
 		StartCoroutine(_wallpaperClose(ob));
 	}
 	
-	public override IEnumerator _wallpaperClose (GameObject ob)
+	public virtual IEnumerator _wallpaperClose (GameObject ob)
 	{
 		// Waits one frame before destroying, so the click that closes the image finishes its
 		// handling on a live object.
@@ -369,7 +369,7 @@ public class windowExtras : ui_window
 		transform.FindChild("window/big").active = false;
 	}	
 	
-	public override void wpSet ()
+	public virtual void wpSet ()
 	{
 		print("set wallpaper: "+imagePath);
 		FileStream fileStream = null;		
@@ -388,7 +388,7 @@ public class windowExtras : ui_window
 		} 
 	}
 	
-	public override void wpcaSave ()
+	public virtual void wpcaSave ()
 	{
 		bool wp = currentPage == Pages.Wallpaper;
 		print("save "+((wp) ? "wallpaper" : "concept art")+": "+imagePath);
@@ -408,7 +408,7 @@ public class windowExtras : ui_window
 		iUI.instance.ShowNotification("UI."+((wp) ? "Wallpaper" : "Conceptart")+"Save");
 	}
 
-	public override void SetupCollectables ()
+	public virtual void SetupCollectables ()
 	{
 		count.gameObject.SetActive(true);
 		Transform CollectMask = root_content.FindChild("collectables/mask/root");
@@ -429,14 +429,14 @@ public class windowExtras : ui_window
 		count.text = string.Format("<b>{0}{1}/{2}</b>", CollectedString, total, ((int)(CEController.instance.CollectThird.Length)));
 	}
 	
-	public override void morphDrag (float value)
+	public virtual void morphDrag (float value)
 	{
 		var pos = morphScroll.localPosition;
 		pos.y = value;
 		morphScroll.localPosition = pos;		
 	}
 	
-	public override void SetupMorph ()
+	public virtual void SetupMorph ()
 	{
 		count.gameObject.SetActive(true);
 		Transform MorphMask = root_content.FindChild("morph/mask/root");
@@ -449,14 +449,14 @@ public class windowExtras : ui_window
 		count.text = string.Format("<b>{0}{1}/{2}</b>", CollectedString, total, ((int)(CEController.instance.MorphObjects.Length)));
 	}
 	
-	public override void guideMenuDrag (float value)
+	public virtual void guideMenuDrag (float value)
 	{
 		var pos = guideMenuScroll.localPosition;
 		pos.y = value;
 		guideMenuScroll.localPosition = pos;		
 	}
 	
-	public override void guideContentDrag (float value)
+	public virtual void guideContentDrag (float value)
 	{
 		var pos = guideContentScroll.localPosition;
 		// Maps slider 0 to 1 onto the text overflow beyond a 140-unit view; text of height 540
@@ -465,7 +465,7 @@ public class windowExtras : ui_window
 		guideContentScroll.localPosition = pos;			
 	}
 	
-	public override void btnGuideClick (GameObject ob)
+	public virtual void btnGuideClick (GameObject ob)
 	{
 		// Guide button objects are named by level number, which also picks the image and text
 		// keys.
@@ -473,7 +473,7 @@ public class windowExtras : ui_window
 		SetupGuide();
 	}
 	
-	public override void SetupGuide ()
+	public virtual void SetupGuide ()
 	{		
 		((Slider)root_content.FindChild("guide/slider").GetComponent(typeof(Slider))).value = (0);
 		var nm = selectedGuideLevel.ToString();
@@ -518,7 +518,7 @@ public class windowExtras : ui_window
 		guideContentScroll.localPosition = contentPos;
 	}
 	
-	public override void SetupGuideButtons ()
+	public virtual void SetupGuideButtons ()
 	{
 		foreach(Text t in root_buttons.FindChild("guideButtons").GetComponentsInChildren(typeof(Text), true)){
 			int tIndex = int.Parse(t.transform.parent.name);
@@ -530,21 +530,21 @@ public class windowExtras : ui_window
 		}
 	}
 
-	public override void wallpaperDrag (float value)
+	public virtual void wallpaperDrag (float value)
 	{
 		var pos = wallpaperScroll.localPosition;
 		pos.y = value;
 		wallpaperScroll.localPosition = pos;		
 	}
 	
-	public override void conceptartDrag (float value)
+	public virtual void conceptartDrag (float value)
 	{
 		var pos = conceptartScroll.localPosition;
 		pos.y = value;
 		conceptartScroll.localPosition = pos;			
 	}
 
-	public override void alchemyDrag (float value)
+	public virtual void alchemyDrag (float value)
 	{
 		var pos = alchemyScroll.localPosition;
 		pos.y = value;

@@ -30,12 +30,12 @@ public class windowHelp : ui_window
         base.Hide();
     }
 
-    public  override  void  Ok()
+    public  virtual  void  Ok()
     {
         Hide();
     }
 
-    public  override  void  SetScreen()
+    public  virtual  void  SetScreen()
     {
         {
             // Children p1..p{count} must exist under window/content; only page p stays active.
@@ -55,14 +55,14 @@ public class windowHelp : ui_window
         _text.Commit();
     }
 
-    public  override  void  Right()
+    public  virtual  void  Right()
     {
         // Paging stops at the ends instead of wrapping around.
         if( p < count ) p = p + 1;
         SetScreen();
     }
 
-    public  override  void  Left()
+    public  virtual  void  Left()
     {
         if( p > 1 ) p = p - 1;
         SetScreen();

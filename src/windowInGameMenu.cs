@@ -25,46 +25,46 @@ public class windowInGameMenu : ui_window
         base.Hide();
     }
 
-    public  override  void  Resume()
+    public  virtual  void  Resume()
     {
         Hide();
     }
 
-    public  override  void  Map()
+    public  virtual  void  Map()
     {
         SceneController.instance.SetScene(Scene.Map);
         Hide();
     }
 
-    public  override  void  Options()
+    public  virtual  void  Options()
     {
         // The sub-windows open over this menu without hiding it or relocking input.
         windowOptions.instance.Show();
     }
 
-    public  override  void  GameMode()
+    public  virtual  void  GameMode()
     {
         windowMode.instance.Show();
     }
 
-    public  override  void  brif()
+    public  virtual  void  brif()
     {
         windowBriffing.instance.Show();
     }
 
-    public  override  void  Records()
+    public  virtual  void  Records()
     {
         windowTableOfRecords.instance.Show();
     }
 
-    public  override  void  Replay()
+    public  virtual  void  Replay()
     {
         // Input is unlocked before the loading scene is requested, the reverse of Map and Exit.
         Hide();
         SceneController.instance.SetScene(Scene.Loading);
     }
 
-    public  override  void  Exit()
+    public  virtual  void  Exit()
     {
         SceneController.instance.SetScene(Scene.MainMenu);
         Hide();

@@ -29,7 +29,7 @@ public class windowInfo : ui_window
     /// <summary>
     /// Ok does nothing, so the window stays open.
     /// </summary>
-    public  override  void  Ok()
+    public  virtual  void  Ok()
     {
     }
 }

@@ -16,7 +16,7 @@ public class windowInfoMorph : ui_window
     /// The index argument is not used; this always shows the morph panel and hides the
     /// collectables.
     /// </summary>
-    public  override  void  Show( int index )
+    public  virtual  void  Show( int index )
     {
         clickManager.instance.Lock(this.transform);
         ((UnityEngine.Component) transform.FindChild("window/content/up/morph")).gameObject.SetActive( true );
@@ -24,7 +24,7 @@ public class windowInfoMorph : ui_window
         base.Show();
     }
 
-    public  override  void  ShowCollectables()
+    public  virtual  void  ShowCollectables()
     {
         int _morph = 0;
         bool _used = default(bool);
@@ -59,7 +59,7 @@ public class windowInfoMorph : ui_window
         base.Hide();
     }
 
-    public  override  void  Ok()
+    public  virtual  void  Ok()
     {
         Hide();
     }

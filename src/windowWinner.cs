@@ -23,7 +23,7 @@ public class windowWinner : ui_window
         (((ParticleSystem)objs[i])).renderer.sortingLayerName = "ui";
     }
 
-    public override void FitButtons()
+    public virtual void FitButtons()
     {
         Transform b1 = this.transform.FindChild("window/footer/button_ok");
         Transform b2 = this.transform.FindChild("window/footer/button_replay");
@@ -52,13 +52,13 @@ public class windowWinner : ui_window
         b2.localPosition = local_1;
     }
 
-    public override void Restart()
+    public virtual void Restart()
     {
         this.Hide();
         SceneController.instance.SetScene(Scene.Loading);
     }
 
-    public override void LoadLevel()
+    public virtual void LoadLevel()
     {
     }
 
@@ -91,7 +91,7 @@ public class windowWinner : ui_window
         base.Hide();
     }
 
-    public override void Ok()
+    public virtual void Ok()
     {
         Hide();
         // The comparison ignores letter case. These two levels open an outro instead of the map.
@@ -118,7 +118,7 @@ public class windowWinner : ui_window
         StartCoroutine_Auto(ShowWindowContent());
     }
 
-    public override IEnumerator ShowWindowContent()
+    public virtual IEnumerator ShowWindowContent()
     {
         UnityEngine.UI.Text t = null;
         Transform childObj = null;
@@ -260,12 +260,12 @@ public class windowWinner : ui_window
         yield break;
     }
 
-    public override void AnimLine()
+    public virtual void AnimLine()
     {
         print("1");
     }
 
-    public override IEnumerator NewAnimStar(Transform t, float tmr, bool show)
+    public virtual IEnumerator NewAnimStar(Transform t, float tmr, bool show)
     {
         // When show is false, nothing is activated.
         if (!show)
@@ -281,7 +281,7 @@ public class windowWinner : ui_window
     {
     }
 
-    public override void HideStars()
+    public virtual void HideStars()
     {
     }
 

@@ -1,0 +1,160 @@
+// The scene, as Unity would load it: the root objects that the game's code looks up by path, and one object
+// for each of the game's controllers (every class reached through a static instance or inst), with the
+// inspector values given as "Type.field=value" set before Awake.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	public static class GameScene
+	{
+		// Controllers whose Awake others' Awake relies on wake first, as the scene's script execution order has it.
+		static readonly string[] first = { "GameModes", "Res", "clickManager", "iUI", "Tutorial", "bgMusic" };
+		// Controllers that live under another object of the scene, by that object's path.
+		static readonly Dictionary<string, string> parents = new Dictionary<string, string>
+		{
+			{ "Dialogue", "iUI/root" },
+		};
+		// The screens, whose first child SceneController shows and hides; they start hidden.
+		static readonly string[] screens = { "MenuController", "MapController", "LoadingController", "IntroController", "VideoController",
+			"LogoController", "CEController", "MoreGamesController", "ShopController", "SurveyController", "MGController" };
+		// Inspector values of the scene itself.
+		static readonly string[] sceneValues = { "iUI.Language=English" };
+
+		// The game's controllers, each on its own object named after its class.
+		public static IEnumerable<Type> Controllers()
+		{
+			return typeof(SceneController).Assembly.GetTypes()
+				.Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract
+					&& t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+						.Any(f => (f.Name == "instance" || f.Name == "inst") && f.FieldType == t))
+				.OrderBy(t => Array.IndexOf(first, t.Name) is int i && i >= 0 ? i : first.Length)
+				.ThenBy(t => t.Name, StringComparer.Ordinal);
+		}
+
+		public static string FindAssets()
+		{
+			for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+				if (Directory.Exists(Path.Combine(d.FullName, "Assets"))) return Path.Combine(d.FullName, "Assets");
+			return Path.Combine(Environment.CurrentDirectory, "Assets");
+		}
+
+		public static void Build(IEnumerable<string> settings)
+		{
+			Engine.Reset();
+			Application.dataPath = FindAssets();
+			PlayerPrefs.Reload();
+			Engine.BeginLoad();
+			try
+			{
+				var fader = new GameObject("Fader", typeof(RectTransform));
+				Child(fader, "fade").AddComponent<UnityEngine.UI.Image>();
+				Child(fader, "focusout");
+				var twoD = new GameObject("2D");
+				var cam = Child(twoD, "cam_main");
+				cam.tag = "MainCamera";
+				cam.AddComponent<Camera>();
+				Child(twoD, "cam_ui").AddComponent<Camera>();
+				Child(twoD, "cam_hl").AddComponent<Camera>();
+				var level = new GameObject("Level");
+				foreach (var n in new[] { "Background", "Map", "Units", "Foreground", "Env", "Buildings", "WayPoints" }) Child(level, n);
+				level.transform.Find("Background").gameObject.AddComponent<clickable>();
+				var made = new Dictionary<string, GameObject>();
+				foreach (var type in Controllers())
+				{
+					var go = made[type.Name] = new GameObject(type.Name, typeof(RectTransform));
+					string parent;
+					if (parents.TryGetValue(type.Name, out parent))
+						go.transform.SetParent(made[parent.Split('/')[0]].transform.Find(parent.Substring(parent.IndexOf('/') + 1)), false);
+					// A window's first child is its frame, closed until the window shows.
+					if (typeof(ui_window).IsAssignableFrom(type)) Child(go, "window").SetActive(false);
+					else Child(go, "root").SetActive(!screens.Contains(type.Name));
+					if (type == typeof(MapController)) Map(go);
+					Inspector(go.AddComponent(type));
+				}
+				foreach (var s in sceneValues.Concat(settings)) Set(s);
+			}
+			finally { Engine.EndLoad(); }
+		}
+
+		// The references a controller's inspector holds: its art (blank, as art is missing here; no movie is shipped) and its prefabs,
+		// the blank prefabs shipped as Assets/Resources/<Type>/<field>.prefab.
+		static void Inspector(Component c)
+		{
+			for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (c is MapController && f.Name == "locs") f.SetValue(c, mapPages);
+					if (c is MapController && f.Name == "layers") f.SetValue(c, new Transform[1]);
+					if (f.GetValue(c) != null || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					if (f.FieldType == typeof(GameObject)) f.SetValue(c, Resources.Load(t.Name + "/" + f.Name, typeof(GameObject)));
+					else if (art.Contains(f.FieldType)) f.SetValue(c, Resources.Load("Art/" + t.Name + "/" + f.Name, f.FieldType));
+				}
+		}
+		static readonly Type[] art = { typeof(Texture2D), typeof(Texture), typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(Font) };
+
+		// The map: six pages of ten level buttons (a button carries an EventTrigger and its number "n"), and the
+		// places a page moves to as it turns.
+		static void Map(GameObject map)
+		{
+			var art = Child(Child(map, "back"), "art");
+			var locations = Child(art, "locations");
+			foreach (var n in new[] { "locIn", "locOut", "buttons" }) Child(art, n);
+			var pages = new Transform[6];
+			for (int p = 0; p < pages.Length; p++)
+			{
+				var buttons = Child(pages[p] = Child(locations, "page" + p).transform, "buttons");
+				for (int b = 0; b < 10; b++)
+				{
+					var button = Child(buttons, "btn");
+					button.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+					Child(button, "n").AddComponent<TMPro.TextMeshPro>();
+				}
+			}
+			mapPages = pages;
+		}
+		static Transform[] mapPages;
+
+		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }
+		static GameObject Child(GameObject parent, string name)
+		{
+			var g = new GameObject(name, typeof(RectTransform));
+			g.transform.SetParent(parent.transform, false);
+			return g;
+		}
+
+		// "Type.field=value": an inspector value of the live controller of that type.
+		public static void Set(string setting)
+		{
+			int dot = setting.IndexOf('.'), eq = setting.IndexOf('=');
+			if (dot < 0 || eq < dot) throw new ArgumentException("not Type.field=value: " + setting);
+			var target = Find(setting.Substring(0, dot));
+			string name = setting.Substring(dot + 1, eq - dot - 1);
+			var f = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) throw new ArgumentException("no field " + setting.Substring(0, eq));
+			f.SetValue(target, Convert(setting.Substring(eq + 1), f.FieldType));
+		}
+
+		public static object Convert(string value, Type type)
+		{
+			if (type.IsEnum) return Enum.Parse(type, value, true);
+			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+		}
+
+		// The live component of a type, found by its class name.
+		public static Component Find(string typeName)
+		{
+			var type = typeof(SceneController).Assembly.GetType(typeName) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + typeName);
+			if (type == null) throw new ArgumentException("no type " + typeName);
+			var found = UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault()
+				?? Engine.AllComponents(type).FirstOrDefault();
+			if (found == null) throw new ArgumentException("no live " + typeName);
+			return (Component)found;
+		}
+	}
+}

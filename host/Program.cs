@@ -1,0 +1,126 @@
+// The start: Unity's part and no more. It builds the scene, runs the frame loop and takes a player's commands,
+// one a line, from standard input or from the file named as an argument, and prints what a player would see.
+//   frames N | call Type.Method [args] | click PATH | key NAME | type TEXT | gui TEXT | show PATH
+// Other arguments "Type.field=value" set inspector values before the first frame.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	public class Program
+	{
+		readonly TextWriter output;
+		Scene lastScene = Scene.undefined;
+
+		public Program(TextWriter output) { this.output = output; }
+
+		public static int Main(string[] args)
+		{
+			string file = args.FirstOrDefault(a => !a.Contains("="));
+			GameScene.Build(args.Where(a => a.Contains("=")));
+			var program = new Program(Console.Out);
+			using (TextReader input = file != null ? new StreamReader(file) : Console.In)
+			{
+				program.Frames(1);
+				string line;
+				while ((line = input.ReadLine()) != null && !Application.quitRequested) program.Run(line);
+			}
+			return 0;
+		}
+
+		// Runs frames, printing each screen change.
+		public void Frames(int n)
+		{
+			for (int i = 0; i < n && !Application.quitRequested; i++)
+			{
+				Engine.Frame();
+				var sc = SceneController.instance;
+				if (sc != null && sc.currentScene != lastScene)
+				{
+					lastScene = sc.currentScene;
+					output.WriteLine("[scene] " + lastScene);
+				}
+			}
+		}
+
+		public void Run(string line)
+		{
+			line = line.Trim();
+			if (line == "" || line.StartsWith("#")) return;
+			int sp = line.IndexOf(' ');
+			string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+			try
+			{
+				switch (cmd)
+				{
+					case "frames": Frames(int.Parse(arg)); break;
+					case "call": Call(arg); Frames(1); break;
+					case "click": Click(arg); break;
+					case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); break;
+					case "type":
+						if (!UnityEngine.UI.InputField.TypeText(arg)) output.WriteLine("no input field has the focus");
+						Frames(1);
+						break;
+					case "gui":
+						GUI.Click(arg);
+						Frames(1);
+						if (!GUI.clicked) output.WriteLine("no button \"" + arg + "\" on screen");
+						break;
+					case "show": Show(arg); break;
+					default: output.WriteLine("unknown command: " + cmd); break;
+				}
+			}
+			catch (Exception e)
+			{
+				output.WriteLine("error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
+			}
+		}
+
+		// What a button wired in the scene does: a public method of the live component of that type.
+		void Call(string arg)
+		{
+			string[] parts = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			int dot = parts[0].LastIndexOf('.');
+			var target = GameScene.Find(parts[0].Substring(0, dot));
+			string name = parts[0].Substring(dot + 1);
+			var args = parts.Skip(1).ToArray();
+			var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
+				.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+			if (m == null) throw new ArgumentException("no method " + parts[0] + " with " + args.Length + " arguments");
+			var values = m.GetParameters().Select((p, i) => GameScene.Convert(args[i], p.ParameterType)).ToArray();
+			object r = m.Invoke(m.IsStatic ? null : target, values);
+			if (r is System.Collections.IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
+		}
+
+		// The mouse messages Unity sends for a click on the object at PATH.
+		void Click(string path)
+		{
+			var go = GameObject.Find(path);
+			if (!go) { output.WriteLine("nothing at " + path); return; }
+			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+			foreach (var msg in new[] { "OnMouseUp", "OnMouseUpAsButton" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+		}
+
+		// Whether the object at PATH is active, and the texts under it.
+		void Show(string path)
+		{
+			var go = GameObject.Find(path);
+			if (!go) go = Engine.AllComponents(typeof(Transform)).Select(c => c.gameObject).FirstOrDefault(g => Path(g.transform) == "/" + path.TrimStart('/'));
+			if (!go) { output.WriteLine("nothing at " + path); return; }
+			output.WriteLine(path + ": " + (go.activeInHierarchy ? "active" : "inactive"));
+			var texts = go.GetComponentsInChildren<Component>(true).Concat(Engine.PlaceholderComponents().Where(c => c.transform.IsChildOf(go.transform)));
+			foreach (var c in texts)
+			{
+				string text = c is UnityEngine.UI.Text t ? t.text : c is tk2dTextMesh m ? m.text : c is TMPro.TMP_Text p ? p.text : null;
+				if (!string.IsNullOrEmpty(text)) output.WriteLine("  " + Path(c.transform) + ": " + text);
+			}
+		}
+
+		static string Path(Transform t) { return (object)t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name; }
+	}
+}

@@ -1,0 +1,172 @@
+// Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, Event, TextEditor) and its
+// low-level drawing (GL, Graphics, Gizmos). Controls draw nothing; a button, toggle or grid item whose text the
+// host names with GUI.Click reports a click in the next OnGUI pass; text fields keep their text.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+	public class GUIStyleState { public Texture2D background; public Color textColor = Color.black; }
+
+	public class GUIStyle
+	{
+		public TextAnchor alignment;
+		public GUIStyleState normal = new GUIStyleState();
+		public int fontSize;
+		public FontStyle fontStyle;
+		public bool wordWrap;
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) { alignment = other.alignment; fontSize = other.fontSize; fontStyle = other.fontStyle; wordWrap = other.wordWrap; normal.background = other.normal.background; normal.textColor = other.normal.textColor; }
+	}
+
+	public sealed class GUISkin
+	{
+		public GUIStyle box = new GUIStyle(), button = new GUIStyle(), label = new GUIStyle(), textField = new GUIStyle();
+	}
+
+	public sealed class GUILayoutOption { }
+
+	public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, Repaint = 7, Layout = 8 }
+	public sealed class Event
+	{
+		public static Event current = new Event();
+		public EventType type = EventType.Repaint;
+		// GUI space: the top-left origin, from the mouse position the host sets.
+		public Vector2 mousePosition { get { return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y); } }
+	}
+
+	public static class GUIUtility
+	{
+		public static string systemCopyBuffer = "";
+		public static void RotateAroundPivot(float angle, Vector2 pivot) { }
+	}
+
+	// The clipboard goes through GUIUtility.systemCopyBuffer.
+	public sealed class TextEditor
+	{
+		public string text = "";
+		public void OnFocus() { }
+		public void Copy() { GUIUtility.systemCopyBuffer = text; }
+		public void Paste() { text = GUIUtility.systemCopyBuffer; }
+	}
+
+	public static class GUI
+	{
+		static string request, current;
+		// Texts of the clickable controls drawn in the last pass, and whether the last request met one.
+		public static readonly List<string> drawn = new List<string>();
+		public static bool clicked;
+		public static GUISkin skin = new GUISkin();
+		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static Matrix4x4 matrix = Matrix4x4.identity;
+		public static bool enabled = true;
+
+		// The host's side: a click on the control with this text in the next OnGUI pass.
+		public static void Click(string text) { request = text; clicked = false; }
+		internal static void BeginPass() { current = request; request = null; drawn.Clear(); }
+		internal static void EndPass() { current = null; }
+		internal static bool Hit(string text)
+		{
+			drawn.Add(text);
+			if (current == null || text != current) return false;
+			current = null;
+			clicked = true;
+			return true;
+		}
+		public static void DrawTexture(Rect position, Texture image) { }
+		public static void Label(Rect position, string text) { }
+		public static bool Button(Rect position, string text) { return Hit(text); }
+	}
+
+	public static class GUILayout
+	{
+		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
+		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
+		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static Vector2 BeginScrollView(Vector2 scroll, params GUILayoutOption[] options) { return scroll; }
+		public static void EndScrollView() { }
+		public static void Space(float pixels) { }
+		public static void FlexibleSpace() { }
+		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+		public static void Label(Texture image, params GUILayoutOption[] options) { }
+		public static void Box(string text, params GUILayoutOption[] options) { }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
+		public static void Box(Texture image, params GUILayoutOption[] options) { }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Hit(text); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Hit(text); }
+		public static bool Button(Texture image, params GUILayoutOption[] options) { return GUI.Hit(image != null ? image.name : ""); }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Hit(text) ? !value : value; }
+		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
+		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
+		public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] options) { return value; }
+		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return Choice(selected, texts); }
+		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return Choice(selected, texts); }
+		static int Choice(int selected, string[] texts)
+		{
+			for (int i = 0; i < texts.Length; i++) if (GUI.Hit(texts[i])) return i;
+			return selected;
+		}
+	}
+
+	public static class Gizmos
+	{
+		public static Color color = Color.white;
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+	}
+
+	// GL draws nothing, except that Clear fills the active render target.
+	public static class GL
+	{
+		public const int TRIANGLES = 4, QUADS = 7, LINES = 1;
+		public static void PushMatrix() { }
+		public static void PopMatrix() { }
+		public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
+		public static void MultMatrix(Matrix4x4 m) { }
+		public static void Begin(int mode) { }
+		public static void End() { }
+		public static void Color(Color c) { }
+		public static void Vertex3(float x, float y, float z) { }
+		public static void Vertex(Vector3 v) { }
+		public static void TexCoord2(float x, float y) { }
+		public static void MultiTexCoord(int unit, Vector3 v) { }
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
+		{
+			var rt = RenderTexture.active;
+			if (clearColor && rt != null)
+			{
+				var px = new Color[rt.pixels.width * rt.pixels.height];
+				for (int i = 0; i < px.Length; i++) px[i] = backgroundColor;
+				rt.pixels.SetPixels(px);
+			}
+		}
+	}
+
+	// Graphics.Blit copies the source's pixels, scaled, into the target; the material's shader is not run.
+	public static class Graphics
+	{
+		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
+		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null); }
+		public static void Blit(Texture source, RenderTexture dest, Material mat)
+		{
+			Texture2D src = source as Texture2D ?? (source as RenderTexture)?.pixels;
+			Texture2D dst = dest != null ? dest.pixels : null;
+			if (src == null || dst == null) return;
+			for (int y = 0; y < dst.height; y++)
+				for (int x = 0; x < dst.width; x++)
+					dst.SetPixel(x, y, src.GetPixel(x * src.width / Math.Max(dst.width, 1), y * src.height / Math.Max(dst.height, 1)));
+		}
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
+	}
+}

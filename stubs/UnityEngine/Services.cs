@@ -1,0 +1,266 @@
+// Stand-in for the Unity engine's static services: Time, Input, Screen, Application, Debug, PlayerPrefs,
+// Resources, Cursor, LayerMask and the small settings classes. The host sets Input; Debug writes to standard output.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		// Each frame advances the clock by this fixed step; timeScale applies to the game's time.
+		public static float step = 0.05f;
+		static float _timeScale = 1f;
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get { return _timeScale; } set { _timeScale = Mathf.Max(0f, value); } }
+		internal static void Advance()
+		{
+			frameCount++;
+			unscaledDeltaTime = step;
+			deltaTime = step * _timeScale;
+			time += deltaTime;
+			realtimeSinceStartup += step;
+		}
+		internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; frameCount = 0; _timeScale = 1f; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Escape = 27, KeypadPlus = 270, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306
+	}
+
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		public static Vector3 mousePosition;
+
+		// The host's side: a key pressed for the next frame, or held until released.
+		public static void PressKey(KeyCode key) { down.Add(key); held.Add(key); up.Add(key); }
+		public static void SetMouseButton(int button, bool pressed)
+		{
+			if (pressed) mouseDown[button] = true; else mouseUp[button] = true;
+			mouseHeld[button] = pressed;
+		}
+		public static void SetAxis(string name, float value) { axes[name] = value; }
+
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
+		public static bool GetKey(string name) { return GetKey(Parse(name)); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return mouseHeld[button]; }
+		public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
+		public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
+		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
+		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown.Any(b => b); } }
+		static KeyCode Parse(string name)
+		{
+			KeyCode k;
+			return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None;
+		}
+		internal static void EndFrame()
+		{
+			foreach (var k in up) held.Remove(k);
+			down.Clear(); up.Clear();
+			for (int i = 0; i < 3; i++) mouseDown[i] = mouseUp[i] = false;
+			axes.Clear();
+		}
+		internal static void Reset() { EndFrame(); held.Clear(); mousePosition = Vector3.zero; }
+	}
+
+	public struct Resolution
+	{
+		public int width, height, refreshRate;
+		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
+	}
+
+	public static class Screen
+	{
+		public static int width = 1024, height = 768;
+		public static bool fullScreen;
+		public static bool showCursor = true;
+		public static int sleepTimeout;
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static void SetResolution(int w, int h, bool full)
+		{
+			width = w; height = h; fullScreen = full;
+			Debug.Log("Screen " + w + "x" + h + (full ? " full screen" : " windowed"));
+		}
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
+
+	public static class Application
+	{
+		public static string dataPath = Path.Combine(Environment.CurrentDirectory, "Assets");
+		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
+		public static string companyName = "Company";
+		public static string productName = "Game";
+		public static string persistentDataPath
+		{
+			get { return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), companyName), productName); }
+		}
+		public static bool isPlaying = true;
+		public static bool isEditor;
+		public static int targetFrameRate = -1;
+		public static RuntimePlatform platform
+		{
+			get { return Environment.OSVersion.Platform == PlatformID.Unix ? RuntimePlatform.LinuxPlayer : RuntimePlatform.WindowsPlayer; }
+		}
+		// Set when the game asks to quit; the host stops at the end of its frame.
+		public static bool quitRequested;
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+		public static void Quit() { Debug.Log("Application.Quit"); quitRequested = true; }
+	}
+
+	public static class Debug
+	{
+		public static TextWriter output = Console.Out;
+		public static void Log(object message) { output.WriteLine(message); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { output.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { output.WriteLine("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		// The exception and the frame that threw it.
+		public static void LogException(Exception e)
+		{
+			string at = (e.StackTrace ?? "").Split('\n')[0].Trim();
+			output.WriteLine("Exception: " + e.GetType().FullName + ": " + e.Message + (at != "" ? "\n  " + at : ""));
+		}
+		public static void Break() { Log("Debug.Break"); }
+	}
+
+	// PlayerPrefs, kept in a file (one "key<TAB>type<TAB>value" line each) in the persistent data folder.
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, string> values;
+		public static string path;
+		static string File() { return path ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
+		static Dictionary<string, string> Values()
+		{
+			if (values != null) return values;
+			values = new Dictionary<string, string>();
+			if (System.IO.File.Exists(File()))
+				foreach (var line in System.IO.File.ReadAllLines(File()))
+				{
+					int tab = line.IndexOf('\t');
+					if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1).Replace("\\n", "\n").Replace("\\\\", "\\");
+				}
+			return values;
+		}
+		public static void Save()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(File()));
+			System.IO.File.WriteAllLines(File(), Values().Select(p => p.Key + "\t" + p.Value.Replace("\\", "\\\\").Replace("\n", "\\n")).ToArray());
+		}
+		// Forgets what was read, so the next call reads the file again (a new run of the game).
+		public static void Reload() { values = null; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { string v; return Values().TryGetValue(key, out v) ? v : defaultValue; }
+		public static void SetString(string key, string value) { Values()[key] = value; Save(); }
+		public static int GetInt(string key, int defaultValue = 0) { int v; return int.TryParse(GetString(key, null), out v) ? v : defaultValue; }
+		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
+		public static float GetFloat(string key, float defaultValue = 0f)
+		{
+			float v;
+			return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
+		}
+		public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+		public static bool HasKey(string key) { return Values().ContainsKey(key); }
+		public static void DeleteKey(string key) { Values().Remove(key); Save(); }
+		public static void DeleteAll() { Values().Clear(); Save(); }
+	}
+
+	public class TextAsset : Object
+	{
+		public string text { get; internal set; }
+		public byte[] bytes { get; internal set; }
+	}
+
+	// Resources reads Assets/Resources: text assets, empty NAME.prefab files as blank prefabs, images as textures;
+	// a prefab or text that isn't there is null, missing art is a blank placeholder.
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		static readonly string[] textExt = { ".txt", ".xml", ".bytes", ".json", ".csv" }, imageExt = { ".png", ".jpg", ".jpeg" };
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type type)
+		{
+			string key = type.Name + ":" + path;
+			Object o;
+			if (loaded.TryGetValue(key, out o) && o) return o;
+			string file = Path.Combine(Path.Combine(Application.dataPath, "Resources"), path);
+			o = null;
+			if (type == typeof(GameObject) || type == typeof(Object))
+			{
+				if (System.IO.File.Exists(file + ".prefab"))
+				{
+					var g = Placeholders.Make(Path.GetFileName(path));
+					g.placeholder = false; g.transform.placeholder = false;
+					g.activeSelfField = true;
+					o = g;
+				}
+			}
+			if (o == null && (type == typeof(TextAsset) || type == typeof(Object)))
+			{
+				string f = textExt.Select(e => file + e).FirstOrDefault(System.IO.File.Exists);
+				if (f != null)
+				{
+					var bytes = System.IO.File.ReadAllBytes(f);
+					o = new TextAsset { text = System.Text.Encoding.UTF8.GetString(bytes), bytes = bytes };
+				}
+			}
+			if (o == null && type != typeof(GameObject) && type != typeof(TextAsset) && type != typeof(Object))
+			{
+				string f = imageExt.Select(e => file + e).FirstOrDefault(System.IO.File.Exists);
+				var tex = new Texture2D(2, 2);
+				if (f != null) tex.LoadImage(System.IO.File.ReadAllBytes(f));
+				if (type == typeof(Texture2D) || type == typeof(Texture)) o = tex;
+				else if (type == typeof(Sprite)) o = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+				else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+					o = (Object)Activator.CreateInstance(type, true);
+			}
+			if (o != null) { o.name = Path.GetFileName(path); loaded[key] = o; }
+			return o;
+		}
+		public static void UnloadUnusedAssets() { }
+	}
+
+	public struct LayerMask
+	{
+		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		public int value;
+		// The game's own layers take the free user layers from 8 on, in the order they are first named.
+		public static int NameToLayer(string layerName)
+		{
+			if (!names.Contains(layerName)) names.Add(layerName);
+			return names.IndexOf(layerName);
+		}
+		public static implicit operator int(LayerMask m) { return m.value; }
+		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+	}
+
+	public enum CursorMode { Auto, ForceSoftware }
+	public static class Cursor
+	{
+		public static Texture2D current;
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { current = texture; }
+	}
+
+	public static class SystemInfo { public static string graphicsDeviceVersion = "Stand-in renderer"; }
+	public static class QualitySettings { public static int vSyncCount; }
+	public static class AudioListener { public static bool pause; public static float volume = 1f; }
+}
