@@ -102,6 +102,7 @@ namespace Host
 			if (!go) { output.WriteLine("nothing at " + path); return; }
 			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
 			Frames(1);
+			Input.ReleaseMouseButton(0);
 			foreach (var msg in new[] { "OnMouseUp", "OnMouseUpAsButton" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
 			Frames(1);
 		}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: it keeps the scene's objects and runs one frame per call as
-// Unity orders it (Awake/OnEnable, Start, Update, coroutines and Invoke, LateUpdate, OnGUI, end-of-frame destroy).
+// Unity orders it (Awake/OnEnable, Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame destroy).
 // Only the host and the tests call Engine.
 using System;
 using System.Collections;
@@ -18,8 +18,6 @@ namespace UnityEngine
 		static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> methods = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
 		static int loading;
 		static readonly List<MonoBehaviour> pending = new List<MonoBehaviour>();
-
-		internal class Invocation { internal string method; internal float time, repeat; }
 
 		// While a scene loads, Awake and OnEnable wait until it is loaded, so that its inspector values are set first.
 		public static void BeginLoad() { loading++; }
@@ -83,7 +81,6 @@ namespace UnityEngine
 			behaviours.Remove(b);
 			foreach (var co in b.coroutines) co.done = true;
 			b.coroutines.Clear();
-			b.invokes.Clear();
 		}
 		static void Wake(MonoBehaviour b)
 		{
@@ -143,13 +140,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static string RoutineName(IEnumerator routine)
-		{
-			string n = routine.GetType().Name;
-			int a = n.IndexOf('<'), b = n.IndexOf('>');
-			return a >= 0 && b > a ? n.Substring(a + 1, b - a - 1) : n;
-		}
-
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
@@ -190,11 +180,6 @@ namespace UnityEngine
 			co.owner.coroutines.Remove(co);
 		}
 
-		internal static void AddInvoke(MonoBehaviour b, string method, float time, float repeat)
-		{
-			b.invokes.Add(new Invocation { method = method, time = Time.time + time, repeat = repeat });
-		}
-
 		internal static void ScheduleDestroy(Object o, float at) { destroyQueue.Add(Tuple.Create(o, at)); }
 
 		static bool Live(MonoBehaviour b) { return !b.destroyed && b.awoken && b.go.activeInHierarchy; }
@@ -210,12 +195,6 @@ namespace UnityEngine
 			foreach (var b in behaviours.ToArray())
 			{
 				if (!Live(b)) continue;
-				foreach (var inv in b.invokes.ToArray())
-				{
-					if (Time.time < inv.time || !b.invokes.Contains(inv)) continue;
-					if (inv.repeat > 0) inv.time += inv.repeat; else b.invokes.Remove(inv);
-					Call(b, inv.method, null, false);
-				}
 				foreach (var co in b.coroutines.ToArray())
 					if (!co.done && !(co.waitFor is WaitForEndOfFrame) && !Waiting(co)) Step(co);
 			}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's object model: Object (Unity's null rules, Instantiate, Destroy),
-// GameObject, Component, Behaviour, MonoBehaviour (messages, coroutines, Invoke) and the blank scene's placeholders.
+// GameObject, Component, Behaviour, MonoBehaviour (messages, coroutines) and the blank scene's placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -50,7 +50,6 @@ namespace UnityEngine
 			Engine.ScheduleDestroy(obj, Time.time + t);
 		}
 		public static void DestroyImmediate(Object obj) { if ((object)obj != null) obj.DestroyNow(); }
-		public static void DontDestroyOnLoad(Object obj) { }
 
 		internal virtual void DestroyNow() { destroyed = true; }
 
@@ -61,9 +60,6 @@ namespace UnityEngine
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
 			return (Object[])arr;
 		}
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -100,7 +96,6 @@ namespace UnityEngine
 			get { return activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 		public bool active { get { return activeSelf; } set { SetActive(value); } }
-		public bool CompareTag(string t) { return _tag == t; }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
@@ -168,10 +163,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var t in transform.GetComponentsInChildren<Transform>(true)) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		// Finds a scene object by name, or by path from a root ("/Root/child"); a missing one is a placeholder.
 		public static GameObject Find(string name)
@@ -192,14 +183,9 @@ namespace UnityEngine
 				found = Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 			return found ?? Placeholders.GameObjectFor(name);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return Engine.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 
 		internal override void DestroyNow()
@@ -227,7 +213,6 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return go.particleSystem; } }
 		public AudioSource audio { get { return go.audio; } }
 		public Collider collider { get { return go.collider; } }
-		public bool CompareTag(string t) { return go.CompareTag(t); }
 
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
@@ -274,7 +259,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
 
 		internal override void DestroyNow()
 		{
@@ -318,34 +302,12 @@ namespace UnityEngine
 	{
 		internal bool awoken, started;
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal readonly List<Engine.Invocation> invokes = new List<Engine.Invocation>();
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? new object[0] : new[] { value }));
-		}
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines) if (c.routine == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(string methodName)
-		{
-			foreach (var c in coroutines) if (c.routine != null && Engine.RoutineName(c.routine) == methodName) c.done = true;
-		}
 		public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; coroutines.Clear(); }
-
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { invokes.Clear(); }
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
-		public bool IsInvoking() { return invokes.Count > 0; }
 	}
 
 	// Marks what Unity serializes; used by Instantiate's copy and the serializer defaults.

@@ -16,64 +16,47 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
 		public static float timeScale { get { return _timeScale; } set { _timeScale = Mathf.Max(0f, value); } }
 		internal static void Advance()
 		{
-			frameCount++;
 			unscaledDeltaTime = step;
 			deltaTime = step * _timeScale;
 			time += deltaTime;
 			realtimeSinceStartup += step;
 		}
-		internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; frameCount = 0; _timeScale = 1f; }
+		internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; _timeScale = 1f; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Escape = 27, KeypadPlus = 270, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306
+		Escape = 27, KeypadPlus = 270, F1 = 282, F2, F3, F4, F5, F6, F11 = 292, F12,
+		RightShift = 303, LeftShift = 304, LeftControl = 306
 	}
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		// Keys are down for one frame: the one after the host presses them.
+		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+		static readonly bool[] mouseUp = new bool[3];
 		public static Vector3 mousePosition;
 
-		// The host's side: a key pressed for the next frame, or held until released.
-		public static void PressKey(KeyCode key) { down.Add(key); held.Add(key); up.Add(key); }
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			if (pressed) mouseDown[button] = true; else mouseUp[button] = true;
-			mouseHeld[button] = pressed;
-		}
-		public static void SetAxis(string name, float value) { axes[name] = value; }
+		// The host's side.
+		public static void PressKey(KeyCode key) { down.Add(key); }
+		public static void ReleaseMouseButton(int button) { mouseUp[button] = true; }
 
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(Parse(name)); }
+		public static bool GetKey(KeyCode key) { return down.Contains(key); }
+		// Unity's key names: "left ctrl", "left shift".
+		public static bool GetKey(string name) { return GetKey(name == "left ctrl" ? KeyCode.LeftControl : (KeyCode)Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true)); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return mouseHeld[button]; }
-		public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
-		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown.Any(b => b); } }
-		static KeyCode Parse(string name)
-		{
-			KeyCode k;
-			return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None;
-		}
+		// No wheel or stick is moved here.
+		public static float GetAxis(string name) { return 0f; }
 		internal static void EndFrame()
 		{
-			foreach (var k in up) held.Remove(k);
-			down.Clear(); up.Clear();
-			for (int i = 0; i < 3; i++) mouseDown[i] = mouseUp[i] = false;
-			axes.Clear();
+			down.Clear();
+			for (int i = 0; i < 3; i++) mouseUp[i] = false;
 		}
-		internal static void Reset() { EndFrame(); held.Clear(); mousePosition = Vector3.zero; }
+		internal static void Reset() { EndFrame(); mousePosition = Vector3.zero; }
 	}
 
 	public struct Resolution
@@ -169,16 +152,6 @@ namespace UnityEngine
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { string v; return Values().TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { Values()[key] = value; Save(); }
-		public static int GetInt(string key, int defaultValue = 0) { int v; return int.TryParse(GetString(key, null), out v) ? v : defaultValue; }
-		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			float v;
-			return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
-		public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public static bool HasKey(string key) { return Values().ContainsKey(key); }
-		public static void DeleteKey(string key) { Values().Remove(key); Save(); }
 		public static void DeleteAll() { Values().Clear(); Save(); }
 	}
 
