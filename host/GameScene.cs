@@ -23,8 +23,8 @@ namespace Host
 		// The screens, whose first child SceneController shows and hides; they start hidden.
 		static readonly string[] screens = { "MenuController", "MapController", "LoadingController", "IntroController", "VideoController",
 			"LogoController", "CEController", "MoreGamesController", "ShopController", "SurveyController", "MGController" };
-		// Inspector values of the scene itself.
-		static readonly string[] sceneValues = { "iUI.Language=English" };
+		// Inspector values of the scene itself (no difficulty is chosen yet).
+		static readonly string[] sceneValues = { "iUI.Language=English", "iUI.Difficult=-1" };
 
 		// The game's controllers, each on its own object named after its class.
 		public static IEnumerable<Type> Controllers()
@@ -75,7 +75,9 @@ namespace Host
 					if (typeof(ui_window).IsAssignableFrom(type)) Child(go, "window").SetActive(false);
 					else Child(go, "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
+					if (type == typeof(windowProfiles)) Child(Child(Child(go.transform.Find("window"), "content"), "up"), "List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					Inspector(go.AddComponent(type));
+					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
 				foreach (var s in sceneValues.Concat(settings)) Set(s);
 			}
@@ -97,6 +99,14 @@ namespace Host
 				}
 		}
 		static readonly Type[] art = { typeof(Texture2D), typeof(Texture), typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(Font) };
+
+		// The profile list's prefab: a player's toggle with its "Label" (the prefab stays loaded from one start to the next).
+		static void UserInfo(GameObject prefab)
+		{
+			if (prefab.transform.childCount > 0) return;
+			prefab.AddComponent<UnityEngine.UI.Toggle>();
+			Child(prefab, "Label").AddComponent<UnityEngine.UI.Text>();
+		}
 
 		// The map: six pages of ten level buttons (a button carries an EventTrigger and its number "n"), and the
 		// places a page moves to as it turns.

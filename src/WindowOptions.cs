@@ -421,6 +421,7 @@ public class windowOptions : ui_window
     public virtual void Cancel()
     {
         RestoreSettings();
+        Players.instance.SaveXml();
         Hide();
     }
 
