@@ -20,6 +20,9 @@ namespace Host
 		{
 			{ "Dialogue", "iUI/root" },
 		};
+		// Controllers that share another's object: the profile's save (UserSettings' object tree) holds the HUD's
+		// difficulty, which a new game resets with the rest of the progress.
+		static readonly Dictionary<string, string> sharing = new Dictionary<string, string> { { "UserSettings", "iUI" } };
 		// The screens, whose first child SceneController shows and hides; they start hidden.
 		static readonly string[] screens = { "MenuController", "MapController", "LoadingController", "IntroController", "VideoController",
 			"LogoController", "CEController", "MoreGamesController", "ShopController", "SurveyController", "MGController" };
@@ -67,6 +70,8 @@ namespace Host
 				var made = new Dictionary<string, GameObject>();
 				foreach (var type in Controllers())
 				{
+					string with;
+					if (sharing.TryGetValue(type.Name, out with)) { Inspector(made[with].AddComponent(type)); continue; }
 					var go = made[type.Name] = new GameObject(type.Name, typeof(RectTransform));
 					string parent;
 					if (parents.TryGetValue(type.Name, out parent))

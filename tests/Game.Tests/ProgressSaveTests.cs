@@ -7,15 +7,16 @@ namespace Game.Tests
 {
 	public class ProgressSaveTests
 	{
-		// Alice wins level 1 with 3 stars and 5000 points (what windowWinner records on the map), picks up a
-		// coin and counts an achievement, then returns to the map, which saves the profile.
+		// Alice chooses her difficulty, wins level 1 with 3 stars and 5000 points (what windowWinner records on the
+		// map), picks up a coin and counts an achievement, then returns to the map, which saves the profile.
 		static Play WinLevelOne()
 		{
 			var play = new Play("GameModes.showLogo=false", "GameController.LevelName=el8level1");
-			play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20");
-			string won = play.Run("call MapController.UpdateInfo el8level1 3 5000", "call CEController.PickupGold 2",
+			string started = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
+				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40");
+			Assert.Contains("[scene] Map", started);
+			play.Run("call MapController.UpdateInfo el8level1 3 5000", "call CEController.PickupGold 2",
 				"call Achievements.AchievementsInc ach_Lumberjack 7", "call windowWinner.Ok", "frames 60");
-			Assert.Contains("[scene] Map", won);
 			return play;
 		}
 
@@ -62,7 +63,7 @@ namespace Game.Tests
 			string next = PressPlay(new Play(false, "GameModes.showLogo=false"));
 			Assert.DoesNotContain("damaged", next);
 			Assert.DoesNotContain("LevelSerializer", next);
-			Assert.Contains("/MapController/txt: 0/180", next);
+			Assert.Contains("windowMode/window: active", next);
 		}
 	}
 }
