@@ -75,6 +75,8 @@ namespace Host
 					if (typeof(ui_window).IsAssignableFrom(type)) Child(go, "window").SetActive(false);
 					else Child(go, "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
+					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
+					if (type == typeof(windowExtras)) Extras(go);
 					Inspector(go.AddComponent(type));
 				}
 				foreach (var s in sceneValues.Concat(settings)) Set(s);
@@ -117,8 +119,27 @@ namespace Host
 				}
 			}
 			mapPages = pages;
+			// The two mini-game buttons, btn_1 and btn_2, each with its EventTrigger.
+			for (int b = 1; b <= 2; b++) Make(art, "ScrollView/content/buttonsMG/btn_" + b).AddComponent<UnityEngine.EventSystems.EventTrigger>();
 		}
 		static Transform[] mapPages;
+
+		// The extras window: the pages that its code fills with pictures, the frame of the full-size view, the guide's list.
+		static void Extras(GameObject window)
+		{
+			foreach (var page in new[] { "wallpaper", "conceptart" }) Make(window, "window/content/up/content/" + page + "/root");
+			Make(window, "window/big").SetActive(false);
+			// The guide's list: the general guide (0) and level 1, each a button named by its number with its caption.
+			for (int n = 0; n <= 1; n++) Make(window, "window/content/up/buttons/guideButtons/" + n + "/txt").AddComponent<UnityEngine.UI.Text>();
+		}
+
+		// The object at PATH under parent, made with the objects on its way that aren't there yet.
+		static GameObject Make(GameObject parent, string path)
+		{
+			foreach (var name in path.Split('/'))
+				parent = parent.transform.Cast<Transform>().FirstOrDefault(t => t.name == name)?.gameObject ?? Child(parent, name);
+			return parent;
+		}
 
 		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }
 		static GameObject Child(GameObject parent, string name)
@@ -143,6 +164,9 @@ namespace Host
 		public static object Convert(string value, Type type)
 		{
 			if (type.IsEnum) return Enum.Parse(type, value, true);
+			// An object argument, as a scene button passes one: the object at that path.
+			if (type == typeof(GameObject)) return GameObject.Find(value);
+			if (type == typeof(Transform)) return GameObject.Find(value).transform;
 			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 		}
 

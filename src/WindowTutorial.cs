@@ -11,6 +11,7 @@ public class windowTutorial : ui_window
     
     public override void Awake()
     {
+        base.Awake();
         instance = this;
 
         // This local btn hides the field of the same name; the field is only set in btnIn.

@@ -157,9 +157,9 @@ public class mgBarleyBreak : MonoBehaviour
         while (tmr < 1)
         {
             tmr += Time.deltaTime * 3;
-            // A sine ease-out; tmr can overshoot 1 on the final frame, and Lerp clamps it to the
-            // target.
-            t.localPosition = Vector2.Lerp(posFrom, posTo, Mathf.Sin(tmr * Mathf.PI / 2));
+            // A sine ease-out; tmr can overshoot 1 on the final frame, so it is clamped to land
+            // on the target.
+            t.localPosition = Vector2.Lerp(posFrom, posTo, Mathf.Sin(Mathf.Clamp01(tmr) * Mathf.PI / 2));
             yield return null;
         }
         animating = false;

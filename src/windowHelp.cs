@@ -11,6 +11,7 @@ public class windowHelp : ui_window
 
     public  override  void  Awake()
     {
+        base.Awake();
         instance = this;
     }
 

@@ -258,7 +258,7 @@ namespace UnityEngine
 				if (f.GetValue(c) != null) continue;
 				Type t = f.FieldType;
 				if (t == typeof(string)) f.SetValue(c, "");
-				else if (t.IsArray) f.SetValue(c, System.Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(c, System.Array.CreateInstance(t.GetElementType(), 0)); // an array of more dimensions is not serialized
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
 				else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
 					f.SetValue(c, Activator.CreateInstance(t));
