@@ -355,7 +355,7 @@ namespace UnityEngine
 			var key = Tuple.Create(parent, name);
 			if (!children.TryGetValue(key, out t))
 			{
-				children[key] = t = Make(name.Substring(name.LastIndexOf('/') + 1)).transform;
+				children[key] = t = Make(name).transform;
 				t.parentOnly = parent;
 			}
 			return t;

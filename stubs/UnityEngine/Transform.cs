@@ -71,7 +71,18 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform Find(string name) { return FindReal(name) ?? Placeholders.ChildFor(this, name); }
+		// A part of the path that isn't there is a placeholder, and so is all below it: "a/b" then "c" is "a/b/c".
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (var part in name.Split('/'))
+			{
+				if (part == "") continue;
+				Transform next = part == ".." ? t.parent : t.children.FirstOrDefault(c => c.name == part);
+				t = (object)next != null ? next : Placeholders.ChildFor(t, part);
+			}
+			return t;
+		}
 		public Transform FindChild(string name) { return Find(name); }
 		public bool IsChildOf(Transform p) { for (var t = this; (object)t != null; t = t.parent) if (ReferenceEquals(t, p)) return true; return false; }
 		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }

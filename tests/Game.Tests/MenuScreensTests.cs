@@ -37,7 +37,7 @@ namespace Game.Tests
 			var play = Menu();
 			string open = play.Run("call SceneController.SetScene Map", "frames 40", MiniGame1, MiniGame1, "frames 40", "show MGController");
 			Assert.Contains("[scene] MG", open);
-			Assert.Contains("/MGController/GameName: Floor plan", open);
+			Assert.Contains("/MGController/back/GameName: Floor plan", open);
 			Assert.DoesNotContain("Exception", open);
 			Assert.Contains("[scene] Map", play.Run("call MGController.GoToMainMenu", "frames 40"));
 		}

@@ -30,7 +30,7 @@ namespace Game.Tests
 
 				var again = Start(false, 1920, 1080);
 				string second = again.Run("frames 100", "show MenuController");
-				Assert.Contains("/MenuController/UserName: Alice", second);
+				Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Alice", second);
 				Assert.Equal(new[] { 40, 30, 50 }, new[] { config.volSnd, config.volMuz, config.volVoi });
 				Assert.True(config.CustomCursor && !config.showIntro && !config.FullScreen);
 				Assert.Equal("1366x768 False", Screen.width + "x" + Screen.height + " " + Screen.fullScreen);

@@ -21,7 +21,7 @@ namespace Game.Tests
 			Assert.Contains(List + "/Label: Bob", list);
 
 			string chosen = play.Run("click " + List, "call windowProfiles.Select", "frames 20", "show MenuController");
-			Assert.Contains("/MenuController/UserName: Alice", chosen);
+			Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Alice", chosen);
 			Assert.Contains("active=\"1\"", Users());
 
 			string deleted = play.Run("call MenuController.btnProfile", "frames 20", "call windowProfiles.Delete", "frames 20",
@@ -30,7 +30,7 @@ namespace Game.Tests
 			Assert.Contains("windowAreYouDel/window: active", deleted);
 			Assert.Contains("windowAreYouDel/window: inactive", deleted);
 			Assert.DoesNotContain("Label: Alice", deleted);
-			Assert.Contains("/MenuController/UserName: Bob", deleted);
+			Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Bob", deleted);
 			Assert.DoesNotContain(">Alice<", Users());
 			Assert.DoesNotContain("Exception", chosen + deleted);
 		}
@@ -69,7 +69,7 @@ namespace Game.Tests
 			Assert.Equal(2, iUI.instance.Difficult);
 			string alice = play.Run("call MenuController.btnProfile", "frames 20",
 				"click " + List, "call windowProfiles.Select", "frames 20", "show MenuController");
-			Assert.Contains("/MenuController/UserName: Alice", alice);
+			Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Alice", alice);
 			Assert.Equal(-1, iUI.instance.Difficult);
 		}
 	}

@@ -34,7 +34,7 @@ namespace Game.Tests
 
 			string map = PressPlay(new Play(false, "GameModes.showLogo=false"));
 			Assert.Contains("[scene] Map", map);
-			Assert.Contains("/MapController/txt: 3/180", map);
+			Assert.Contains("/MapController/back/ui/stars/txt: 3/180", map);
 			Assert.DoesNotContain("LevelSerializer", map);
 			var levels = MapController.instance.Locations;
 			Assert.Equal(new[] { 3, -1 }, new[] { levels[0].stars, levels[1].stars });
