@@ -75,6 +75,7 @@ namespace Host
 					if (typeof(ui_window).IsAssignableFrom(type)) Child(go, "window").SetActive(false);
 					else Child(go, "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
+					if (type == typeof(iUI)) UIPanel(go);
 					Inspector(go.AddComponent(type));
 				}
 				foreach (var s in sceneValues.Concat(settings)) Set(s);
@@ -91,6 +92,8 @@ namespace Host
 				{
 					if (c is MapController && f.Name == "locs") f.SetValue(c, mapPages);
 					if (c is MapController && f.Name == "layers") f.SetValue(c, new Transform[1]);
+					// The six resources' pictures (ResDropped's list: wood, food, crystal, water, alchemy, coin).
+					if (c is Res && f.Name == "res") f.SetValue(c, Enumerable.Range(0, 6).Select(i => (Sprite)Resources.Load("Art/Res/res" + i, typeof(Sprite))).ToArray());
 					if (f.GetValue(c) != null || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (f.FieldType == typeof(GameObject)) f.SetValue(c, Resources.Load(t.Name + "/" + f.Name, typeof(GameObject)));
 					else if (art.Contains(f.FieldType)) f.SetValue(c, Resources.Load("Art/" + t.Name + "/" + f.Name, f.FieldType));
@@ -119,6 +122,21 @@ namespace Host
 			mapPages = pages;
 		}
 		static Transform[] mapPages;
+
+		// The buttons of the building panels (build here, upgrade, demolish, items): each with its trigger, image and
+		// collider, its highlight "hl" and its "inactive" cover.
+		static void UIPanel(GameObject ui)
+		{
+			var panel = Child(ui.transform.Find("root"), "UIPanel");
+			for (int b = 0; b < 3; b++)
+			{
+				var button = Child(panel, "btn" + b);
+				button.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+				button.AddComponent<UnityEngine.UI.Image>();
+				button.AddComponent<BoxCollider>();
+				foreach (var n in new[] { "hl", "inactive" }) Child(button, n).AddComponent<UnityEngine.UI.Image>();
+			}
+		}
 
 		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }
 		static GameObject Child(GameObject parent, string name)

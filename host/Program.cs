@@ -116,7 +116,7 @@ namespace Host
 			var texts = go.GetComponentsInChildren<Component>(true).Concat(Engine.PlaceholderComponents().Where(c => c.transform.IsChildOf(go.transform)));
 			foreach (var c in texts)
 			{
-				string text = c is UnityEngine.UI.Text t ? t.text : c is tk2dTextMesh m ? m.text : c is TMPro.TMP_Text p ? p.text : null;
+				string text = c is UnityEngine.UI.Text t ? t.text : c is tk2dTextMesh m ? m.text : c is TMPro.TMP_Text p ? p.text : c is TextMesh x ? x.text : null;
 				if (!string.IsNullOrEmpty(text)) output.WriteLine("  " + Path(c.transform) + ": " + text);
 			}
 		}

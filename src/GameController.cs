@@ -318,7 +318,7 @@ public class GameController : MonoBehaviour {
 		
 		if(building.isAccessible==false) return ReachableType.notaccessable; else
 		if(building.WaitingFor!=null) return ReachableType.blocked; else
-		if(!UnitsController.instance.CanRun(building)) return ReachableType.nounits; else
+		if(!UnitsController.instance.CanRun(building)) return ReachableType.nopath; else
 		if(building.Blocked==fs) return ReachableType.blocked; else
 		if(!iUI.instance.IsEnaughResources(building.Cost)) return ReachableType.noresouces; else
 		{

@@ -233,9 +233,12 @@ namespace UnityEngine
 		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
 	}
 
+	[Serializable]
 	public sealed class AnimationCurve
 	{
 		public Keyframe[] keys;
+		// The inspector's curve, before keys are set: empty.
+		public AnimationCurve() : this(new Keyframe[0]) { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public int length { get { return keys.Length; } }
 		// A curve evaluated between its keys; flat outside them.

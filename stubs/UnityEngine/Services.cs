@@ -188,7 +188,7 @@ namespace UnityEngine
 		public byte[] bytes { get; internal set; }
 	}
 
-	// Resources reads Assets/Resources: text assets, empty NAME.prefab files as blank prefabs, images as textures;
+	// Resources reads Assets/Resources: text assets, NAME.prefab files (the parts they list, or blank), images as textures;
 	// a prefab or text that isn't there is null, missing art is a blank placeholder.
 	public static class Resources
 	{
@@ -208,8 +208,30 @@ namespace UnityEngine
 			{
 				if (System.IO.File.Exists(file + ".prefab"))
 				{
-					var g = Placeholders.Make(Path.GetFileName(path));
-					g.placeholder = false; g.transform.placeholder = false;
+					var g = Prefab(Path.GetFileName(path));
+					// A prefab file lists its parts, one a line: "Component" on the root, "child/path: Component" or
+					// "child/path:" below it; an empty file is a blank prefab. The asset stays apart from the scene:
+					// its components never wake, its clones' do.
+					foreach (var line in System.IO.File.ReadAllLines(file + ".prefab"))
+					{
+						string l = line.Trim();
+						int colon = l.IndexOf(':');
+						Transform t = g.transform;
+						if (colon >= 0)
+							foreach (var n in l.Substring(0, colon).Trim().Split('/'))
+							{
+								Transform c = t.FindReal(n);
+								if (c == null) { c = Prefab(n).transform; c.SetParent(t, false); }
+								t = c;
+							}
+						l = l.Substring(colon + 1).Trim();
+						var kind = l == "" ? null : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(l) ?? a.GetType("UnityEngine." + l)).FirstOrDefault(x => x != null);
+						if (kind == null) continue;
+						var part = (Component)Activator.CreateInstance(kind, true);
+						part.go = t.gameObject;
+						Cloner.SerializerDefaults(part);
+						t.gameObject.components.Add(part);
+					}
 					g.activeSelfField = true;
 					o = g;
 				}
@@ -237,6 +259,12 @@ namespace UnityEngine
 			return o;
 		}
 		public static void UnloadUnusedAssets() { }
+		static GameObject Prefab(string name)
+		{
+			var g = Placeholders.Make(name);
+			g.placeholder = false; g.transform.placeholder = false;
+			return g;
+		}
 	}
 
 	public struct LayerMask

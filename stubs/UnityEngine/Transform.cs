@@ -71,7 +71,17 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform Find(string name) { return FindReal(name) ?? Placeholders.ChildFor(this, name); }
+		// A missing part of the path is a placeholder under the part before it, so its parent is that part.
+		public Transform Find(string name)
+		{
+			Transform t = FindReal(name);
+			if (t != null) return t;
+			t = this;
+			foreach (var part in name.Split('/'))
+				if (part == "..") t = t.parent ?? t;
+				else if (part != "") t = t.FindReal(part) ?? Placeholders.ChildFor(t, part);
+			return t;
+		}
 		public Transform FindChild(string name) { return Find(name); }
 		public bool IsChildOf(Transform p) { for (var t = this; (object)t != null; t = t.parent) if (ReferenceEquals(t, p)) return true; return false; }
 		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }

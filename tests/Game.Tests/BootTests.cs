@@ -15,12 +15,12 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", boot);
 
 			string named = play.Run("type Alice", "call windowNewPlayer.Ok", "frames 20", "show MenuController");
-			Assert.Contains("/MenuController/UserName: Alice", named);
+			Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Alice", named);
 
 			var again = new Play(false);
 			string second = again.Run("frames 100", "show windowNewPlayer/window", "show MenuController");
 			Assert.Contains("windowNewPlayer/window: inactive", second);
-			Assert.Contains("/MenuController/UserName: Alice", second);
+			Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Alice", second);
 		}
 	}
 }
