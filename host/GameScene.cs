@@ -83,6 +83,7 @@ namespace Host
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
+					if (type == typeof(iUI)) UIPanel(go);
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
@@ -100,6 +101,8 @@ namespace Host
 				{
 					if (c is MapController && f.Name == "locs") f.SetValue(c, mapPages);
 					if (c is MapController && f.Name == "layers") f.SetValue(c, new Transform[1]);
+					// The six resources' pictures (ResDropped's list: wood, food, crystal, water, alchemy, coin).
+					if (c is Res && f.Name == "res") f.SetValue(c, Enumerable.Range(0, 6).Select(i => (Sprite)Resources.Load("Art/Res/res" + i, typeof(Sprite))).ToArray());
 					if (f.GetValue(c) != null || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (f.FieldType == typeof(GameObject)) f.SetValue(c, Resources.Load(t.Name + "/" + f.Name, typeof(GameObject)));
 					else if (art.Contains(f.FieldType)) f.SetValue(c, Resources.Load("Art/" + t.Name + "/" + f.Name, f.FieldType));
@@ -154,6 +157,21 @@ namespace Host
 			foreach (var name in path.Split('/'))
 				parent = parent.transform.Cast<Transform>().FirstOrDefault(t => t.name == name)?.gameObject ?? Child(parent, name);
 			return parent;
+		}
+
+		// The buttons of the building panels (build here, upgrade, demolish, items): each with its trigger, image and
+		// collider, its highlight "hl" and its "inactive" cover.
+		static void UIPanel(GameObject ui)
+		{
+			var panel = Child(ui.transform.Find("root"), "UIPanel");
+			for (int b = 0; b < 3; b++)
+			{
+				var button = Child(panel, "btn" + b);
+				button.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+				button.AddComponent<UnityEngine.UI.Image>();
+				button.AddComponent<BoxCollider>();
+				foreach (var n in new[] { "hl", "inactive" }) Child(button, n).AddComponent<UnityEngine.UI.Image>();
+			}
 		}
 
 		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }

@@ -57,7 +57,6 @@ public enum ReachableType : int
     notenoughfreeunits,
     nofawn,
     blocked,
-    nounits,
     YesIfSource,
     YesIfDestination,
     ConstructionSite,
