@@ -1,6 +1,6 @@
 // The start: Unity's part and no more. It builds the scene, runs the frame loop and takes a player's commands,
 // one a line, from standard input or from the file named as an argument, and prints what a player would see.
-//   frames N | call Type.Method [args] | click PATH | key NAME | type TEXT | gui TEXT | show PATH
+//   frames N | call Type.Method [args] | click PATH | drag PATH DX DY | key NAME | type TEXT | gui TEXT | show PATH
 // Other arguments "Type.field=value" set inspector values before the first frame.
 using System;
 using System.IO;
@@ -59,6 +59,7 @@ namespace Host
 					case "frames": Frames(int.Parse(arg)); break;
 					case "call": Call(arg); Frames(1); break;
 					case "click": Click(arg); break;
+					case "drag": Drag(arg); break;
 					case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); break;
 					case "type":
 						if (!UnityEngine.UI.InputField.TypeText(arg)) output.WriteLine("no input field has the focus");
@@ -104,6 +105,27 @@ namespace Host
 			Frames(1);
 			Input.ReleaseMouseButton(0);
 			foreach (var msg in new[] { "OnMouseUp", "OnMouseUpAsButton" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+		}
+
+		// A drag of the object at PATH: pressed, the mouse moved by (DX, DY) screen pixels over five frames with
+		// OnMouseDrag each frame, as Unity sends it while the button is held, then released (OnMouseUp).
+		void Drag(string arg)
+		{
+			string[] parts = arg.Split(' ');
+			var go = GameObject.Find(parts[0]);
+			if (!go) { output.WriteLine("nothing at " + parts[0]); return; }
+			Vector3 from = Input.mousePosition, by = new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), 0f);
+			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+			for (int i = 1; i <= 5; i++)
+			{
+				Input.mousePosition = from + by * (i / 5f);
+				go.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+				Frames(1);
+			}
+			Input.ReleaseMouseButton(0);
+			go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 			Frames(1);
 		}
 
