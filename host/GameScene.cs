@@ -19,6 +19,9 @@ namespace Host
 		static readonly Dictionary<string, string> parents = new Dictionary<string, string>
 		{
 			{ "Dialogue", "iUI/root" },
+			{ "Inventory", "iUI/root/inventory" },
+			{ "CraftingPanel", "iUI/root" },
+			{ "MultyItemPanel", "iUI/root" },
 		};
 		// Controllers that share another's object: the profile's save (UserSettings' object tree) holds the HUD's
 		// difficulty, which a new game resets with the rest of the progress.
@@ -83,7 +86,7 @@ namespace Host
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
-					if (type == typeof(iUI)) UIPanel(go);
+					if (type == typeof(iUI)) { UIPanel(go); Bonuses(go); InventoryPanel(go); }
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
@@ -172,6 +175,19 @@ namespace Host
 				button.AddComponent<BoxCollider>();
 				foreach (var n in new[] { "hl", "inactive" }) Child(button, n).AddComponent<UnityEngine.UI.Image>();
 			}
+		}
+
+		// The bonus bar: the bar that fills (the bonus icons go on it) and the hint beside it with its text.
+		static void Bonuses(GameObject ui)
+		{
+			Make(ui, "root/bonuses/fill");
+			Make(ui, "root/bonuses/InfoBonus/txt").AddComponent<UnityEngine.UI.Text>();
+		}
+
+		// The inventory's panel, with the hints of an item and of a part to craft beside it.
+		static void InventoryPanel(GameObject ui)
+		{
+			foreach (var hint in new[] { "InfoItem", "InfoItemCrafted" }) Make(ui, "root/inventory/" + hint + "/txt").AddComponent<UnityEngine.UI.Text>();
 		}
 
 		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }

@@ -1,6 +1,6 @@
 // The start: Unity's part and no more. It builds the scene, runs the frame loop and takes a player's commands,
 // one a line, from standard input or from the file named as an argument, and prints what a player would see.
-//   frames N | call Type.Method [args] | click PATH | key NAME | type TEXT | gui TEXT | show PATH
+//   frames N | call Type.Method [args] | click PATH | key NAME[+NAME] | type TEXT | gui TEXT | show PATH
 // Other arguments "Type.field=value" set inspector values before the first frame.
 using System;
 using System.IO;
@@ -59,7 +59,8 @@ namespace Host
 					case "frames": Frames(int.Parse(arg)); break;
 					case "call": Call(arg); Frames(1); break;
 					case "click": Click(arg); break;
-					case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); break;
+					// Keys held together are joined by '+': "key LeftControl+F1".
+					case "key": foreach (var k in arg.Split('+')) Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true)); Frames(1); break;
 					case "type":
 						if (!UnityEngine.UI.InputField.TypeText(arg)) output.WriteLine("no input field has the focus");
 						Frames(1);

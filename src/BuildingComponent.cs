@@ -353,10 +353,7 @@ public class BuildingComponent : MonoBehaviour  {
 		set { _buildingPlace = value; }
 	}
 	public virtual GiveItem selectedItem {
-		get {
-			if (building.LevelParams[Level].GiveItems != null && building.LevelParams[Level].GiveItems.Length > 0) return building.LevelParams[Level].GiveItems[0];
-			return null;
-		}
+		get { return _selectedItem; }
 		set { _selectedItem = value; }
 	}
 	public virtual BuildingComponent selectedBuilding {

@@ -1,0 +1,61 @@
+using Xunit;
+
+namespace Game.Tests
+{
+	// Level 22: a chest that gives items, a gate that needs one, a recipe to craft and Tillian's house.
+	public class ItemTests
+	{
+		const string Chest = "click Level/Buildings/l22_chest/_colliders/c0", Gate = "click Level/Buildings/l22_gate/_colliders/c0",
+			House = "click Level/Buildings/l22_alchemy/_colliders/c0", Part = "iUI/root/CraftingPanel/craftingItem(Clone)/Container/ribbon/items/part1/on";
+
+		[Fact]
+		public void AGivenItemFliesToTheInventoryAndOpensTheGateThatNeedsIt()
+		{
+			string shown;
+			var play = BonusTests.Open(22, out shown);
+			string refused = play.Run(Gate, "show InfoPanel");
+			Assert.Contains("/InfoPanel/Header: An item is needed:", refused);
+			string panel = play.Run(Chest, "show iUI/root/UIPanel/btn1", "show iUI/root/UIPanel/btn2");
+			Assert.Contains("iUI/root/UIPanel/btn1: active", panel);
+			Assert.Contains("iUI/root/UIPanel/btn2: inactive", panel);
+			play.Run("click iUI/root/UIPanel/btn0", "frames 200");
+			Assert.Equal(3, Inventory.instance.GetItemsCount());
+			string open = play.Run(Gate, "frames 150", "show Level/Buildings/l22_gate");
+			Assert.Contains("nothing at Level/Buildings/l22_gate", open);
+			Assert.Null(Inventory.instance.Get("key"));
+			Assert.DoesNotContain("Exception", shown + refused + panel + open);
+		}
+
+		[Fact]
+		public void APartCollectedFromADropCompletesTheRecipeThatIsCraftedIntoTheInventory()
+		{
+			string shown;
+			var play = BonusTests.Open(22, out shown);
+			string combo = play.Run("call MultyItemPanel.ShowInfo iUI/root/MultyItemPanel/multyItem(Clone)", "show iUI/root/inventory/InfoItemCrafted");
+			Assert.Contains("InfoItemCrafted/txt: Collect all the partsAmulet", combo);
+			play.Run("call craftingItem.OnClick", "frames 60");
+			Assert.Single(CraftingPanel.instance.CraftingItems);
+			string collected = play.Run(Chest, "click iUI/root/UIPanel/btn1", "frames 200", "show " + Part);
+			Assert.Contains(Part + ": active", collected);
+			Assert.Null(Inventory.instance.Get("blade"));
+			string crafted = play.Run("call craftingItem.OnClick", "frames 200", "show windowWinner/window");
+			Assert.NotNull(Inventory.instance.Get("sword"));
+			Assert.Contains("windowWinner/window: active", crafted);
+		}
+
+		[Fact]
+		public void TillianHouseCraftsItsRecipeOnceRepaired()
+		{
+			string shown;
+			var play = BonusTests.Open(22, out shown);
+			string repairing = play.Run(House, "show Level/Buildings/l22_alchemy/UI");
+			Assert.Contains("l22_alchemy/UI: inactive", repairing);
+			string open = play.Run("frames 150", "click Level/Background", House, "show Level/Buildings/l22_alchemy/UI");
+			Assert.Contains("l22_alchemy/UI: active", open);
+			play.Run("click Level/Buildings/l22_alchemy/UI/potion", "frames 300");
+			Assert.NotNull(Inventory.instance.Get("potion"));
+			Assert.Null(Inventory.instance.Get("herb"));
+			Assert.Null(Inventory.instance.Get("water"));
+		}
+	}
+}
