@@ -84,6 +84,9 @@ namespace Host
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
 					if (type == typeof(iUI)) UIPanel(go);
+					if (type == typeof(iUI)) Objectives(go);
+					if (type == typeof(windowTableOfRecords)) Make(go, "window/content/up/UserList");
+					if (type == typeof(windowWinner)) WinnerStars(go);
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
@@ -172,6 +175,22 @@ namespace Host
 				button.AddComponent<BoxCollider>();
 				foreach (var n in new[] { "hl", "inactive" }) Child(button, n).AddComponent<UnityEngine.UI.Image>();
 			}
+		}
+
+		// The HUD's task bar, which holds the level's task lines, and its timer: the fill bar and the three stars on it.
+		static void Objectives(GameObject ui)
+		{
+			Make(ui, "root/upperPanel/panel/tasksBar/tasks");
+			Make(ui, "root/upperPanel/panel/panelsArt/time/fill");
+			for (int s = 0; s < 3; s++) Make(ui, "root/upperPanel/panel/panelsArt/time/stars/star" + s);
+		}
+
+		// The win window's three stars, hidden until won, on the object that receives their flight's animation events.
+		static void WinnerStars(GameObject window)
+		{
+			var stars = Make(window, "window/content/up/Stars");
+			stars.AddComponent<UIAnimEvents>();
+			for (int s = 1; s <= 3; s++) Child(stars, "0" + s).SetActive(false);
 		}
 
 		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }

@@ -209,7 +209,8 @@ namespace UnityEngine
 
 	public sealed class AudioClip : Object
 	{
-		public float length;
+		// A blank clip (the sounds are art, missing here) lasts one second, as the Animator's states do.
+		public float length = 1f;
 		public bool isReadyToPlay = true;
 	}
 

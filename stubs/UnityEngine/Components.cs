@@ -53,15 +53,18 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, time;
 		public bool loop, mute, playOnAwake = true, ignoreListenerPause;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null; time = 0; }
+		bool playing;
+		float started;
+		// A clip that isn't looped stops when its length has passed, in real time as sound runs.
+		public bool isPlaying { get { return playing && clip != null && (loop || Time.realtimeSinceStartup - started < clip.length); } }
+		public void Play() { playing = clip != null; time = 0; started = Time.realtimeSinceStartup; }
 		public void Play(ulong delay) { Play(); }
 		public void PlayDelayed(float delay) { Play(); }
 		public void PlayOneShot(AudioClip c) { }
 		public void PlayOneShot(AudioClip c, float volumeScale) { }
-		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
-		public void UnPause() { isPlaying = clip != null; }
+		public void Stop() { playing = false; }
+		public void Pause() { playing = false; }
+		public void UnPause() { playing = clip != null; }
 	}
 
 	public struct AnimatorStateInfo

@@ -8,7 +8,7 @@ namespace Game.Tests
 		const string Food = "click Level/Buildings/FOOD/_colliders/c0";
 
 		// From the start to the running level: the difficulty, map, level 1, its intro skipped, loading, the briefing's Ok.
-		static Play Level(out string shown)
+		internal static Play Level(out string shown)
 		{
 			var play = new Play("GameModes.showLogo=false");
 			shown = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
