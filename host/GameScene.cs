@@ -23,6 +23,8 @@ namespace Host
 		// Controllers that share another's object: the profile's save (UserSettings' object tree) holds the HUD's
 		// difficulty, which a new game resets with the rest of the progress.
 		static readonly Dictionary<string, string> sharing = new Dictionary<string, string> { { "UserSettings", "iUI" } };
+		// Controllers on the main camera: they draw after it renders (OnPostRender) and take its shots.
+		static readonly string[] onCamera = { "GLPath", "lines" };
 		// The screens, whose first child SceneController shows and hides; they start hidden.
 		static readonly string[] screens = { "MenuController", "MapController", "LoadingController", "IntroController", "VideoController",
 			"LogoController", "CEController", "MoreGamesController", "ShopController", "SurveyController", "MGController" };
@@ -72,6 +74,7 @@ namespace Host
 				{
 					string with;
 					if (sharing.TryGetValue(type.Name, out with)) { Inspector(made[with].AddComponent(type)); continue; }
+					if (onCamera.Contains(type.Name)) { Inspector(cam.AddComponent(type)); continue; }
 					var go = made[type.Name] = new GameObject(type.Name, typeof(RectTransform));
 					string parent;
 					if (parents.TryGetValue(type.Name, out parent))
@@ -80,6 +83,7 @@ namespace Host
 					if (typeof(ui_window).IsAssignableFrom(type)) Child(go, "window").SetActive(false);
 					else Child(go, "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
+					if (type == typeof(MenuController)) Logo(go);
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
@@ -87,6 +91,8 @@ namespace Host
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
+				// The designers' bake tool, on an object of its own (not a controller: nothing looks it up).
+				new GameObject("BG2Tex").AddComponent<BG2Tex>();
 				foreach (var s in sceneValues.Concat(settings)) Set(s);
 			}
 			finally { Engine.EndLoad(); }
@@ -141,6 +147,12 @@ namespace Host
 			for (int b = 1; b <= 2; b++) Make(art, "ScrollView/content/buttonsMG/btn_" + b).AddComponent<UnityEngine.EventSystems.EventTrigger>();
 		}
 		static Transform[] mapPages;
+
+		// The menu's logo, a sprite of blank art (BG2Tex bakes it).
+		static void Logo(GameObject menu)
+		{
+			Make(menu, "back/art/logo").AddComponent<SpriteRenderer>().sprite = (Sprite)Resources.Load("Art/MenuController/logo", typeof(Sprite));
+		}
 
 		// The extras window: the pages that its code fills with pictures, the frame of the full-size view, the guide's list.
 		static void Extras(GameObject window)

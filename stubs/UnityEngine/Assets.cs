@@ -83,12 +83,14 @@ namespace UnityEngine
 				using (var bmp = new System.Drawing.Bitmap(ms))
 				{
 					Resize(bmp.Width, bmp.Height);
-					for (int y = 0; y < bmp.Height; y++)
-						for (int x = 0; x < bmp.Width; x++)
-						{
-							var p = bmp.GetPixel(x, bmp.Height - 1 - y);
-							pixels[y * width + x] = new Color32(p.R, p.G, p.B, p.A);
-						}
+					// The image's rows as 32-bit BGRA, top row first (read at once: a background has two million pixels).
+					var bits = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+					var raw = new byte[bits.Stride * height];
+					System.Runtime.InteropServices.Marshal.Copy(bits.Scan0, raw, 0, raw.Length);
+					bmp.UnlockBits(bits);
+					for (int y = 0; y < height; y++)
+						for (int x = 0, o = (height - 1 - y) * bits.Stride; x < width; x++, o += 4)
+							pixels[y * width + x] = new Color32(raw[o + 2], raw[o + 1], raw[o], raw[o + 3]);
 				}
 				return true;
 			}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: it keeps the scene's objects and runs one frame per call as
-// Unity orders it (Awake/OnEnable, Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame destroy).
+// Unity orders it (Awake/OnEnable, Start, Update, coroutines, LateUpdate, OnPostRender, OnGUI, end-of-frame destroy).
 // Only the host and the tests call Engine.
 using System;
 using System.Collections;
@@ -200,6 +200,9 @@ namespace UnityEngine
 			}
 			foreach (var b in behaviours.ToArray())
 				if (Live(b) && b.enabled && b.started) Call(b, "LateUpdate", null, false);
+			// Each enabled camera renders (nothing is drawn); the scripts on its object get OnPostRender.
+			foreach (var b in behaviours.ToArray())
+				if (Live(b) && b.enabled && b.go.components.Any(c => c is Camera cam && !cam.destroyed && cam.enabled)) Call(b, "OnPostRender", null, false);
 			GUI.BeginPass();
 			foreach (var b in behaviours.ToArray())
 				if (Live(b) && b.enabled) Call(b, "OnGUI", null, false);

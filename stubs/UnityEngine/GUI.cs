@@ -153,13 +153,15 @@ namespace UnityEngine
 		}
 	}
 
-	// Graphics.Blit copies the source's pixels, scaled, into the target; the material's shader is not run.
+	// Graphics.Blit copies the source's pixels, scaled, into the target, which becomes the active one; the material's
+	// shader is not run.
 	public static class Graphics
 	{
 		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
 		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
+			RenderTexture.active = dest;
 			Texture2D src = source as Texture2D ?? (source as RenderTexture)?.pixels;
 			Texture2D dst = dest != null ? dest.pixels : null;
 			if (src == null || dst == null) return;
