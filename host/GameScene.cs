@@ -19,6 +19,7 @@ namespace Host
 		static readonly Dictionary<string, string> parents = new Dictionary<string, string>
 		{
 			{ "Dialogue", "iUI/root" },
+			{ "Inventory", "iUI/root" },
 		};
 		// Controllers that share another's object: the profile's save (UserSettings' object tree) holds the HUD's
 		// difficulty, which a new game resets with the rest of the progress.

@@ -183,7 +183,8 @@ namespace UnityEngine
 				{
 					var g = Prefab(Path.GetFileName(path));
 					// A prefab file lists its parts, one a line: "Component" on the root, "child/path: Component" or
-					// "child/path:" below it; an empty file is a blank prefab. The asset stays apart from the scene:
+					// "child/path:" below it, "child/path: inactive" for a part saved switched off; an empty file is a
+					// blank prefab. The asset stays apart from the scene:
 					// its components never wake, its clones' do.
 					foreach (var line in System.IO.File.ReadAllLines(file + ".prefab"))
 					{
@@ -198,6 +199,7 @@ namespace UnityEngine
 								t = c;
 							}
 						l = l.Substring(colon + 1).Trim();
+						if (l == "inactive") { t.gameObject.activeSelfField = false; continue; }
 						var kind = l == "" ? null : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(l) ?? a.GetType("UnityEngine." + l)).FirstOrDefault(x => x != null);
 						if (kind == null) continue;
 						var part = (Component)Activator.CreateInstance(kind, true);
