@@ -87,9 +87,16 @@ namespace Host
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
+				Manager((GameController)made["GameController"].GetComponent(typeof(GameController)));
 				foreach (var s in sceneValues.Concat(settings)) Set(s);
 			}
 			finally { Engine.EndLoad(); }
+		}
+
+		// The level scripts of the chapter: the scene's EL8Manager, which GameController's inspector field gameManager holds.
+		static void Manager(GameController gc)
+		{
+			gc.gameManager = new GameObject("EL8Manager").AddComponent<EL8Manager>();
 		}
 
 		// The references a controller's inspector holds: its art (blank, as art is missing here; no movie is shipped) and its prefabs,

@@ -1,0 +1,166 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Level scripts: action triggers, the manipulator's auto-commands, moving buildings, EL8Manager's per-level scripts
+	// and the l*_* components, each in the level that holds it (el8level15, 31..38, 54), played from the map.
+	public class LevelScriptTests
+	{
+		static Play Level(int n, out string shown)
+		{
+			var play = new Play("GameModes.showLogo=false");
+			shown = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
+				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 60",
+				"click MapController/back/art/locations/page" + (n - 1) / 10 + "/buttons/btn_" + n, "frames 20", "call IntroController.btnSkip", "frames 80",
+				"call windowBriffing.Ok", "frames 20");
+			return play;
+		}
+
+		static BuildingComponent B(string name, int i = 0) { return BuildingsController.instance.GetBuilding(name, i); }
+
+		// el8level32: the elevator's repair fires a trigger that removes the blocker, whose removal unlocks the second farm;
+		// at level 1 the elevator's auto-command raises the farm every few seconds, and the farm's level 2 sets the elevator's.
+		[Fact]
+		public void TriggersAndTheElevatorsAutoCommandsPlayTheLevel()
+		{
+			string shown;
+			var play = Level(32, out shown);
+			Assert.True(B("Farm", 1).Blocked);
+			string opened = play.Run("click Level/Buildings/l32_elevator/_colliders/c0", "frames 100", "show Level/Buildings/woodblock");
+			Assert.Contains("nothing at Level/Buildings/woodblock", opened);
+			Assert.False(B("Farm", 1).Blocked);
+			Assert.Equal(0, B("Farm").Level);
+			play.Run("frames 200");
+			Assert.Equal(1, B("Farm").Level);
+			string won = play.Run("frames 200", "show windowWinner/window");
+			Assert.Equal(2, B("l32_elevator").Level);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + opened + won);
+		}
+
+		// el8level31: a watcher walks its round of points; while a worker is at the fawn's spot it stands frozen, then walks on.
+		[Fact]
+		public void WatchersWalkTheirRoundAndStandStillWhileTheSpotIsWorked()
+		{
+			string shown;
+			var play = Level(31, out shown);
+			var watcher = B("l17_goblinwatcher");
+			Vector2 from = watcher.Pos;
+			string party = play.Run("frames 20", "show Level/Buildings/l17_goblinparty");
+			Assert.NotEqual(from, watcher.Pos);
+			Assert.Contains("/Level/Buildings/l17_goblinparty/cloud/back/text: Hey, more cake!", party);
+			play.Run("click Level/Buildings/l17_fawnspot/_colliders/c0");
+			Vector2 frozen = watcher.Pos;
+			play.Run("frames 40");
+			Assert.True(((MovingUnit)watcher.GetComponent(typeof(MovingUnit))).Freeze);
+			Assert.Equal(frozen, watcher.Pos);
+			string on = play.Run("frames 80");
+			Assert.Equal(1, B("l17_fawnspot").Level);
+			Assert.NotEqual(frozen, watcher.Pos);
+			Assert.DoesNotContain("Exception", shown + party + on);
+		}
+
+		// el8level15: the scene's EL8Manager holds the win back; the giant's auto-command only counts, his throw lowers the farm
+		// a moment later, and his defeat releases the win.
+		[Fact]
+		public void TheGiantsThrowLowersTheFarmAndHisDefeatReleasesTheWin()
+		{
+			string shown;
+			var play = Level(15, out shown);
+			Assert.True(GameController.instance.delayedWin);
+			play.Run("frames 95");
+			Assert.Equal(1, B("Farm").Level);
+			play.Run("frames 40");
+			Assert.Equal(0, B("Farm").Level);
+			string won = play.Run("click Level/Buildings/l15_boss/_colliders/c0", "frames 200", "show windowWinner/window");
+			Assert.Equal(1, B("l15_boss").Level);
+			Assert.False(GameController.instance.delayedWin);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level35: the monster's auto-command only counts; its throw raises the rubble two seconds later.
+		[Fact]
+		public void TheMonstersThrowRaisesTheRubble()
+		{
+			string shown;
+			var play = Level(35, out shown);
+			play.Run("frames 80");
+			Assert.Equal(0, B("l35_rubble").Level);
+			play.Run("frames 60");
+			Assert.Equal(1, B("l35_rubble").Level);
+			string won = play.Run("click Level/Buildings/l35_monster/_colliders/c0", "frames 200", "show windowWinner/window");
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level38: every 30 s the ogre freezes the units near him and makes the listed buildings refuse clicks for 5 s.
+		[Fact]
+		public void TheOgreFreezesTheWorkersAndLocksTheFoodForFiveSeconds()
+		{
+			string shown;
+			var play = Level(38, out shown);
+			var worker = UnitsController.instance.AllUnits[0];
+			string locked = play.Run("frames 640", "click Level/Buildings/FOOD/_colliders/c0", "show iUI");
+			Assert.True(worker.Freeze);
+			Assert.False(B("FOOD").building.LevelParams[0].Interactible);
+			Assert.Contains("workers: 1/1", locked);
+			string freed = play.Run("frames 120", "click Level/Buildings/FOOD/_colliders/c0", "show iUI");
+			Assert.False(worker.Freeze);
+			Assert.Contains("workers: 0/1", freed);
+			Assert.DoesNotContain("Exception", shown + locked + freed);
+		}
+
+		// el8level33: the troll walks his loop, blocks the altar by his stop, and falls into the pit once it is dug.
+		[Fact]
+		public void TheTrollBlocksTheAltarAndFallsIntoThePit()
+		{
+			string shown;
+			var play = Level(33, out shown);
+			play.Run("click Level/Buildings/l26_hole/_colliders/c0", "frames 160");
+			Assert.True(B("ResGen").Blocked);
+			play.Run("click Level/Buildings/l26_hole/_colliders/c0", "frames 180");
+			Assert.Equal(2, B("l26_hole").Level);
+			Assert.False(B("ResGen").Blocked);
+			string won = play.Run("frames 300", "show windowWinner/window");
+			var troll = (UnitComponent)B("l26_miniboss");
+			Assert.Equal("Death", troll.CurrentState);
+			Assert.Equal(2, troll.Level);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level54: the boss sets the laboratory by each stop of his loop back to level 0.
+		[Fact]
+		public void TheBossBreaksTheLaboratoriesByHisStops()
+		{
+			string shown;
+			var play = Level(54, out shown);
+			Assert.Equal(0, B("Laboratory", 0).Level);
+			Assert.Equal(1, B("Laboratory", 1).Level);
+			string later = play.Run("frames 400");
+			Assert.Equal(0, B("Laboratory", 1).Level);
+			Assert.Equal(1, B("Laboratory", 2).Level);
+			Assert.DoesNotContain("Exception", shown + later);
+		}
+
+		// el8level36: a freed fawn and a fed sheep walk where their next level sends them; a built bookshelf opens its page.
+		[Fact]
+		public void TheFawnAndTheSheepWalkOffAndTheBookshelfOpensItsPage()
+		{
+			string shown;
+			var play = Level(36, out shown);
+			play.Run("click Level/Buildings/l15_fawn/_colliders/c0", "frames 100");
+			var fawn = (UnitComponent)B("l15_fawn");
+			Assert.Equal(6, fawn.ConnectedPoint.Index);
+			Assert.Equal("Idle", fawn.CurrentState);
+			string page = play.Run("click Level/Buildings/l7_bookshelf/_colliders/c0", "frames 120", "show iUI/root/UI");
+			Assert.Contains("/iUI/root/UI/text/back/txt: An old book tells of the fawn who lived by the river.", page);
+			string won = play.Run("click Level/Buildings/l14_sheep/_colliders/c0", "frames 200", "show windowWinner/window");
+			Assert.Equal(5, B("l14_sheep").ConnectedPoint.Index);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + page + won);
+		}
+	}
+}
