@@ -162,5 +162,28 @@ namespace Game.Tests
 			Assert.Contains("windowWinner/window: active", won);
 			Assert.DoesNotContain("Exception", shown + page + won);
 		}
+
+		// el8level37: the golem picks up the bowl and brings it to the flower's place, where it pours, is dropped, and the
+		// flower grows to level 2 a second later.
+		[Fact]
+		public void TheGolemBringsTheBowlAndTheFlowerGrows()
+		{
+			string shown;
+			var play = Level(37, out shown);
+			var golem = (Golem)UnitsController.instance.GetAllUnits(UnitType.golem)[0];
+			play.Run("click Level/Buildings/l4_bowl/_colliders/c0", "frames 100");
+			Assert.Equal(B("l4_bowl"), golem.Pickup);
+			var bowl = golem.Pickup;
+			play.Run("click Level/Buildings/l4_bowlplace/_colliders/c0", "frames 40");
+			var place = B("l4_bowlplace");
+			Assert.Null(golem.Pickup);
+			Assert.Equal(place.ConnectedPoint, bowl.ConnectedPoint);
+			Assert.True(((Animator)bowl.GetComponentInChildren(typeof(Animator))).GetCurrentAnimatorStateInfo(0).IsName("pouring"));
+			Assert.False(place.Colliders[1].gameObject.activeSelf);
+			string won = play.Run("frames 200", "show windowWinner/window");
+			Assert.Equal(2, place.Level);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
 	}
 }
