@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Heroes, their homes, the golem, the bosses and the scripted units, each in its own level (el8level3, 11-15),
+	// Heroes, their homes, the golem, the bosses and the scripted units, each in its own level (el8level3, 11-14, 16),
 	// opened on the map as a win of the level before would open it.
 	public class HeroTests
 	{
@@ -127,7 +127,7 @@ namespace Game.Tests
 		[Fact]
 		public void ScriptedUnitsWalkWhereTheLevelSendsThemAndTheWagonTravelsOnceRepaired()
 		{
-			var play = Level(15);
+			var play = Level(16);
 			var walkers = BuildingsController.instance.Buildings.OfType<UnitComponent>().Where(u => !(u is NeutralWagon)).ToArray();
 			Assert.Equal(11, walkers.Length);
 			Assert.All(walkers, u => Assert.Equal(u.building.LevelParams[0].Goto, u.ConnectedPoint.Index));

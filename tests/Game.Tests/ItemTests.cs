@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Level 22: a chest that gives items, a gate that needs one, a recipe to craft and Tillian's house.
+	// Level 25: a chest that gives items, a gate that needs one, a recipe to craft and Tillian's house.
 	public class ItemTests
 	{
 		const string Chest = "click Level/Buildings/l22_chest/_colliders/c0", Gate = "click Level/Buildings/l22_gate/_colliders/c0",
@@ -12,7 +12,7 @@ namespace Game.Tests
 		public void AGivenItemFliesToTheInventoryAndOpensTheGateThatNeedsIt()
 		{
 			string shown;
-			var play = BonusTests.Open(22, out shown);
+			var play = BonusTests.Open(25, out shown);
 			string refused = play.Run(Gate, "show InfoPanel");
 			Assert.Contains("/InfoPanel/Header: An item is needed:", refused);
 			string panel = play.Run(Chest, "show iUI/root/UIPanel/btn1", "show iUI/root/UIPanel/btn2");
@@ -30,7 +30,7 @@ namespace Game.Tests
 		public void APartCollectedFromADropCompletesTheRecipeThatIsCraftedIntoTheInventory()
 		{
 			string shown;
-			var play = BonusTests.Open(22, out shown);
+			var play = BonusTests.Open(25, out shown);
 			string combo = play.Run("call MultyItemPanel.ShowInfo iUI/root/MultyItemPanel/multyItem(Clone)", "show iUI/root/inventory/InfoItemCrafted");
 			Assert.Contains("InfoItemCrafted/txt: Collect all the partsAmulet", combo);
 			play.Run("call craftingItem.OnClick", "frames 60");
@@ -47,7 +47,7 @@ namespace Game.Tests
 		public void TillianHouseCraftsItsRecipeOnceRepaired()
 		{
 			string shown;
-			var play = BonusTests.Open(22, out shown);
+			var play = BonusTests.Open(25, out shown);
 			string repairing = play.Run(House, "show Level/Buildings/l22_alchemy/UI");
 			Assert.Contains("l22_alchemy/UI: inactive", repairing);
 			string open = play.Run("frames 150", "click Level/Background", House, "show Level/Buildings/l22_alchemy/UI");
