@@ -83,7 +83,8 @@ namespace Host
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
-					if (type == typeof(iUI)) UIPanel(go);
+					if (type == typeof(iUI)) { UIPanel(go); TutorialHint(go); }
+					if (type == typeof(Dialogue)) DialogueFrame(go);
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
 				}
@@ -172,6 +173,29 @@ namespace Host
 				button.AddComponent<BoxCollider>();
 				foreach (var n in new[] { "hl", "inactive" }) Child(button, n).AddComponent<UnityEngine.UI.Image>();
 			}
+		}
+
+		// The tutorial's hint window: its text and its "click" line; hidden until a hint shows.
+		static void TutorialHint(GameObject ui)
+		{
+			var hint = Make(ui, "root/Tutorial/root");
+			Make(hint, "window/text").AddComponent<UnityEngine.UI.Text>();
+			Make(hint, "window/click");
+			hint.SetActive(false);
+		}
+
+		// The dialogue's frame: its text, the speakers' places, the cloud, the portrait's image and the background;
+		// hidden until a dialogue shows.
+		static void DialogueFrame(GameObject dialogue)
+		{
+			var frame = Make(dialogue, "root/frame");
+			frame.AddComponent<CanvasGroup>();
+			Make(frame, "text").AddComponent<UnityEngine.UI.Text>();
+			foreach (var n in new[] { "avatar1", "avatar2", "cloud" }) Make(frame, n);
+			Make(frame, "avatar_rt").AddComponent<UnityEngine.UI.RawImage>();
+			Make(frame, "back/back").AddComponent<UnityEngine.UI.Image>();
+			frame.SetActive(false);
+			frame.transform.parent.gameObject.SetActive(false);
 		}
 
 		static GameObject Child(Transform parent, string name) { return Child(parent.gameObject, name); }

@@ -10,6 +10,7 @@ public class windowTutorialBrif : ui_window
 
     public override void Awake()
     {
+        base.Awake();
         instance = this;
     }
 
