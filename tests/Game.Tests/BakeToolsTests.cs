@@ -118,7 +118,7 @@ namespace Game.Tests
 			Assert.False(Directory.Exists(Streaming("Layouts")));
 		}
 
-		// A level whose background is already baked: the load paints no road, and the editor's lines draw its six roads;
+		// A level whose background is already baked: the load paints no road, and the editor's lines draw its eight roads;
 		// the shot is the camera's size.
 		[Fact]
 		public void LinesDrawTheRoadsOfABakedLevelAndTakeItsShot()
@@ -127,7 +127,7 @@ namespace Game.Tests
 			File.Copy(Streaming("Backgrounds/el8level1.jpg"), Streaming("Backgrounds/bg/el8level1.jpg"));
 			Editor(play);
 			play.Run("gui EditWayPoints", "frames 1");
-			Assert.Equal(6, WayPointsController.instance.roadPath.Length);
+			Assert.Equal(8, WayPointsController.instance.roadPath.Length);
 			string shot = Path.Combine(assets, "shot.jpg");
 			Assert.DoesNotContain("Exception", play.Run("call lines.TakeScreenshot " + shot, "frames 1"));
 			Image(shot, 1024, 768);
