@@ -39,8 +39,8 @@ public struct sharinginfoType {
         public bool no_access;
 }
 /// <summary>
-/// Field names match the JSON keys, as JsonUtility maps by name; tag is a plain field and will not
-/// pick up a key with a leading dot.
+/// Field names match the JSON keys, as LitJson maps by name; tag takes the ".tag" key, renamed where
+/// the cloud listing is read.
 /// </summary>
 [Serializable]
 public struct folderType{

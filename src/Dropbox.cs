@@ -812,7 +812,7 @@ public partial class Dropbox : MonoBehaviour
 			if (f != null)
 				f (false);
 		} else {
-			filescloud = JsonMapper.ToObject<foldersType> (www.text);
+			filescloud = JsonMapper.ToObject<foldersType> (www.text.Replace ("\".tag\"", "\"tag\""));
 			if (f != null)
 				f (true);
 			// Only the first page of a recursive listing is compared; entries on later pages are

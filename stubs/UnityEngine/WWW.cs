@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine's WWW: reads file:// URLs and local paths for real, and sends HTTP for real.
+// Stand-in for the Unity engine's WWW: reads file:// URLs and local paths for real, and sends HTTP for real, in
+// the background as Unity does (a coroutine that yields the WWW waits for isDone; since frames here take no real
+// time, a look at isDone gives a request in flight up to one frame's time, 1/60 s, to finish).
 // A host name listed in WWW.hosts (or in the environment variable WWW_HOSTS, "name=http://127.0.0.1:port,...")
 // is sent to that address on this machine instead.
 using System;
@@ -13,7 +15,8 @@ namespace UnityEngine
 		public static readonly Dictionary<string, string> hosts = new Dictionary<string, string>();
 		static bool envRead;
 		public string url { get; private set; }
-		public bool isDone { get; private set; }
+		readonly System.Threading.ManualResetEventSlim done = new System.Threading.ManualResetEventSlim();
+		public bool isDone { get { return done.Wait(16); } }
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; private set; }
@@ -26,9 +29,19 @@ namespace UnityEngine
 		{
 			this.url = url;
 			responseHeaders = new Dictionary<string, string>();
+			if (url.StartsWith("http://") || url.StartsWith("https://"))
+			{
+				string to = Redirect(url);
+				new System.Threading.Thread(() => Load(to, postData, headers)) { IsBackground = true }.Start();
+			}
+			else Load(url, postData, headers);
+		}
+
+		void Load(string address, byte[] postData, Dictionary<string, string> headers)
+		{
 			try
 			{
-				if (url.StartsWith("http://") || url.StartsWith("https://")) Send(url, postData, headers);
+				if (url.StartsWith("http://") || url.StartsWith("https://")) Send(address, postData, headers);
 				else bytes = File.ReadAllBytes(url.StartsWith("file://") ? Uri.UnescapeDataString(url.Substring(7)) : url);
 			}
 			catch (WebException e)
@@ -37,7 +50,7 @@ namespace UnityEngine
 				if (e.Response != null) Read(e.Response);
 			}
 			catch (Exception e) { error = e.Message; bytes = new byte[0]; }
-			isDone = true;
+			done.Set();
 		}
 
 		static string Redirect(string url)
@@ -58,7 +71,8 @@ namespace UnityEngine
 
 		void Send(string address, byte[] postData, Dictionary<string, string> headers)
 		{
-			var req = (HttpWebRequest)WebRequest.Create(Redirect(address));
+			var req = (HttpWebRequest)WebRequest.Create(address);
+			req.ServicePoint.ConnectionLimit = 64; // Unity does not queue a host's requests two at a time
 			req.Method = postData != null ? "POST" : "GET";
 			if (headers != null)
 				foreach (var h in headers)
@@ -77,6 +91,7 @@ namespace UnityEngine
 		void Read(WebResponse resp)
 		{
 			foreach (string k in resp.Headers.AllKeys) responseHeaders[k.ToUpperInvariant()] = resp.Headers[k];
+			if (resp is HttpWebResponse h) responseHeaders["STATUS"] = "HTTP/" + h.ProtocolVersion + " " + (int)h.StatusCode + " " + h.StatusDescription;
 			using (var s = resp.GetResponseStream())
 			using (var ms = new MemoryStream()) { s.CopyTo(ms); bytes = ms.ToArray(); }
 		}
