@@ -90,7 +90,7 @@ namespace Host
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
-					if (type == typeof(iUI)) { UIPanel(go); Bonuses(go); InventoryPanel(go); Objectives(go); TutorialHint(go); }
+					if (type == typeof(iUI)) { UIPanel(go); Make(go, "root/ceItems"); Bonuses(go); InventoryPanel(go); Objectives(go); TutorialHint(go); }
 					if (type == typeof(windowTableOfRecords)) Make(go, "window/content/up/UserList");
 					if (type == typeof(windowWinner)) WinnerStars(go);
 					if (type == typeof(Dialogue)) DialogueFrame(go);

@@ -786,6 +786,7 @@ public class MapController : MonoBehaviour {
 	}
 	public virtual void ShowInfo(GameObject ob) {
 		int n = int.Parse(ob.name.Substring(ob.name.IndexOf("_")+1));
+		int i = n-1;
 		// Level numbers above 50 are displayed as 1–10 in the tooltip.
 		if(n>50)n-=50;
 		
@@ -805,7 +806,7 @@ public class MapController : MonoBehaviour {
 		
 		Text capOut = (Text)infoPanel.GetChild(0).GetComponent(typeof(Text));
 		
-		capOut.text = LanguageManager_js.GetText("Map.playlevel")+n+"\n"+LanguageManager_js.GetText("Map.score")+Locations[n-1].score+"\n"+LanguageManager_js.GetText("Map.developerscore")+Locations[n-1].developerscore;
+		capOut.text = LanguageManager_js.GetText("Map.playlevel")+n+"\n"+LanguageManager_js.GetText("Map.score")+Locations[i].score+"\n"+LanguageManager_js.GetText("Map.developerscore")+Locations[i].developerscore;
 		
 		infoPanel.gameObject.SetActive(true);
 	}
