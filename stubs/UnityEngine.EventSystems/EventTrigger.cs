@@ -1,7 +1,7 @@
-// Stand-in for Unity's UnityEngine.EventSystems: EventTrigger (its entries, in the Unity 4 `delegates` list
-// and the later `triggers`), EventTriggerType and BaseEventData. No event system casts rays here: the mouse
-// messages the host sends for a click on the object (OnMouseEnter/Exit/Down/Up/UpAsButton) fire the
-// trigger's entries of the matching pointer event, as the event system would for a pointer on it.
+// Stand-in for Unity's UnityEngine.EventSystems: EventTrigger (its entries, in the Unity 4 `delegates` list),
+// EventTriggerType and BaseEventData. No event system casts rays here: the mouse messages the host sends for a
+// click on the object (OnMouseEnter/Down/Up/UpAsButton) fire the trigger's entries of the matching pointer
+// event, as the event system would for a pointer on it.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -21,7 +21,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public List<Entry> delegates = new List<Entry>();
-		public List<Entry> triggers { get { return delegates; } set { delegates = value; } }
 
 		// Calls every entry for that event, as the event system does when the pointer acts on this object.
 		public void Fire(EventTriggerType id, BaseEventData data)
@@ -32,7 +31,6 @@ namespace UnityEngine.EventSystems
 		}
 		BaseEventData Data() { return new BaseEventData(); }
 		void OnMouseEnter() { Fire(EventTriggerType.PointerEnter, Data()); }
-		void OnMouseExit() { Fire(EventTriggerType.PointerExit, Data()); }
 		void OnMouseDown() { Fire(EventTriggerType.PointerDown, Data()); }
 		void OnMouseUp() { Fire(EventTriggerType.PointerUp, Data()); }
 		void OnMouseUpAsButton() { Fire(EventTriggerType.PointerClick, Data()); }

@@ -11,11 +11,9 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public enum FillMethod { Vertical, Radial360 }
 
 		public Sprite sprite;
-		public Type type = Type.Simple;
 		public FillMethod fillMethod = FillMethod.Radial360;
 		public int fillOrigin;
 		public bool fillClockwise = true;

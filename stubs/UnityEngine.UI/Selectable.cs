@@ -81,8 +81,6 @@ namespace UnityEngine.UI
 		public readonly SliderEvent onValueChanged = new SliderEvent();
 		float _min, _max = 1f, _value;
 
-		public float minValue { get { return _min; } set { _min = value; Set(_value); } }
-		public float maxValue { get { return _max; } set { _max = value; Set(_value); } }
 		public float value { get { return _value; } set { Set(value); } }
 		void Set(float v)
 		{

@@ -3,20 +3,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FilterMode { Point, Bilinear }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode;
 	}
 
 	public class Texture2D : Texture
@@ -30,7 +27,6 @@ namespace UnityEngine
 			base.width = width; base.height = height; this.format = format;
 			pixels = new Color[width * height];
 		}
-		internal Texture2D() : this(2, 2) { }
 
 		public Color GetPixel(int x, int y)
 		{
@@ -40,22 +36,11 @@ namespace UnityEngine
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public Color[] GetPixels(int x, int y, int w, int h)
-		{
-			var r = new Color[w * h];
-			for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) r[j * w + i] = GetPixel(x + i, y + j);
-			return r;
-		}
 		public void SetPixels(Color[] colors)
 		{
 			if (colors.Length != pixels.Length) throw new ArgumentException("Texture2D.SetPixels: size of data is wrong");
 			colors.CopyTo(pixels, 0);
 		}
-		public void SetPixels(int x, int y, int w, int h, Color[] colors)
-		{
-			for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
-		}
-		public Color32[] GetPixels32() { return pixels.Select(c => (Color32)c).ToArray(); }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public bool Resize(int w, int h)
@@ -63,7 +48,6 @@ namespace UnityEngine
 			width = w; height = h; pixels = new Color[w * h];
 			return true;
 		}
-		public bool Resize(int w, int h, TextureFormat f, bool mipmap) { format = f; return Resize(w, h); }
 
 		// Reads pixels from the active render target; nothing is drawn here, so they are the target's own pixels.
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { ReadPixels(source, destX, destY); }
@@ -111,7 +95,6 @@ namespace UnityEngine
 		}
 		public byte[] EncodeToPNG() { return Encode(System.Drawing.Imaging.ImageFormat.Png); }
 		public byte[] EncodeToJPG() { return Encode(System.Drawing.Imaging.ImageFormat.Jpeg); }
-		public byte[] EncodeToJPG(int quality) { return EncodeToJPG(); }
 	}
 
 	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
@@ -130,7 +113,6 @@ namespace UnityEngine
 			pixels = new Texture2D(width, height);
 		}
 		public bool Create() { return true; }
-		public void Release() { }
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
 		public static void ReleaseTemporary(RenderTexture t) { }
 	}
@@ -139,11 +121,9 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
-		internal Sprite() : this(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f), 100f) { }
 		Sprite(Texture2D t, Rect r, Vector2 p, float ppu) { texture = t; rect = r; pivot = p; pixelsPerUnit = ppu; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
@@ -163,18 +143,14 @@ namespace UnityEngine
 		public Shader shader;
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(string contents) { shader = Shader.Find(contents); }
-		public Material(Material source) { shader = source.shader; props = new Dictionary<string, object>(source.props); }
 		internal Material() { }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return Get("_MainTex_ST_offset", Vector2.zero); } set { props["_MainTex_ST_offset"] = value; } }
-		public Vector2 mainTextureScale { get { return Get("_MainTex_ST_scale", Vector2.one); } set { props["_MainTex_ST_scale"] = value; } }
 		public bool HasProperty(string name) { return props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
 		T Get<T>(string key, T def) { object v; return props.TryGetValue(key, out v) ? (T)v : def; }
 		public void SetColor(string name, Color c) { props[name] = c; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float v) { props[name] = v; }
-		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetVector(string name, Vector4 v) { props[name] = v; }
 		public void SetTexture(string name, Texture t) { props[name] = t; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
@@ -183,13 +159,7 @@ namespace UnityEngine
 		public bool SetPass(int pass) { return true; }
 	}
 
-	public sealed class MaterialPropertyBlock
-	{
-		internal readonly Dictionary<string, object> props = new Dictionary<string, object>();
-		public void SetFloat(string name, float v) { props[name] = v; }
-		public void SetColor(string name, Color c) { props[name] = c; }
-		public void SetTexture(string name, Texture t) { props[name] = t; }
-	}
+	public sealed class MaterialPropertyBlock { }
 
 	public sealed class Mesh : Object
 	{
@@ -205,7 +175,6 @@ namespace UnityEngine
 			bounds = new Bounds(vertices[0], Vector3.zero);
 			foreach (var v in vertices) bounds.Encapsulate(v);
 		}
-		public void RecalculateNormals() { }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
 	}
 
@@ -220,12 +189,9 @@ namespace UnityEngine
 	{
 		public bool isReadyToPlay = true;
 		public bool isPlaying { get; private set; }
-		public float duration = 0f;
-		public bool loop;
 		public AudioClip audioClip = new AudioClip();
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 
 	public sealed class Font : Object { }
@@ -233,7 +199,6 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
 	}
 
 	[Serializable]
@@ -243,7 +208,6 @@ namespace UnityEngine
 		// The inspector's curve, before keys are set: empty.
 		public AnimationCurve() : this(new Keyframe[0]) { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public int length { get { return keys.Length; } }
 		// A curve evaluated between its keys; flat outside them.
 		public float Evaluate(float t)
 		{

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's built-in components: renderers, AudioSource, Animator, legacy Animation,
-// ParticleSystem, colliders with Physics.RaycastAll, Camera (orthographic conversions) and Light.
+// ParticleSystem, colliders with Physics.RaycastAll and Camera (orthographic conversions).
 // They keep their state (what plays, for how long, what is set) and draw or sound nothing.
 using System;
 using System.Collections.Generic;
@@ -18,19 +18,15 @@ namespace UnityEngine
 			get { return _material ?? (_material = new Material(Shader.Find("Sprites/Default"))); }
 			set { _material = value; }
 		}
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
 		public Material[] sharedMaterials { get { return materials; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public void SetPropertyBlock(MaterialPropertyBlock block) { }
 	}
 
 	public sealed class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 		public override Bounds bounds
 		{
 			get
@@ -45,26 +41,21 @@ namespace UnityEngine
 	}
 	public sealed class MeshRenderer : Renderer { }
 	public sealed class SkinnedMeshRenderer : Renderer { }
-	public sealed class TextMesh : Component { public string text = ""; public Color color = Color.white; }
-	public sealed class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
+	public sealed class TextMesh : Component { public string text = ""; }
+	public sealed class MeshFilter : Component { public Mesh mesh = new Mesh(); }
 
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, time;
-		public bool loop, mute, playOnAwake = true, ignoreListenerPause;
+		public float volume = 1f, time;
+		public bool loop;
 		bool playing;
 		float started;
 		// A clip that isn't looped stops when its length has passed, in real time as sound runs.
 		public bool isPlaying { get { return playing && clip != null && (loop || Time.realtimeSinceStartup - started < clip.length); } }
 		public void Play() { playing = clip != null; time = 0; started = Time.realtimeSinceStartup; }
 		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float delay) { Play(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void UnPause() { playing = clip != null; }
 	}
 
 	public struct AnimatorStateInfo
@@ -72,8 +63,6 @@ namespace UnityEngine
 		internal string name;
 		internal float normalized;
 		public bool IsName(string n) { return name == n || (name != null && name.EndsWith("." + n)); }
-		public float normalizedTime { get { return normalized; } }
-		public float length { get { return 1f; } }
 	}
 
 	// An Animator keeps the state it was told to play and its parameters; each state "lasts" one second.
@@ -84,30 +73,20 @@ namespace UnityEngine
 		string state = "";
 		float started;
 		public float speed = 1f;
-		public object runtimeAnimatorController;
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; started = Time.time - normalizedTime; }
 		public void SetTrigger(string name) { triggers.Add(name); }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
 		public void SetBool(string name, bool v) { parameters[name] = v; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
-		public void SetInteger(string name, int v) { parameters[name] = v; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
-		public void SetFloat(string name, float v) { parameters[name] = v; }
-		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) ? (float)v : 0f; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			return new AnimatorStateInfo { name = state, normalized = (Time.time - started) * speed };
 		}
-		public void Rebind() { }
-		public void Update(float deltaTime) { }
 	}
 
 	public sealed class AnimationState
 	{
 		public string name;
-		public float time, length = 1f, speed = 1f;
+		public float time, length = 1f;
 	}
 
 	public sealed class Animation : Behaviour
@@ -118,27 +97,21 @@ namespace UnityEngine
 		{
 			get { AnimationState s; if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name }; return s; }
 		}
-		public bool Play() { isPlaying = true; return true; }
 		public bool Play(string name) { this[name].time = 0; isPlaying = true; return true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public sealed class ParticleSystem : Component
 	{
 		public struct Particle { public float size; public Vector3 position, velocity; }
-		public float startSize = 1f, startSpeed = 5f, gravityModifier, startLifetime = 5f;
+		public float startSize = 1f, startSpeed = 5f, gravityModifier;
 		public int maxParticles = 1000;
-		public bool loop = true;
 		public bool enableEmission = true;
 		public bool isPlaying { get; private set; }
 		public bool isPaused { get; private set; }
 		public void Play() { isPlaying = true; isPaused = false; }
-		public void Play(bool withChildren) { Play(); }
 		public void Pause(bool withChildren) { isPaused = isPlaying; isPlaying = false; }
 		public void Stop() { isPlaying = isPaused = false; }
 		public void Stop(bool withChildren) { Stop(); }
-		public void Clear() { }
-		public void Emit(int count) { }
 		public int GetParticles(Particle[] particles) { return 0; }
 		public void SetParticles(Particle[] particles, int size) { }
 	}
@@ -146,7 +119,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 	public sealed class BoxCollider : Collider
@@ -201,20 +173,17 @@ namespace UnityEngine
 		}
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Color = 2, SolidColor = 2, Depth = 3 }
 
 	// An orthographic camera's conversions between screen, viewport and world; Render draws nothing.
 	public sealed class Camera : Behaviour
 	{
 		static Camera _main;
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-		public Color backgroundColor = Color.black;
+		public float nearClipPlane = 0.3f;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
 		public RenderTexture targetTexture;
-		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main
 		{
@@ -254,6 +223,4 @@ namespace UnityEngine
 		}
 		public void Render() { }
 	}
-
-	public sealed class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }
 }

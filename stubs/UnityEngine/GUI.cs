@@ -7,8 +7,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { MiddleLeft }
+	public enum FontStyle { }
 
 	public class GUIStyleState { public Texture2D background; public Color textColor = Color.black; }
 
@@ -25,16 +25,14 @@ namespace UnityEngine
 
 	public sealed class GUISkin
 	{
-		public GUIStyle box = new GUIStyle(), button = new GUIStyle(), label = new GUIStyle(), textField = new GUIStyle();
+		public GUIStyle box = new GUIStyle(), button = new GUIStyle();
 	}
 
 	public sealed class GUILayoutOption { }
 
-	public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, Repaint = 7, Layout = 8 }
 	public sealed class Event
 	{
 		public static Event current = new Event();
-		public EventType type = EventType.Repaint;
 		// GUI space: the top-left origin, from the mouse position the host sets.
 		public Vector2 mousePosition { get { return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y); } }
 	}
@@ -61,9 +59,8 @@ namespace UnityEngine
 		public static readonly List<string> drawn = new List<string>();
 		public static bool clicked;
 		public static GUISkin skin = new GUISkin();
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static Color color = Color.white, backgroundColor = Color.white;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
-		public static bool enabled = true;
 
 		// The host's side: a click on the control with this text in the next OnGUI pass.
 		public static void Click(string text) { request = text; clicked = false; }
@@ -78,37 +75,27 @@ namespace UnityEngine
 			return true;
 		}
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return Hit(text); }
 	}
 
 	public static class GUILayout
 	{
 		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
 		public static Vector2 BeginScrollView(Vector2 scroll, params GUILayoutOption[] options) { return scroll; }
 		public static void EndScrollView() { }
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Label(Texture image, params GUILayoutOption[] options) { }
 		public static void Box(string text, params GUILayoutOption[] options) { }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Box(Texture image, params GUILayoutOption[] options) { }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Hit(text); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Hit(text); }
-		public static bool Button(Texture image, params GUILayoutOption[] options) { return GUI.Hit(image != null ? image.name : ""); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Hit(text) ? !value : value; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 		public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] options) { return value; }
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return Choice(selected, texts); }
@@ -122,7 +109,6 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color = Color.white;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 
@@ -139,7 +125,6 @@ namespace UnityEngine
 		public static void Color(Color c) { }
 		public static void Vertex3(float x, float y, float z) { }
 		public static void Vertex(Vector3 v) { }
-		public static void TexCoord2(float x, float y) { }
 		public static void MultiTexCoord(int unit, Vector3 v) { }
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
 		{
@@ -158,7 +143,6 @@ namespace UnityEngine
 	public static class Graphics
 	{
 		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
-		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
 			RenderTexture.active = dest;

@@ -34,13 +34,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return (object)o != null && o.alive; }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Cloner.Clone(original);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -72,7 +65,6 @@ namespace UnityEngine
 		string _tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		public GameObject(string name, params Type[] components) : this(name, System.Array.IndexOf(components, typeof(RectTransform)) >= 0)
 		{
@@ -99,8 +91,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public void SetActive(bool value)
 		{
@@ -144,16 +134,11 @@ namespace UnityEngine
 			foreach (var c in components) if (c.GetType().Name == type && !c.destroyed) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type type) { return transform.GetComponents(type); }
-		public T[] GetComponents<T>() { return transform.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 		public Component GetComponentInParent(Type type) { return transform.GetComponentInParent(type); }
 		public Component GetComponentInChildren(Type type) { return transform.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return transform.GetComponentsInChildren(type, includeInactive); }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -206,24 +191,14 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return (object)go != null ? go.name : base.name; } set { if ((object)go != null) go.name = value; else base.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool active { get { return go.active; } set { go.active = value; } }
 		public Renderer renderer { get { return go.renderer; } }
 		public Camera camera { get { return go.camera; } }
 		public ParticleSystem particleSystem { get { return go.particleSystem; } }
-		public AudioSource audio { get { return go.audio; } }
-		public Collider collider { get { return go.collider; } }
 
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(string type) { return go.GetComponent(type); }
-		public Component[] GetComponents(Type type)
-		{
-			var list = go.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToList();
-			var arr = System.Array.CreateInstance(type, list.Count);
-			for (int i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
-			return (Component[])arr;
-		}
 		public T[] GetComponents<T>() { return go.components.OfType<T>().Where(c => !((Object)(object)c).destroyed).ToArray(); }
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 		public Component GetComponentInChildren(Type type)
@@ -234,7 +209,6 @@ namespace UnityEngine
 		{
 			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
 			var list = new List<Component>();
@@ -249,16 +223,12 @@ namespace UnityEngine
 			list.AddRange(t.gameObject.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed));
 			foreach (Transform c in t.children) Collect(c, type, inactive, list);
 		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 		public Component GetComponentInParent(Type type)
 		{
 			for (Transform t = transform; t != null; t = t.parent)
 				foreach (var c in t.gameObject.components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 
 		internal override void DestroyNow()
 		{
@@ -316,12 +286,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 
 	// The blank scene: a lookup of a scene object or engine component that isn't there answers with a placeholder
 	// that is == null and false, yet works; the same lookup gives the same placeholder again.

@@ -62,7 +62,6 @@ namespace UnityEngine
 	public struct Resolution
 	{
 		public int width, height, refreshRate;
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
 	public static class Screen
@@ -81,7 +80,7 @@ namespace UnityEngine
 
 	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
 
 	public static class Application
 	{
@@ -110,11 +109,8 @@ namespace UnityEngine
 	{
 		public static TextWriter output = Console.Out;
 		public static void Log(object message) { output.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { output.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { output.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		// The exception and the frame that threw it.
 		public static void LogException(Exception e)
 		{
@@ -168,8 +164,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 		static readonly string[] textExt = { ".txt", ".xml", ".bytes", ".json", ".csv" }, imageExt = { ".png", ".jpg", ".jpeg" };
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
 		{
 			string key = type.Name + ":" + path;
@@ -245,18 +239,15 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-		public int value;
 		// The game's own layers take the free user layers from 8 on, in the order they are first named.
 		public static int NameToLayer(string layerName)
 		{
 			if (!names.Contains(layerName)) names.Add(layerName);
 			return names.IndexOf(layerName);
 		}
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 	}
 
-	public enum CursorMode { Auto, ForceSoftware }
+	public enum CursorMode { Auto }
 	public static class Cursor
 	{
 		public static Texture2D current;
@@ -265,5 +256,5 @@ namespace UnityEngine
 
 	public static class SystemInfo { public static string graphicsDeviceVersion = "Stand-in renderer"; }
 	public static class QualitySettings { public static int vSyncCount; }
-	public static class AudioListener { public static bool pause; public static float volume = 1f; }
+	public static class AudioListener { public static bool pause; }
 }

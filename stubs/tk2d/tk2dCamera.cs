@@ -24,7 +24,6 @@ public class tk2dCameraAnchor : MonoBehaviour
 public class tk2dTextMesh : MonoBehaviour
 {
 	public string text = "";
-	public Color color = Color.white;
 
 	// The mesh is rebuilt when committed; there is no mesh here.
 	public void Commit() { }
