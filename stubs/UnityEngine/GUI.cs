@@ -8,19 +8,15 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum TextAnchor { MiddleLeft }
-	public enum FontStyle { }
 
-	public class GUIStyleState { public Texture2D background; public Color textColor = Color.black; }
+	public class GUIStyleState { public Texture2D background; }
 
 	public class GUIStyle
 	{
 		public TextAnchor alignment;
 		public GUIStyleState normal = new GUIStyleState();
-		public int fontSize;
-		public FontStyle fontStyle;
-		public bool wordWrap;
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { alignment = other.alignment; fontSize = other.fontSize; fontStyle = other.fontStyle; wordWrap = other.wordWrap; normal.background = other.normal.background; normal.textColor = other.normal.textColor; }
+		public GUIStyle(GUIStyle other) { alignment = other.alignment; normal.background = other.normal.background; }
 	}
 
 	public sealed class GUISkin
