@@ -15,22 +15,14 @@ namespace Game.Tests
 		Play Start()
 		{
 			var play = new Play("GameModes.showLogo=false", "GameModes.EditorDisabled=false");
-			assets = Path.Combine(Path.GetTempPath(), "bake-tests-" + Guid.NewGuid().ToString("N"));
-			foreach (var f in Directory.GetFiles(Application.dataPath, "*", SearchOption.AllDirectories))
-			{
-				string to = assets + f.Substring(Application.dataPath.Length);
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			Application.dataPath = assets;
+			assets = Play.CopyAssets();
 			return play;
 		}
 
 		// Level 1 from the map, with the editor switched on.
 		static string Editor(Play play)
 		{
-			return play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "click MapController/back/art/buttons/buttons/btn_1", "frames 20",
+			return play.Run(Play.ToMap, "click MapController/back/art/buttons/buttons/btn_1", "frames 20",
 				"call IntroController.btnSkip", "frames 80", "call windowBriffing.Ok", "frames 20", "key F12");
 		}
 

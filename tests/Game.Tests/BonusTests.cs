@@ -11,8 +11,7 @@ namespace Game.Tests
 		{
 			var play = new Play("GameModes.showLogo=false", "GameModes.Cheater=true");
 			string button = "click MapController/back/art/locations/page" + (n - 1) / 10 + "/buttons/btn_" + n;
-			shown = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "key F11", button, button, "frames 100",
+			shown = play.Run(Play.ToMap, "key F11", button, button, "frames 100",
 				"call windowBriffing.Ok", "frames 20");
 			Assert.Contains("[scene] Level", shown);
 			return play;

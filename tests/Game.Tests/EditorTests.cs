@@ -14,20 +14,9 @@ namespace Game.Tests
 		static Play Level(out string levels)
 		{
 			var play = new Play("GameModes.showLogo=false", "GameModes.EditorDisabled=false");
-			string assets = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			foreach (var f in Directory.GetFiles(Application.dataPath, "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(assets, f.Substring(Application.dataPath.Length + 1));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			Application.dataPath = assets;
-			// the level's background art (read by the game from this file), whose name a saved level keeps
-			Directory.CreateDirectory(Path.Combine(assets, "StreamingAssets/Backgrounds"));
-			File.WriteAllBytes(Path.Combine(assets, "StreamingAssets/Backgrounds/el8level1.jpg"), new Texture2D(8, 8).EncodeToJPG());
+			string assets = Play.CopyAssets();
 			levels = Path.Combine(assets, "StreamingAssets/Levels/el8level1");
-			play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "click MapController/back/art/buttons/buttons/btn_1", "frames 20",
+			play.Run(Play.ToMap, "click MapController/back/art/buttons/buttons/btn_1", "frames 20",
 				"call IntroController.btnSkip", "frames 80", "call windowBriffing.Ok", "frames 20");
 			return play;
 		}

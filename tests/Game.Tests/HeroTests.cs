@@ -10,8 +10,7 @@ namespace Game.Tests
 		static Play Level(int n)
 		{
 			var play = new Play("GameModes.showLogo=false");
-			play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 5");
+			play.Run(Play.ToMap, "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 5");
 			if (n > 10) play.Run("call MapController.btnRight", "frames 30");
 			string shown = play.Run("click MapController/back/art/buttons/buttons/btn_" + n, "frames 20", "call IntroController.btnSkip", "frames 80",
 				"call windowBriffing.Ok", "frames 20");

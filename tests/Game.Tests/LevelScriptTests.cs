@@ -10,8 +10,7 @@ namespace Game.Tests
 		static Play Level(int n, out string shown)
 		{
 			var play = new Play("GameModes.showLogo=false");
-			shown = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 60",
+			shown = play.Run(Play.ToMap, "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 60",
 				"click MapController/back/art/locations/page" + (n - 1) / 10 + "/buttons/btn_" + n, "frames 20", "call IntroController.btnSkip", "frames 80",
 				"call windowBriffing.Ok", "frames 20");
 			return play;

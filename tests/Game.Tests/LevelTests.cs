@@ -11,8 +11,7 @@ namespace Game.Tests
 		internal static Play Level(out string shown)
 		{
 			var play = new Play("GameModes.showLogo=false");
-			shown = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40", "click MapController/back/art/buttons/buttons/btn_1", "frames 20", "call IntroController.btnSkip", "frames 80",
+			shown = play.Run(Play.ToMap, "click MapController/back/art/buttons/buttons/btn_1", "frames 20", "call IntroController.btnSkip", "frames 80",
 				"show windowBriffing/window", "call windowBriffing.Ok", "frames 20", "show iUI");
 			return play;
 		}

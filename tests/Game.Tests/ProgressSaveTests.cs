@@ -12,8 +12,7 @@ namespace Game.Tests
 		static Play WinLevelOne()
 		{
 			var play = new Play("GameModes.showLogo=false", "GameController.LevelName=el8level1");
-			string started = play.Run("frames 100", "type Alice", "call windowNewPlayer.Ok", "frames 20", "call MenuController.btnPlay", "frames 20",
-				"call windowMode.setNormal true", "call windowMode.Ok", "frames 40");
+			string started = play.Run(Play.ToMap);
 			Assert.Contains("[scene] Map", started);
 			play.Run("call MapController.UpdateInfo el8level1 3 5000", "call CEController.PickupGold 2",
 				"call Achievements.AchievementsInc ach_Lumberjack 7", "call windowWinner.Ok", "frames 60");
