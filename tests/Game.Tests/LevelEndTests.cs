@@ -24,7 +24,7 @@ namespace Game.Tests
 		// Level 1's jobs in order: the farm repaired, food, the road block and the tree behind it, the farm upgraded, a house built.
 		static readonly string[] Jobs = { Click("Farm"), "frames 100", Click("FOOD"), "frames 100", Click("woodblock"), "frames 200", Click("restree"),
 			"frames 200", Click("Farm"), "frames 150", Click("BuildingPlace"), "click iUI/root/UIPanel/btn0", "frames 300", "show windowWinner/window" };
-		static Play Win(out string won)
+		internal static Play Win(out string won)
 		{
 			string shown;
 			var play = LevelTests.Level(out shown);

@@ -43,6 +43,21 @@ namespace Game.Tests
 			Assert.Equal(counted, Lumberjack());
 		}
 
+		// Level 1 won in play (its jobs done), back to the map, then a new start: its stars and score are there and level 2 is open.
+		[Fact]
+		public void ALevelWonInPlayIsKeptAfterARestart()
+		{
+			string won;
+			LevelEndTests.Win(out won).Run("call windowWinner.Ok", "frames 60");
+			int score = MapController.instance.Locations[0].score;
+			Assert.NotEqual(0, score);
+
+			string map = PressPlay(new Play(false, "GameModes.showLogo=false"));
+			Assert.Contains("/MapController/back/ui/stars/txt: 3/180", map);
+			Assert.Equal(score, MapController.instance.Locations[0].score);
+			Assert.False(MapController.instance.Locations[1].locked);
+		}
+
 		[Fact]
 		public void ADamagedSaveGivesTheNoticeAndAFreshProfileThatIsSavedOverIt()
 		{
