@@ -99,6 +99,8 @@ namespace Host
 				}
 				// The designers' bake tool, on an object of its own (not a controller: nothing looks it up).
 				new GameObject("BG2Tex").AddComponent<BG2Tex>();
+				// The scene's language switch, which loads its language's texts at Start (English, as iUI's).
+				new GameObject("LanguageController_js").AddComponent<LanguageController_js>();
 				Manager((GameController)made["GameController"].GetComponent(typeof(GameController)));
 				foreach (var s in sceneValues.Concat(settings)) Set(s);
 			}
