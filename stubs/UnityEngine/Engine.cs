@@ -124,7 +124,7 @@ namespace UnityEngine
 		}
 
 		// Sends a message to a component, as Unity does: an exception thrown inside is logged and the loop goes on.
-		public static bool Call(Component c, string name, object arg, bool optionalArg)
+		internal static bool Call(Component c, string name, object arg, bool optionalArg)
 		{
 			MethodInfo m = FindMethod(c.GetType(), name, arg == null ? 0 : 1);
 			if (m == null && optionalArg) m = FindMethod(c.GetType(), name, arg == null ? 1 : 0);
