@@ -24,13 +24,18 @@ namespace Host
 			{ "MultyItemPanel", "iUI/root" },
 		};
 		// Controllers that share another's object: the profile's save (UserSettings' object tree) holds the HUD's
-		// difficulty, which a new game resets with the rest of the progress.
-		static readonly Dictionary<string, string> sharing = new Dictionary<string, string> { { "UserSettings", "iUI" } };
+		// difficulty, which a new game resets with the rest of the progress, and the tutorial's "don't show again";
+		// the tutorial finds the HUD's parts under its own object.
+		static readonly Dictionary<string, string> sharing = new Dictionary<string, string> { { "UserSettings", "iUI" }, { "Tutorial", "iUI" } };
 		// Controllers on the main camera: they draw after it renders (OnPostRender) and take its shots.
 		static readonly string[] onCamera = { "GLPath", "lines" };
 		// The screens, whose first child SceneController shows and hides; they start hidden.
 		static readonly string[] screens = { "MenuController", "MapController", "LoadingController", "IntroController", "VideoController",
 			"LogoController", "CEController", "MoreGamesController", "ShopController", "SurveyController", "MGController" };
+		// The screens whose code reaches that first child as "back" (the map's paths, the mini-game's parent).
+		static readonly string[] backFirst = { "MapController", "MGController" };
+		// The games that the more games screen lists, in the order of its entries.
+		static readonly string[] games = { "https://example.com/games/1", "https://example.com/games/2" };
 		// Inspector values of the scene itself (no difficulty is chosen yet).
 		static readonly string[] sceneValues = { "iUI.Language=English", "iUI.Difficult=-1" };
 
@@ -84,8 +89,10 @@ namespace Host
 						go.transform.SetParent(made[parent.Split('/')[0]].transform.Find(parent.Substring(parent.IndexOf('/') + 1)), false);
 					// A window's first child is its frame, closed until the window shows.
 					if (typeof(ui_window).IsAssignableFrom(type)) Child(go, "window").SetActive(false);
-					else Child(go, "root").SetActive(!screens.Contains(type.Name));
+					else Child(go, backFirst.Contains(type.Name) ? "back" : "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
+					if (type == typeof(MGController)) Make(go, "back/game");
+					if (type == typeof(MoreGamesController)) for (int g = 1; g <= games.Length; g++) Make(go, "root/game" + g);
 					if (type == typeof(MenuController)) Logo(go);
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
@@ -96,6 +103,7 @@ namespace Host
 					if (type == typeof(Dialogue)) DialogueFrame(go);
 					Inspector(go.AddComponent(type));
 					if (type == typeof(Players)) UserInfo(((Players)go.GetComponent(type)).UserInfo);
+					if (type == typeof(MoreGamesController)) ((MoreGamesController)go.GetComponent(type)).messages = games;
 				}
 				// The designers' bake tool, on an object of its own (not a controller: nothing looks it up).
 				new GameObject("BG2Tex").AddComponent<BG2Tex>();
@@ -143,7 +151,7 @@ namespace Host
 		// places a page moves to as it turns.
 		static void Map(GameObject map)
 		{
-			var art = Child(Child(map, "back"), "art");
+			var art = Make(map, "back/art");
 			var locations = Child(art, "locations");
 			foreach (var n in new[] { "locIn", "locOut", "buttons" }) Child(art, n);
 			var pages = new Transform[6];
@@ -174,6 +182,8 @@ namespace Host
 		{
 			foreach (var page in new[] { "wallpaper", "conceptart" }) Make(window, "window/content/up/content/" + page + "/root");
 			Make(window, "window/big").SetActive(false);
+			// The guide's page, where its picture goes.
+			Make(window, "window/content/up/content/guide/content/i");
 			// The guide's list: the general guide (0) and level 1, each a button named by its number with its caption.
 			for (int n = 0; n <= 1; n++) Make(window, "window/content/up/buttons/guideButtons/" + n + "/txt").AddComponent<UnityEngine.UI.Text>();
 		}
@@ -277,9 +287,26 @@ namespace Host
 		{
 			if (type.IsEnum) return Enum.Parse(type, value, true);
 			// An object argument, as a scene button passes one: the object at that path.
-			if (type == typeof(GameObject)) return GameObject.Find(value);
-			if (type == typeof(Transform)) return GameObject.Find(value).transform;
+			if (type == typeof(GameObject)) return At(value);
+			if (type == typeof(Transform)) return At(value).transform;
 			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+		}
+
+		// The object at PATH, where a part "name[n]" is the n-th of the siblings of that name ("Farm[2]", the second Farm).
+		public static GameObject At(string path)
+		{
+			int open = path.IndexOf('[');
+			if (open < 0) return GameObject.Find(path);
+			int slash = path.LastIndexOf('/', open);
+			var parent = At(path.Substring(0, slash));
+			Transform t = parent ? parent.transform : null;
+			foreach (var part in path.Substring(slash + 1).Split('/'))
+			{
+				int n = part.IndexOf('[');
+				if (!t) return null;
+				t = n < 0 ? t.Find(part) : t.Cast<Transform>().Where(c => c.name == part.Substring(0, n)).ElementAtOrDefault(int.Parse(part.Substring(n + 1).TrimEnd(']')) - 1);
+			}
+			return t ? t.gameObject : null;
 		}
 
 		// The live component of a type, found by its class name.

@@ -1,6 +1,7 @@
 // The start: Unity's part and no more. It builds the scene, runs the frame loop and takes a player's commands,
 // one a line, from standard input or from the file named as an argument, and prints what a player would see.
-//   frames N | call Type.Method [args] | click PATH | drag PATH DX DY | key NAME[+NAME] | type TEXT | gui TEXT | show PATH
+//   frames N | call Type.Method [args] | click PATH | drag PATH DX DY | key NAME[+NAME] [COMMAND] | type TEXT | gui TEXT
+//   | show PATH | show gui
 // Other arguments "Type.field=value" set inspector values before the first frame.
 using System;
 using System.IO;
@@ -14,6 +15,8 @@ namespace Host
 	{
 		readonly TextWriter output;
 		Scene lastScene = Scene.undefined;
+		// The object the mouse is over: the last one clicked or dragged.
+		GameObject over;
 
 		public Program(TextWriter output) { this.output = output; }
 
@@ -60,18 +63,31 @@ namespace Host
 					case "call": Call(arg); Frames(1); break;
 					case "click": Click(arg); break;
 					case "drag": Drag(arg); break;
-					// Keys held together are joined by '+': "key LeftControl+F1".
-					case "key": foreach (var k in arg.Split('+')) Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true)); Frames(1); break;
+					// Keys held together are joined by '+': "key LeftControl+F1"; a command after them runs with them held
+					// in its first frame: "key LeftControl gui ↑".
+					case "key":
+						string[] keys = arg.Split(new[] { ' ' }, 2);
+						foreach (var k in keys[0].Split('+')) Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true));
+						if (keys.Length > 1) Run(keys[1]); else Frames(1);
+						break;
+					// Into the focused UI input field, or else into the on-screen (IMGUI) text field of the next OnGUI pass.
 					case "type":
-						if (!UnityEngine.UI.InputField.TypeText(arg)) output.WriteLine("no input field has the focus");
+						bool field = UnityEngine.UI.InputField.TypeText(arg);
+						if (!field) GUI.Type(arg);
 						Frames(1);
+						if (!field && !GUI.typed) output.WriteLine("no input field has the focus");
 						break;
 					case "gui":
 						GUI.Click(arg);
 						Frames(1);
 						if (!GUI.clicked) output.WriteLine("no button \"" + arg + "\" on screen");
 						break;
-					case "show": Show(arg); break;
+					case "show":
+						if (arg != "gui") { Show(arg); break; }
+						// What the last OnGUI pass drew, in order.
+						output.WriteLine("gui:");
+						foreach (var d in GUI.drawn) output.WriteLine("  " + d);
+						break;
 					default: output.WriteLine("unknown command: " + cmd); break;
 				}
 			}
@@ -97,13 +113,23 @@ namespace Host
 			if (r is System.Collections.IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
 		}
 
+		// The mouse moves onto the object at PATH and presses: the object it leaves gets OnMouseExit first.
+		GameObject Press(string path)
+		{
+			var go = GameScene.At(path);
+			if (!go) { output.WriteLine("nothing at " + path); return null; }
+			if (over && over != go) over.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+			over = go;
+			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+			return go;
+		}
+
 		// The mouse messages Unity sends for a click on the object at PATH.
 		void Click(string path)
 		{
-			var go = GameObject.Find(path);
-			if (!go) { output.WriteLine("nothing at " + path); return; }
-			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
-			Frames(1);
+			var go = Press(path);
+			if (!go) return;
 			Input.ReleaseMouseButton(0);
 			foreach (var msg in new[] { "OnMouseUp", "OnMouseUpAsButton" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
 			Frames(1);
@@ -114,11 +140,9 @@ namespace Host
 		void Drag(string arg)
 		{
 			string[] parts = arg.Split(' ');
-			var go = GameObject.Find(parts[0]);
-			if (!go) { output.WriteLine("nothing at " + parts[0]); return; }
 			Vector3 from = Input.mousePosition, by = new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), 0f);
-			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
-			Frames(1);
+			var go = Press(parts[0]);
+			if (!go) return;
 			for (int i = 1; i <= 5; i++)
 			{
 				Input.mousePosition = from + by * (i / 5f);
@@ -133,7 +157,7 @@ namespace Host
 		// Whether the object at PATH is active, and the texts under it.
 		void Show(string path)
 		{
-			var go = GameObject.Find(path);
+			var go = GameScene.At(path);
 			if (!go) go = Engine.AllComponents(typeof(Transform)).Select(c => c.gameObject).FirstOrDefault(g => Path(g.transform) == "/" + path.TrimStart('/'));
 			if (!go) { output.WriteLine("nothing at " + path); return; }
 			output.WriteLine(path + ": " + (go.activeInHierarchy ? "active" : "inactive"));

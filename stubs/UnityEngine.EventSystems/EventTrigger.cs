@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.EventSystems: EventTrigger (its entries, in the Unity 4 `delegates` list),
 // EventTriggerType and BaseEventData. No event system casts rays here: the mouse messages the host sends for a
-// click on the object (OnMouseEnter/Down/Up/UpAsButton) fire the trigger's entries of the matching pointer
-// event, as the event system would for a pointer on it.
+// click on the object (OnMouseEnter/Down/Up/UpAsButton, and OnMouseExit when the mouse moves on to another) fire
+// the trigger's entries of the matching pointer event, as the event system would for a pointer on it.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -31,6 +31,7 @@ namespace UnityEngine.EventSystems
 		}
 		BaseEventData Data() { return new BaseEventData(); }
 		void OnMouseEnter() { Fire(EventTriggerType.PointerEnter, Data()); }
+		void OnMouseExit() { Fire(EventTriggerType.PointerExit, Data()); }
 		void OnMouseDown() { Fire(EventTriggerType.PointerDown, Data()); }
 		void OnMouseUp() { Fire(EventTriggerType.PointerUp, Data()); }
 		void OnMouseUpAsButton() { Fire(EventTriggerType.PointerClick, Data()); }

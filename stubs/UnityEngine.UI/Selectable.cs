@@ -112,11 +112,7 @@ namespace UnityEngine.UI
 			var f = focused;
 			if ((object)f == null || !f.isFocused || !f.interactable) return false;
 			if (f.selectAll) { f.text = ""; f.selectAll = false; }
-			foreach (char c in s ?? "")
-			{
-				if (c == '\b') { if (f.text.Length > 0) f.text = f.text.Substring(0, f.text.Length - 1); }
-				else f.text += c;
-			}
+			f.text = GUI.Typed(f.text, s ?? "");
 			return true;
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, Event, TextEditor) and its
-// low-level drawing (GL, Graphics, Gizmos). Controls draw nothing; a button, toggle or grid item whose text the
-// host names with GUI.Click reports a click in the next OnGUI pass; text fields keep their text.
+// low-level drawing (GL, Graphics, Gizmos). Controls draw nothing, but each pass keeps a list of what it drew; a button,
+// toggle or grid item whose text the host names with GUI.Click reports a click in the next OnGUI pass; text fields keep
+// their text, and the first one of the next pass takes what the host types with GUI.Type.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,25 +51,41 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		static string request, current;
-		// Texts of the clickable controls drawn in the last pass, and whether the last request met one.
+		static string request, current, typing, keys;
+		// What the last pass drew, in order ("box: text", "button: text", "toggle: [x] text", "field: text"…), and
+		// whether the last click and the last typing met their control.
 		public static readonly List<string> drawn = new List<string>();
-		public static bool clicked;
+		public static bool clicked, typed;
 		public static GUISkin skin = new GUISkin();
 		public static Color color = Color.white, backgroundColor = Color.white;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 
 		// The host's side: a click on the control with this text in the next OnGUI pass.
 		public static void Click(string text) { request = text; clicked = false; }
-		internal static void BeginPass() { current = request; request = null; drawn.Clear(); }
-		internal static void EndPass() { current = null; }
-		internal static bool Hit(string text)
+		// The host's side: text typed into the first text field of the next OnGUI pass ('\b' deletes the last character).
+		public static void Type(string text) { typing = text; typed = false; }
+		internal static void BeginPass() { current = request; keys = typing; request = typing = null; drawn.Clear(); }
+		internal static void EndPass() { current = keys = null; }
+		internal static bool Hit(string shown, string text)
 		{
-			drawn.Add(text);
+			drawn.Add(shown);
 			if (current == null || text != current) return false;
 			current = null;
 			clicked = true;
 			return true;
+		}
+		internal static string Field(string text)
+		{
+			if (keys != null) { text = Typed(text, keys); keys = null; typed = true; }
+			drawn.Add("field: " + text);
+			return text;
+		}
+		internal static string Typed(string text, string s)
+		{
+			foreach (char c in s)
+				if (c != '\b') text += c;
+				else if (text.Length > 0) text = text.Substring(0, text.Length - 1);
+			return text;
 		}
 		public static void DrawTexture(Rect position, Texture image) { }
 	}
@@ -85,22 +102,24 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static void Box(string text, params GUILayoutOption[] options) { }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Hit(text); }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Hit(text); }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Hit(text) ? !value : value; }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.drawn.Add("label: " + text); }
+		public static void Box(string text, params GUILayoutOption[] options) { GUI.drawn.Add("box: " + text); }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { Box(text); }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Hit("button: " + text, text); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return Button(text); }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Hit("toggle: " + Mark(value) + text, text) ? !value : value; }
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Field(text); }
+		public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.Field(text); }
 		public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] options) { return value; }
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return Choice(selected, texts); }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return Choice(selected, texts); }
 		static int Choice(int selected, string[] texts)
 		{
-			for (int i = 0; i < texts.Length; i++) if (GUI.Hit(texts[i])) return i;
-			return selected;
+			int hit = selected;
+			for (int i = 0; i < texts.Length; i++) if (GUI.Hit("choice: " + Mark(i == selected) + texts[i], texts[i])) hit = i;
+			return hit;
 		}
+		static string Mark(bool on) { return on ? "[x] " : "[ ] "; }
 	}
 
 	public static class Gizmos

@@ -85,7 +85,7 @@ namespace UnityEngine
 		public bool activeSelf { get { return activeSelfField; } }
 		public bool activeInHierarchy
 		{
-			get { return activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+			get { return activeSelfField && ((object)transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 		public bool active { get { return activeSelf; } set { SetActive(value); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }

@@ -39,7 +39,12 @@ namespace Game.Tests
 			var play = Open(21, out shown);
 			string first = play.Run("frames 340", "show iUI");
 			Assert.Contains("/iUI/root/upperPanel/panel/r2: 1", first);
-			string doubled = play.Run("call BonusController.Activate_buildings_x2 iUI", "frames 200", "show iUI");
+			// The second bonus icon; its hint goes once the mouse leaves it for the farm.
+			string hint = play.Run("click iUI/root/bonuses/fill/bonus[2]", "show iUI/root/bonuses/InfoBonus",
+				"click Level/Buildings/Farm/_colliders/c0", "show iUI/root/bonuses/InfoBonus");
+			Assert.Contains("InfoBonus: active\n", hint.Replace("\r", ""));
+			Assert.Contains("InfoBonus: inactive", hint);
+			string doubled = play.Run("frames 200", "show iUI");
 			Assert.Contains("/iUI/root/upperPanel/panel/r2: 3", doubled);
 		}
 

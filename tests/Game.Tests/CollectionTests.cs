@@ -66,6 +66,7 @@ namespace Game.Tests
 			string guide = play.Run(tab + "guide", "call windowExtras.btnGuideClick windowExtras/window/content/up/buttons/guideButtons/1", "show windowExtras");
 			Assert.Contains("guideButtons/1/txt: Guide: level 1", guide);
 			Assert.Contains("txt: Level 1: send workers to the farm first, then clear the road.", guide);
+			Assert.Contains("guide/content/i/img: active", play.Run("show windowExtras/window/content/up/content/guide/content/i/img"));
 			Assert.Equal(Color.yellow, windowExtras.instance.transform.Find("window/content/up/buttons/guideButtons/1/txt").GetComponent<Text>().color);
 		}
 

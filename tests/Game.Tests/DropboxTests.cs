@@ -30,12 +30,15 @@ namespace Game.Tests
 		string Local(string f) { return Path.Combine(root, "Assets", "StreamingAssets", f); }
 		string Cloud(string f) { return Path.Combine(root, "cloud", "Game", f); }
 
-		// A fresh start with a data folder of the test's own; a start again keeps the game's, as its sync starts at once.
+		// A fresh start (a first profile) with a data folder of the test's own; a start again keeps the game's, as its sync
+		// starts at once.
 		void Start(bool again = false)
 		{
 			play = new Play(!again, "GameModes.showLogo=false", "GameModes.EditorDisabled=false");
 			if (!again) Application.dataPath = Path.Combine(root, "Assets");
-			play.Run("frames 60", "key F12", "gui dropbox");
+			play.Run("frames 60");
+			if (!again) play.Run("type Alice", "call windowNewPlayer.Ok", "frames 20");
+			play.Run("key F12", "gui dropbox");
 		}
 
 		// Runs frames until the condition holds: the service answers in the background.
@@ -46,12 +49,12 @@ namespace Game.Tests
 			Assert.True(done(), play.output.ToString());
 		}
 
-		static int Drawn(string text) { return GUI.drawn.Count(t => t == text); }
+		static int Drawn(string text) { return GUI.drawn.Count(t => t == "button: " + text); }
 
+		// Upload and delete act only while left Ctrl is held in the frame of the click.
 		void Click(string button, bool ctrl = false)
 		{
-			if (ctrl) Input.PressKey(KeyCode.LeftControl);
-			Assert.DoesNotContain("no button", play.Run("gui " + button));
+			Assert.DoesNotContain("no button", play.Run((ctrl ? "key LeftControl gui " : "gui ") + button));
 		}
 
 		void Connect()
@@ -86,7 +89,14 @@ namespace Game.Tests
 			Assert.Contains("invalid_grant", refused);
 			Assert.Equal("", PlayerPrefs.GetString("dropboxaccesstoken"));
 
-			Connect();
+			// The sign-in code typed into the tab's field.
+			Click("Get token");
+			Assert.Contains("  field: " + server.code, play.Run("type " + server.code, "show gui"));
+			Click("ok");
+			Until(() => Drawn("Game") == 1);
+			Click("Game");
+			Until(() => Drawn("Change game folder") == 1);
+			Assert.Contains("  box: Dropbox connected", play.Run("show gui"));
 			Assert.Equal(server.token, PlayerPrefs.GetString("dropboxaccesstoken"));
 			Assert.Equal("/Team/Game", PlayerPrefs.GetString("dropboxgamefolder"));
 			Start(true);

@@ -20,7 +20,7 @@ namespace Game.Tests
 		public void TheFirstLevelLoadsFromTheMapWithItsBriefing()
 		{
 			string shown;
-			Level(out shown);
+			var play = Level(out shown);
 			Assert.Contains("[scene] Loading", shown);
 			Assert.Contains("[scene] Level", shown);
 			Assert.Contains("/windowBriffing/window/content/up/Name: The first village", shown);
@@ -28,6 +28,10 @@ namespace Game.Tests
 			Assert.Contains("/iUI/root/upperPanel/panel/r1: 4", shown);
 			Assert.Contains("/iUI/root/upperPanel/panel/workers: 1/1", shown);
 			Assert.DoesNotContain("Exception", shown);
+			// The map is hidden while the level runs: its buttons can't be clicked.
+			string map = play.Run("click MapController/back/art/buttons/buttons/btn_1", "frames 20");
+			Assert.Contains("nothing at MapController/back/art/buttons/buttons/btn_1", map);
+			Assert.DoesNotContain("[scene]", map);
 		}
 
 		[Fact]

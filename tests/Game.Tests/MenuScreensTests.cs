@@ -23,10 +23,10 @@ namespace Game.Tests
 		{
 			var play = Menu();
 			Assert.Contains("MoreGamesController/root: active", play.Run("call MenuController.btnMoreGames", "frames 10", "show MoreGamesController/root"));
-			string ok = play.Run("call windowMoreGames.Show http://example.com/game", "frames 10", "show windowMoreGames/window",
+			string ok = play.Run("call MoreGamesController.GameClick MoreGamesController/root/game2", "frames 10", "show windowMoreGames/window",
 				"call windowMoreGames.Ok", "frames 10", "show windowMoreGames/window");
 			Assert.Contains("windowMoreGames/window: active", ok);
-			Assert.Contains("OpenURL http://example.com/game", ok);
+			Assert.Contains("OpenURL https://example.com/games/2", ok);
 			Assert.EndsWith("windowMoreGames/window: inactive\n", ok.Replace("\r", ""));
 			Assert.Contains("MoreGamesController/root: inactive", play.Run("call MoreGamesController.btnBack", "frames 10", "show MoreGamesController/root"));
 		}
@@ -35,8 +35,10 @@ namespace Game.Tests
 		public void AMiniGameOpensFromTheMapAndGoesBackToIt()
 		{
 			var play = Menu();
-			string open = play.Run("call SceneController.SetScene Map", "frames 40", MiniGame1, MiniGame1, "frames 40", "show MGController");
+			string open = play.Run("call SceneController.SetScene Map", "frames 40", MiniGame1, MiniGame1, "frames 40", "show MGController",
+				"show MGController/back/game/floorplan(Clone)");
 			Assert.Contains("[scene] MG", open);
+			Assert.Contains("MGController/back/game/floorplan(Clone): active", open);
 			Assert.Contains("/MGController/back/GameName: Floor plan", open);
 			Assert.DoesNotContain("Exception", open);
 			Assert.Contains("[scene] Map", play.Run("call MGController.GoToMainMenu", "frames 40"));

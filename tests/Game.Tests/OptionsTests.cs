@@ -27,12 +27,15 @@ namespace Game.Tests
 					"call MenuController.btnOptions", "frames 20", "call windowOptions.Credits", "frames 20", "show windowCredits/window");
 				Assert.Contains("windowCredits/window: active", ok);
 				Assert.Contains("<UserList active=\"1\" vS=\"40\" vM=\"30\" vV=\"50\" CustomCursor=\"1\" FullScreen=\"0\" showIntro=\"0\">", ProfileTests.Users());
+				// The tutorial's switch is the profile's: the map's opening saves it.
+				ok += play.Run("call windowCredits.Ok", "frames 20", "call windowOptions.setShowTutorial true", "call windowOptions.Ok", "frames 20",
+					"call MenuController.btnPlay", "frames 20", "call windowMode.setNormal true", "call windowMode.Ok", "frames 40");
 
 				var again = Start(false, 1920, 1080);
 				string second = again.Run("frames 100", "show MenuController");
 				Assert.Contains("/MenuController/back/ui/btnProfile/UserName: Alice", second);
 				Assert.Equal(new[] { 40, 30, 50 }, new[] { config.volSnd, config.volMuz, config.volVoi });
-				Assert.True(config.CustomCursor && !config.showIntro && !config.FullScreen);
+				Assert.True(config.CustomCursor && !config.showIntro && !config.FullScreen && Tutorial.instance.dontShowAgain);
 				Assert.Equal("1366x768 False", Screen.width + "x" + Screen.height + " " + Screen.fullScreen);
 				Assert.DoesNotContain("Exception", ok + second);
 			}
