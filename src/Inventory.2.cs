@@ -112,6 +112,7 @@ public class ItemDropped : MonoBehaviour {
 	bool mouseover;
 	ItemParam item;
 	Transform crafted;
+	MultyItem multy;
 	
 	public virtual void Start () {
 		StartCoroutine(Animate());
@@ -173,14 +174,14 @@ public class ItemDropped : MonoBehaviour {
 		ps.Play();
 		bool addDoublicate = false;
 		// Checked before Add, because after Add the id is always present; a new icon stays hidden
-		// until the item arrives.
+		// until the item arrives. A combo part goes to its card instead, marked there on landing.
 		if (Inventory.instance.Get(item.id) != null) {addDoublicate = true;}
-		Item i = Inventory.instance.Add(item.fullid);
-		if (!addDoublicate) i.go.SetActive(false);
+		Item i = multy != null ? null : Inventory.instance.Add(item.fullid);
+		if (!addDoublicate && i != null) i.go.SetActive(false);
 		float tmr = 0;
 		Transform t = transform.GetChild(0);
 		Vector3 from = t.position;
-		Vector3 to = i.go.transform.position;
+		Vector3 to = i != null ? i.go.transform.position : multy.T.position;
 		// The target is pushed one unit in z relative to the icon.
 		to.z++;
 		while (tmr < 1) {
@@ -195,6 +196,7 @@ public class ItemDropped : MonoBehaviour {
 		ps.Stop();
 		
 		if (i != null && i.go) i.go.SetActive(true);
+		if (multy != null) multy.Collect(item.id);
 		// The one second delay gives the stopped particles time to fade before the object goes.
 		if (gameObject) Object.Destroy(gameObject,1);
 	}
@@ -202,6 +204,9 @@ public class ItemDropped : MonoBehaviour {
 		crafted = value;
 	}
 	public virtual Transform ItemOwned {get {return crafted;}}
+	public virtual void SetMulty (MultyItem value) {
+		multy = value;
+	}
 	public virtual IEnumerator FlyAwayCrafted () {
 		ParticleSystem ps = transform.FindChild("img/fx").GetComponent("ParticleSystem") as ParticleSystem;
 		ps.Play();

@@ -41,6 +41,7 @@ public class UIAnim : MonoBehaviour {
 		var crafted=CraftingPanel.instance.isCraftingItem(item);
 		((ItemDropped)rd.GetComponent(typeof(ItemDropped))).SetItem(item);
 		if (crafted) ((ItemDropped)rd.GetComponent(typeof(ItemDropped))).SetCrafted(crafted);
+		else ((ItemDropped)rd.GetComponent(typeof(ItemDropped))).SetMulty(MultyItemPanel.instance.isMultyItem(item));
 	}
 
 	/// <summary>

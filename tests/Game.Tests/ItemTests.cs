@@ -2,11 +2,12 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Level 25: a chest that gives items, a gate that needs one, a recipe to craft and Tillian's house.
+	// Level 25: a chest that gives items, a gate that needs one, a recipe and a combo item to craft and Tillian's house.
 	public class ItemTests
 	{
 		const string Chest = "click Level/Buildings/l22_chest/_colliders/c0", Gate = "click Level/Buildings/l22_gate/_colliders/c0",
-			House = "click Level/Buildings/l22_alchemy/_colliders/c0", Part = "iUI/root/CraftingPanel/craftingItem(Clone)/Container/ribbon/items/part1/on";
+			House = "click Level/Buildings/l22_alchemy/_colliders/c0",
+			Card = "iUI/root/MultyItemPanel/multyItem(Clone)", Part = "iUI/root/CraftingPanel/craftingItem(Clone)/Container/ribbon/items/part1/on";
 
 		[Fact]
 		public void AGivenItemFliesToTheInventoryAndOpensTheGateThatNeedsIt()
@@ -17,7 +18,7 @@ namespace Game.Tests
 			Assert.Contains("/InfoPanel/Header: An item is needed:", refused);
 			string panel = play.Run(Chest, "show iUI/root/UIPanel/btn1", "show iUI/root/UIPanel/btn2");
 			Assert.Contains("iUI/root/UIPanel/btn1: active", panel);
-			Assert.Contains("iUI/root/UIPanel/btn2: inactive", panel);
+			Assert.Contains("iUI/root/UIPanel/btn2: active", panel);
 			play.Run("click iUI/root/UIPanel/btn0", "frames 200");
 			Assert.Equal(3, Inventory.instance.GetItemsCount());
 			string open = play.Run(Gate, "frames 150", "show Level/Buildings/l22_gate");
@@ -41,6 +42,28 @@ namespace Game.Tests
 			string crafted = play.Run("call craftingItem.OnClick", "frames 200", "show windowWinner/window");
 			Assert.NotNull(Inventory.instance.Get("sword"));
 			Assert.Contains("windowWinner/window: active", crafted);
+		}
+
+		[Fact]
+		public void ComboPartsFlyToTheirCardWhichCraftsTheComboItemOnceComplete()
+		{
+			string shown;
+			var play = BonusTests.Open(25, out shown);
+			MultyItem card = MultyItemPanel.instance.MultyItems[0];
+			string refused = play.Run(Chest, "click iUI/root/UIPanel/btn2", "frames 200", Chest, "click iUI/root/UIPanel/btn0", "frames 200",
+				"call MultyItemPanel.Craft " + Card, "frames 200", "show " + Card);
+			Assert.Equal(new[] { true, false }, card.Collected);
+			Assert.Contains(Card + ": active", refused);
+			Assert.Null(Inventory.instance.Get("amulet"));
+			play.Run(Gate, "frames 200");
+			Assert.True(card.CollectedAll);
+			Assert.True(((UnityEngine.ParticleSystem)card.T.FindChild("frame/fx").GetComponent(typeof(UnityEngine.ParticleSystem))).isPlaying);
+			string crafted = play.Run("call MultyItemPanel.Craft " + Card, "frames 200", "show " + Card);
+			Assert.Contains("nothing at " + Card, crafted);
+			Assert.NotNull(Inventory.instance.Get("amulet"));
+			Assert.Null(Inventory.instance.Get("gem"));
+			Assert.Null(Inventory.instance.Get("chain"));
+			Assert.DoesNotContain("Exception", shown + refused + crafted);
 		}
 
 		[Fact]
