@@ -50,8 +50,11 @@ namespace Game.Tests
 			Editor(play);
 			string run = play.Run("gui ExportBackgroundsWithPath", "frames 10");
 			int missing = Enumerable.Range(1, 60).First(n => !File.Exists(Streaming("Levels/el8level" + n + ".xml")));
-			for (int n = 1; n < missing; n++)
-				if (File.Exists(Streaming("Backgrounds/el8level" + n + ".jpg"))) Image(Streaming("Backgrounds/bg/el8level" + n + ".jpg"), 1920, 1080);
+			for (int n = 1; n < missing; n++) Image(Streaming("Backgrounds/bg/el8level" + n + ".jpg"), 1920, 1080);
+			Assert.DoesNotContain("NullReferenceException", run);
+			// Every shipped level has a background of the size the bake takes.
+			foreach (var level in Directory.GetFiles(Streaming("Levels"), "el8level*.xml").Where(f => !f.EndsWith("_env.xml")))
+				Assert.Equal(1920 * 1080, GameController.instance.LoadBackGroundTexture(Path.GetFileNameWithoutExtension(level)).texture.GetPixels().Length);
 			Assert.Contains("FileNotFoundException: Could not find file \"" + Streaming("Levels/el8level" + missing + ".xml") + "\"", run);
 		}
 
@@ -110,7 +113,7 @@ namespace Game.Tests
 			Assert.False(Directory.Exists(Streaming("Layouts")));
 		}
 
-		// A level whose background is already baked: the load paints no road, and the editor's lines draw its eight roads;
+		// A level whose background is already baked: the load paints no road, and the editor's lines draw its eleven roads;
 		// the shot is the camera's size.
 		[Fact]
 		public void LinesDrawTheRoadsOfABakedLevelAndTakeItsShot()
@@ -119,7 +122,7 @@ namespace Game.Tests
 			File.Copy(Streaming("Backgrounds/el8level1.jpg"), Streaming("Backgrounds/bg/el8level1.jpg"));
 			Editor(play);
 			play.Run("gui EditWayPoints", "frames 1");
-			Assert.Equal(8, WayPointsController.instance.roadPath.Length);
+			Assert.Equal(11, WayPointsController.instance.roadPath.Length);
 			string shot = Path.Combine(assets, "shot.jpg");
 			Assert.DoesNotContain("Exception", play.Run("call lines.TakeScreenshot " + shot, "frames 1"));
 			Image(shot, 1024, 768);

@@ -39,6 +39,9 @@ namespace Game.Tests
 			var play = Open(21, out shown);
 			string first = play.Run("frames 340", "show iUI");
 			Assert.Contains("/iUI/root/upperPanel/panel/r2: 1", first);
+			// The pointer over the bar's second bonus (the host's click names the first of same-named siblings only) shows its hint.
+			iUI.instance.transform.Find("root/bonuses/fill").GetChild(1).gameObject.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+			Assert.Contains("/iUI/root/bonuses/InfoBonus/txt: Double production for a while", play.Run("show iUI/root/bonuses/InfoBonus"));
 			string doubled = play.Run("call BonusController.Activate_buildings_x2 iUI", "frames 200", "show iUI");
 			Assert.Contains("/iUI/root/upperPanel/panel/r2: 3", doubled);
 		}

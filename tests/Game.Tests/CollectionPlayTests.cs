@@ -77,9 +77,15 @@ namespace Game.Tests
 				"call windowWinner.Ok", "frames 40", "call IntroController.btnSkip", "frames 80", "call MenuController.btnPlayCE", "frames 60", bonus, "show MapController");
 			Assert.Contains("[scene] Map", won);
 			Assert.True(MapController.instance.unlockBonusContent);
-			// The bonus level's tooltip: its number on the bonus page, its own scores.
-			Assert.Contains("Play level1\nScore0\nDevelopers' score10810", won.Replace("\r", "").Replace(": ", ""));
-			string level = play.Run(bonus, "frames 20", "call IntroController.btnSkip", "frames 80", "show iUI/root/upperPanel");
+			// The bonus level's tooltip: its number on the bonus page, its own scores; the map's captions.
+			Assert.Contains("Play level 1\nScore: 0\nDevelopers' score: 10810", won.Replace("\r", ""));
+			Assert.Contains("Caption/CaptionOut: Levels 1-10", won);
+			Assert.DoesNotContain("BAD KEY", won);
+			// Its intro: one page with its caption, and Next goes on to the level.
+			string intro = play.Run(bonus, "frames 40", "show IntroController/root");
+			Assert.Contains("IntroController/root/ui/text: Beyond the valley, new lands wait.", intro);
+			Assert.Contains("el8level51(Clone)/page0: active", play.Run("show IntroController/root/el8level51(Clone)/page0"));
+			string level = play.Run("call IntroController.btnNext", "frames 80", "show iUI/root/upperPanel");
 			Assert.Contains("[scene] Level", level);
 			Assert.Contains("levelName: Level 51", level);
 		}

@@ -63,7 +63,11 @@ namespace Game.Tests
 			Assert.Contains(": 2/10", stones);
 			Assert.Contains(": 1/10", stones);
 
-			string guide = play.Run(tab + "guide", "call windowExtras.btnGuideClick windowExtras/window/content/up/buttons/guideButtons/1", "show windowExtras");
+			// The guide opens on the general guide, its text and picture.
+			string general = play.Run(tab + "guide", "show windowExtras");
+			Assert.Contains("guide/content/txt: Send workers to gather, build and repair; finish the tasks before the time runs out.", general);
+			Assert.Equal(4, ((Image)UnityEngine.Object.FindObjectsOfType(typeof(Image)).Single(i => i.name == "img")).sprite.texture.width);
+			string guide = play.Run("call windowExtras.btnGuideClick windowExtras/window/content/up/buttons/guideButtons/1", "show windowExtras");
 			Assert.Contains("guideButtons/1/txt: Guide: level 1", guide);
 			Assert.Contains("txt: Level 1: send workers to the farm first, then clear the road.", guide);
 			Assert.Equal(Color.yellow, windowExtras.instance.transform.Find("window/content/up/buttons/guideButtons/1/txt").GetComponent<Text>().color);

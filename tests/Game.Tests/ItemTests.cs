@@ -13,6 +13,7 @@ namespace Game.Tests
 		{
 			string shown;
 			var play = BonusTests.Open(25, out shown);
+			Assert.Contains("tasks/prefabTask(Clone): Craft a sword", play.Run("show iUI/root/upperPanel/panel/tasksBar"));
 			string refused = play.Run(Gate, "show InfoPanel");
 			Assert.Contains("/InfoPanel/Header: An item is needed:", refused);
 			string panel = play.Run(Chest, "show iUI/root/UIPanel/btn1", "show iUI/root/UIPanel/btn2");

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -37,10 +38,11 @@ namespace Game.Tests
 			var play = Level(out shown);
 			string sent = play.Run(Food, "show iUI");
 			Assert.Contains("workers: 0/1", sent);
-			string back = play.Run("frames 120", "show iUI", "show Level/Buildings/FOOD");
+			string back = play.Run("frames 120", "show iUI");
 			Assert.Contains("/iUI/root/upperPanel/panel/r2: 3", back);
 			Assert.Contains("workers: 1/1", back);
-			Assert.Contains("nothing at Level/Buildings/FOOD", back);
+			// The bush is gone; the level's other bush stays.
+			Assert.Equal(9, BuildingsController.instance.Buildings.Single(b => b.building.Name == "FOOD").ConnectedPoint.Index);
 			Assert.DoesNotContain("Exception", back);
 		}
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -56,40 +57,73 @@ namespace Game.Tests
 			Assert.Contains("[scene] MainMenu", left);
 		}
 
+		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
+		// The numbers of the tiles to click, in turn, that put the floor plan together from where its tiles lie; null when
+		// no clicks can (the mix swaps any two cells, so half the mixes can't be put together).
+		static List<int> Solution(mgBarleyBreak mg)
+		{
+			string start = string.Concat(Enumerable.Range(0, 9).Select(c => mg.field[c % 3, c / 3]).Select(t => t == null ? "0" : t.GetChild(0).GetComponent<Text>().text));
+			var from = new Dictionary<string, string> { { start, null } };
+			var queue = new Queue<string>(new[] { start });
+			while (queue.Count > 0)
+			{
+				string s = queue.Dequeue();
+				if (s == "123456780")
+				{
+					var clicks = new List<int>();
+					for (; from[s] != null; s = from[s]) clicks.Insert(0, s[from[s].IndexOf('0')] - '0');
+					return clicks;
+				}
+				int empty = s.IndexOf('0');
+				foreach (int c in new[] { empty - 3, empty + 3, empty % 3 > 0 ? empty - 1 : -1, empty % 3 < 2 ? empty + 1 : -1 })
+				{
+					if (c < 0 || c > 8) continue;
+					char[] next = s.ToCharArray();
+					next[empty] = next[c];
+					next[c] = '0';
+					string n = new string(next);
+					if (!from.ContainsKey(n)) { from[n] = s; queue.Enqueue(n); }
+				}
+			}
+			return null;
+		}
+
+		// The floor plan, opened from the map: its eight numbered tiles are mixed, a tile slides only into the empty cell, and
+		// slid in the right order they put the plan together.
 		[Fact]
-		public void ASlidingTileMovesOnlyIntoTheEmptyCell()
+		public void TheFloorPlansMixedTilesSlideOnlyIntoTheEmptyCellAndArePutTogether()
 		{
 			var play = Menu();
-			// The floor plan's field as its prefab holds it: eight tiles, each an image with its number.
-			var game = new GameObject("floorplan", typeof(RectTransform));
-			var field = new GameObject("field", typeof(RectTransform));
-			field.transform.SetParent(game.transform, false);
-			for (int i = 0; i < 8; i++)
+			play.Run("call SceneController.SetScene Map", "frames 40", MiniGame1, MiniGame1, "frames 40");
+			mgBarleyBreak mg = null;
+			List<int> clicks = null;
+			// Opened again until its mix can be put together.
+			for (int i = 0; i < 20 && clicks == null; i++)
 			{
-				var tile = new GameObject("t" + i, typeof(RectTransform));
-				tile.AddComponent<Image>();
-				tile.transform.SetParent(field.transform, false);
-				var n = new GameObject("n", typeof(RectTransform));
-				n.AddComponent<Text>();
-				n.transform.SetParent(tile.transform, false);
+				if (i > 0) play.Run("call MGController.GoToMainMenu", "frames 40", "call MapController.btnPlay", "frames 40");
+				mg = (mgBarleyBreak)Object.FindObjectsOfType(typeof(mgBarleyBreak)).Single();
+				clicks = Solution(mg);
 			}
-			var mg = game.AddComponent<mgBarleyBreak>();
-			Assert.Contains("/floorplan/field/t7/n: 8", play.Run("frames 1", "show floorplan"));
-
-			Vector2 empty = Enumerable.Range(0, 9).Select(c => new Vector2(c % 3, c / 3)).Single(c => mg.field[(int)c.x, (int)c.y] == null);
-			Vector2 next = empty.x > 0 ? empty - new Vector2(1, 0) : empty + new Vector2(1, 0);
-			Transform moved = mg.field[(int)next.x, (int)next.y];
-			play.Run("click floorplan/field/" + moved.name, "frames 10");
-			Assert.Equal(empty, mg.GetCell(moved));
-			Assert.Equal(mg.Pos((int)empty.x, (int)empty.y).x, moved.localPosition.x, 3);
-			Assert.Equal(mg.Pos((int)empty.x, (int)empty.y).y, moved.localPosition.y, 3);
+			Assert.NotNull(clicks);
+			string tile = "click " + Path(mg.transform) + "/field/t";
 
 			// A tile two cells away from the empty one stays.
-			Vector2 far = Enumerable.Range(0, 9).Select(c => new Vector2(c % 3, c / 3)).First(c => Mathf.Abs(c.x - next.x) + Mathf.Abs(c.y - next.y) == 2);
+			Vector2 empty = Enumerable.Range(0, 9).Select(c => new Vector2(c % 3, c / 3)).Single(c => mg.field[(int)c.x, (int)c.y] == null);
+			Vector2 far = Enumerable.Range(0, 9).Select(c => new Vector2(c % 3, c / 3)).First(c => Mathf.Abs(c.x - empty.x) + Mathf.Abs(c.y - empty.y) == 2);
 			Transform stays = mg.field[(int)far.x, (int)far.y];
-			play.Run("click floorplan/field/" + stays.name, "frames 10");
+			play.Run("click " + Path(stays), "frames 8");
 			Assert.Equal(far, mg.GetCell(stays));
-			Assert.Null(mg.field[(int)next.x, (int)next.y]);
+
+			foreach (int n in clicks) play.Run(tile + (n - 1), "frames 8");
+			for (int c = 0; c < 8; c++)
+			{
+				Transform t = mg.field[c % 3, c / 3];
+				Assert.Equal((c + 1).ToString(), t.GetChild(0).GetComponent<Text>().text);
+				Assert.Equal(mg.Pos(c % 3, c / 3).x, t.localPosition.x, 3);
+				Assert.Equal(mg.Pos(c % 3, c / 3).y, t.localPosition.y, 3);
+			}
+			Assert.Null(mg.field[2, 2]);
 		}
 
 		[Fact]

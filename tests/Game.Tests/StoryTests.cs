@@ -143,7 +143,44 @@ namespace Game.Tests
 			Assert.Equal("windowTutorialBrif", clickManager.instance.Lockers[0].name);
 			play.Run("call windowTutorialBrif.Ok");
 			Assert.Empty(clickManager.instance.Lockers);
-			Assert.DoesNotContain("Exception", none + hint + asked + brief);
+
+			// Turned back on in the level's options, the tutorial asks to replay the level.
+			string replay = play.Run("key Escape", "frames 20", "call windowInGameMenu.Options", "frames 20", "call windowOptions.setShowTutorial false",
+				"call windowOptions.Ok", "frames 20", "show windowReplay/window");
+			Assert.Contains("windowReplay/window/content/up/Text: The tutorial is turned on. Replay the level to see it?", replay);
+			Assert.DoesNotContain("Exception", none + hint + asked + brief + replay);
+		}
+
+		static string Hint()
+		{
+			return Tutorial.instance.isShown ? iUI.instance.transform.Find("root/Tutorial/root/window/text").GetComponent<UnityEngine.UI.Text>().text : "";
+		}
+
+		// Each of level 1's hints stays up until its step is done: the bushes, the food counter (for its four seconds), the road
+		// block, the altar behind it, the bridge.
+		[Fact]
+		public void EachHintOfLevelOneShowsUntilItsStepIsDone()
+		{
+			var play = Start();
+			play.Run(ToMap.Split('|'));
+			string run = play.Run(IntoLevel, "frames 60");
+			Assert.Equal("Click the bushes to send a worker for food.", Hint());
+			// Once the first bush is gone, the same path names the other one.
+			run += play.Run("click Level/Buildings/FOOD/_colliders/c0", "frames 150", "click Level/Buildings/FOOD/_colliders/c0");
+			Until(play, () => Hint() != "");
+			Assert.Equal("The food is counted at the top of the screen.", Hint());
+			Until(play, () => Hint() != "The food is counted at the top of the screen.");
+			run += play.Run("frames 60");
+			Assert.Equal("A log blocks the road. Send a worker to clear it.", Hint());
+			run += play.Run("click Level/Buildings/woodblock/_colliders/c0", "frames 200");
+			Assert.Equal("The road is clear. Now gather the wood behind it.", Hint());
+			run += play.Run("click Level/Buildings/ResGen/_colliders/c0", "frames 200");
+			Assert.Equal("The altar's wood grows back. Use it to mend the bridge.", Hint());
+			run += play.Run("click Level/Buildings/l1_bridge/_colliders/c0", "frames 200");
+			Assert.Equal("", Hint());
+			Assert.Equal(1, BuildingsController.instance.GetBuilding("l1_bridge", 0).Level);
+			Assert.DoesNotContain("building \"", run);
+			Assert.DoesNotContain("Exception", run);
 		}
 	}
 }
