@@ -34,8 +34,10 @@ namespace Game.Tests
 			string shown;
 			var play = BonusTests.Open(25, out shown);
 			string combo = play.Run("call MultyItemPanel.ShowInfo iUI/root/MultyItemPanel/multyItem(Clone)", "show iUI/root/inventory/InfoItemCrafted");
-			Assert.Contains("InfoItemCrafted/txt: Collect all the partsAmulet", combo);
+			Assert.Contains("InfoItemCrafted/txt: Collect all the parts: Amulet", combo);
 			play.Run("call craftingItem.OnClick", "frames 60");
+			string recipe = play.Run("call CraftingPanel.ShowInfo iUI/root/CraftingPanel/craftingItem(Clone)", "show iUI/root/inventory/InfoItemCrafted");
+			Assert.Contains("InfoItemCrafted/txt: Craft Sword", recipe);
 			Assert.Single(CraftingPanel.instance.CraftingItems);
 			string collected = play.Run(Chest, "click iUI/root/UIPanel/btn1", "frames 200", "show " + Part);
 			Assert.Contains(Part + ": active", collected);
