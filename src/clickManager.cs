@@ -276,6 +276,12 @@ public class clickManager : MonoBehaviour
 		{
 			return;
 		}
+		// While the editor waits for a manipulator's point, the click only picks the way point nearest to it.
+		if ((bool)EditorController.instance && EditorController.instance.SelectWayPointMode)
+		{
+			EditorController.instance.WayPointPick(ob.transform.position);
+			return;
+		}
 		if (ob.OnClick != null)
 		{
 			ob.OnClick(ob.gameObject);

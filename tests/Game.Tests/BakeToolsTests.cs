@@ -114,13 +114,14 @@ namespace Game.Tests
 		}
 
 		// A level whose background is already baked: the load paints no road, and the editor's lines draw its eleven roads;
-		// the shot is the camera's size.
+		// the shot is the camera's size; SaveTexturePath bakes nothing.
 		[Fact]
 		public void LinesDrawTheRoadsOfABakedLevelAndTakeItsShot()
 		{
 			var play = Start();
 			File.Copy(Streaming("Backgrounds/el8level1.jpg"), Streaming("Backgrounds/bg/el8level1.jpg"));
 			Editor(play);
+			Assert.Contains("SaveTexturePath: no road texture in this level", play.Run("gui SaveTexturePath", "frames 2"));
 			play.Run("gui EditWayPoints", "frames 1");
 			Assert.Equal(11, WayPointsController.instance.roadPath.Length);
 			string shot = Path.Combine(assets, "shot.jpg");

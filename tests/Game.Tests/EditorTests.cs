@@ -77,6 +77,41 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", play.Run());
 		}
 
+		// The cutscenes tab lists the level's cinemations and makes a new one; picking a unit for an event keeps the tab.
+		[Fact]
+		public void TheCutscenesTabChoosesACinemationOrANewOneAndKeepsItsTabWhenAUnitIsPicked()
+		{
+			string levels;
+			var play = Level(out levels);
+			string chosen = play.Run("key F12", "gui cutscenes", "gui unitfinished:Worker:boat(1):7", "frames 1", "gui .", "frames 1", "show gui");
+			Assert.Contains("field: unitfinished:Worker:boat(1):7", chosen);
+			Assert.Contains("choice: [x] cutscenes", chosen);
+			Assert.Contains("box: boat#0", chosen);
+			string picked = play.Run("click " + Food, "frames 1", "show gui");
+			Assert.Contains("choice: [x] cutscenes", picked);
+			Assert.Contains("box: юнит не подготовлен для анимации", picked);
+			play.Run("gui new", "frames 1", "type opening", "frames 1");
+			Assert.Equal(2, CinemaController.instance.cinemations.Length);
+			Assert.Equal("opening", CinemaController.instance.cinemations[1].name);
+			Assert.Equal(1, CinemaController.instance.cinemationActive);
+		}
+
+		// The manipulator's "pick a point": the next click in the level gives the new command the way point nearest to it.
+		[Fact]
+		public void TheManipulatorsPointPickTakesTheWayPointNearestTheNextClick()
+		{
+			var play = new Play("GameModes.showLogo=false", "GameModes.EditorDisabled=false");
+			play.Run(Play.ToMap, "call MapController.UpdateInfo el8level31 3 100", "frames 60", "click MapController/back/art/locations/page3/buttons/btn_32",
+				"frames 100", "call windowBriffing.Ok", "frames 20", "key F12", "click Level/Buildings/l32_elevator/_colliders/c0", "frames 1", "gui +", "frames 1");
+			string shown = play.Run("gui Выбрать точку", "frames 1", "click Level/Buildings/Farm/_colliders/c0", "frames 1", "gui ↑", "frames 1");
+			ManipulatedPoint point = Building("l32_elevator").building.LevelParams[0].ManipulatedPoints[0];
+			Assert.Equal(4, point.PointIndex);
+			Assert.Equal("UP", point.PointCommand);
+			Assert.Equal("l32_elevator", EditorController.instance.SelectedBuilding.name);
+			Assert.False(EditorController.instance.SelectWayPointMode);
+			Assert.DoesNotContain("Exception", shown);
+		}
+
 		[Fact]
 		public void SaveWritesTheLevelAndItsSceneryAndLoadingThemGivesTheSameLevel()
 		{
