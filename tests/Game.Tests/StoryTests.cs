@@ -182,5 +182,25 @@ namespace Game.Tests
 			Assert.DoesNotContain("building \"", run);
 			Assert.DoesNotContain("Exception", run);
 		}
+
+		// Past level 1, once it is won: level 2 opens on the water tower's hint, a worker sent there passes it, and the mended
+		// tower brings the flowers' hint.
+		[Fact]
+		public void ALevelTwoHintShowsUntilItsStepIsDoneAndTheNextFollows()
+		{
+			var play = Start();
+			play.Run(ToMap.Split('|'));
+			string button = "click MapController/back/art/buttons/buttons/btn_2";
+			string run = play.Run("call MapController.UpdateInfo el8level1 3 100", "frames 5", button, "frames 5", button, "frames 20",
+				"call IntroController.btnSkip", "frames 80", "call windowBriffing.Ok", "frames 40");
+			Assert.Equal("The water tower is broken. Send a worker to mend it.", Hint());
+			run += play.Run("click Level/Buildings/waterTower/_colliders/c0", "frames 2");
+			Assert.Equal("", Hint());
+			run += play.Run("frames 100");
+			Assert.Equal(1, BuildingsController.instance.GetBuilding("waterTower", 0).Level);
+			Assert.Equal("The flowers have water again. Pick the red, green and blue ones for their paint.", Hint());
+			Assert.DoesNotContain("building \"", run);
+			Assert.DoesNotContain("Exception", run);
+		}
 	}
 }
