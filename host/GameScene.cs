@@ -92,6 +92,7 @@ namespace Host
 					else Child(go, backFirst.Contains(type.Name) ? "back" : "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
 					if (type == typeof(MGController)) Make(go, "back/game");
+					if (type == typeof(LayerMapController)) MapLayers(go);
 					if (type == typeof(MoreGamesController)) for (int g = 1; g <= games.Length; g++) Make(go, "root/game" + g);
 					if (type == typeof(MenuController)) Logo(go);
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
@@ -170,6 +171,14 @@ namespace Host
 			for (int b = 1; b <= 2; b++) Make(art, "ScrollView/content/buttonsMG/btn_" + b).AddComponent<UnityEngine.EventSystems.EventTrigger>();
 		}
 		static Transform[] mapPages;
+
+		// The levels' scenery layers that LayerMapController fades and animates, each under the layer named after its level:
+		// level 44's field, which fades out once the generator runs, and level 45's flares that the giant's throws play.
+		static void MapLayers(GameObject layers)
+		{
+			Make(layers, "el8level44/img").AddComponent<SpriteRenderer>();
+			Make(layers, "el8level45").AddComponent<Animator>();
+		}
 
 		// The menu's logo, a sprite of blank art (BG2Tex bakes it).
 		static void Logo(GameObject menu)
