@@ -184,5 +184,87 @@ namespace Game.Tests
 			Assert.Contains("windowWinner/window: active", won);
 			Assert.DoesNotContain("Exception", shown + won);
 		}
+
+		// Levels 34, 43, 44, 45 and 48: the scripts whose path no other level takes.
+		static bool Playing(Component c, string state) { return ((Animator)c.GetComponentInChildren(typeof(Animator))).GetCurrentAnimatorStateInfo(0).IsName(state); }
+
+		// el8level34: its start counts the "right way" achievement; the mended joist lights the switch, whose levels 1 and 3 send the wagon on.
+		[Fact]
+		public void TheMineLevelsStartCountsItsAchievementAndTheSwitchMovesTheWagon()
+		{
+			string shown;
+			var play = Level(34, out shown);
+			Assert.Contains("/iUI/root/achievement/panel/Desc: Right way", play.Run("show iUI"));
+			play.Run("click Level/Buildings/l34_joist/_colliders/c0", "frames 100", "click Level/Buildings/l34_switch/_colliders/c0", "frames 100");
+			Assert.True(Playing(B("l35_wagon"), "wagonAnim1"));
+			string won = play.Run("click Level/Buildings/l34_switch/_colliders/c0", "frames 100", "click Level/Buildings/l34_switch/_colliders/c0", "frames 150", "show windowWinner/window");
+			Assert.True(Playing(B("l35_wagon"), "wagonAnim2"));
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level43: Sonya lies damaged from the load, her home unclickable, and a job for her waits until the placeholder is demolished.
+		[Fact]
+		public void SonyaStaysDamagedUntilThePlaceholderIsGone()
+		{
+			string shown;
+			var play = Level(43, out shown);
+			var sonya = (Sonya)UnitsController.instance.GetAllUnits(UnitType.sonya)[0];
+			play.Run("click Level/Buildings/sonyastone/_colliders/c0", "frames 100");
+			Assert.Equal(Sonya.State.Damaged, sonya.CurrentState);
+			Assert.False(B("SonyaPlace").Colliders[0].gameObject.activeInHierarchy);
+			Assert.Equal(0, B("sonyastone").Level);
+			string won = play.Run("click Level/Buildings/l43_placeholder/_colliders/c0", "frames 250", "show windowWinner/window");
+			Assert.True(B("SonyaPlace").Colliders[0].gameObject.activeInHierarchy);
+			Assert.Contains("unitfinished:Sonya:sonyastone(1):4", won);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level44: the running generator fades the level's field out.
+		[Fact]
+		public void TheGeneratorFadesTheFieldOut()
+		{
+			string shown;
+			var play = Level(44, out shown);
+			var field = (SpriteRenderer)LayerMapController.instance.root.FindChild("img").GetComponent(typeof(SpriteRenderer));
+			Assert.Equal(1f, field.color.a);
+			string won = play.Run("click Level/Buildings/l44_generator/_colliders/c0", "frames 150", "show windowWinner/window");
+			Assert.Equal(0f, field.color.a);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level45: the fire giant's auto-command only counts; it plays the flare over the farm's point and lowers the farm a second later.
+		[Fact]
+		public void TheFireGiantsFlareLowersTheFarm()
+		{
+			string shown;
+			var play = Level(45, out shown);
+			play.Run("frames 105");
+			Assert.Equal(1, B("Farm").Level);
+			Assert.True(Playing(LayerMapController.instance.root, "l45_boss_flare_2"));
+			play.Run("frames 30");
+			Assert.Equal(0, B("Farm").Level);
+			string won = play.Run("click Level/Buildings/l45_boss/_colliders/c0", "frames 200", "show windowWinner/window");
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level48: the flute from the repaired device sets the fawn to play it and unlocks its achievement; the great device's
+		// animations stop once it is repaired.
+		[Fact]
+		public void TheFlutesPickUpSetsTheFawnPiping()
+		{
+			string shown;
+			var play = Level(48, out shown);
+			string found = play.Run("click Level/Buildings/l48_device/_colliders/c0", "frames 200", "show iUI");
+			Assert.Equal(Fawn.State.Pipe, ((Fawn)UnitsController.instance.GetAllUnits(UnitType.fawn)[0]).CurrentState);
+			Assert.Contains("/iUI/root/achievement/panel/Desc: Alien shepherd", found);
+			string won = play.Run("click Level/Buildings/l48_bigdevice/_colliders/c0", "frames 150", "show windowWinner/window");
+			Assert.False(((Animator)B("l48_bigdevice").transform.FindChild("anim2/anim2").GetComponent(typeof(Animator))).enabled);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + found + won);
+		}
 	}
 }
