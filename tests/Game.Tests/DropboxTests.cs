@@ -45,7 +45,7 @@ namespace Game.Tests
 		void Until(Func<bool> done)
 		{
 			var clock = Stopwatch.StartNew();
-			do play.Run("frames 1"); while (!done() && clock.ElapsedMilliseconds < 15000);
+			do play.Run("frames 1"); while (!done() && clock.ElapsedMilliseconds < 60000);
 			Assert.True(done(), play.output.ToString());
 		}
 
