@@ -184,5 +184,29 @@ namespace Game.Tests
 			Assert.Contains("windowWinner/window: active", won);
 			Assert.DoesNotContain("Exception", shown + won);
 		}
+
+		// el8level4: a worker fills the golem's bowl with the well's water and the woken golem picks it up; the bowl's level 2
+		// sets him walking off with it to the level's far point (33).
+		[Fact]
+		public void TheBowlsLevelTwoSetsTheGolemWalkingOff()
+		{
+			var play = new Play("GameModes.showLogo=false");
+			string shown = play.Run(Play.ToMap, "call MapController.UpdateInfo el8level3 3 100", "frames 60",
+				"click MapController/back/art/buttons/buttons/btn_4", "frames 20", "call IntroController.btnSkip", "frames 80",
+				"call windowBriffing.Ok", "frames 20", "click Level/Buildings/Well/_colliders/c0", "click Level/Buildings/GolemPlace/_colliders/c0");
+			for (int i = 0; i < 500 && iUI.instance.ResourcesLevel[3] == 0; i++) shown += play.Run("frames 1");
+			shown += play.Run("click Level/Buildings/l4_bowl/_colliders/c0", "frames 100", "click Level/Buildings/l4_bowl/_colliders/c0");
+			var bowl = B("l4_bowl");
+			for (int i = 0; i < 100 && bowl.Level < 2; i++) shown += play.Run("frames 1");
+			var golem = (Golem)UnitsController.instance.GetAllUnits(UnitType.golem)[0];
+			string walked = play.Run("frames 3");
+			Assert.Equal(Golem.State.Run, golem.CurrentState);
+			Assert.Equal(bowl, golem.Pickup);
+			walked += play.Run("frames 20");
+			Assert.Equal(33, golem.CurrentPosition.Index);
+			Assert.Equal(Golem.State.Idle, golem.CurrentState);
+			Assert.Contains("unitfinished:Golem:l4_bowl(2):5", shown);
+			Assert.DoesNotContain("Exception", shown + walked);
+		}
 	}
 }
