@@ -48,8 +48,9 @@ namespace Game.Tests
 		{
 			var play = Start();
 			Editor(play);
-			string run = play.Run("gui ExportBackgroundsWithPath", "frames 10");
 			int missing = Enumerable.Range(1, 60).First(n => !File.Exists(Streaming("Levels/el8level" + n + ".xml")));
+			// Each level takes three frames.
+			string run = play.Run("gui ExportBackgroundsWithPath", "frames " + (3 * missing + 1));
 			for (int n = 1; n < missing; n++) Image(Streaming("Backgrounds/bg/el8level" + n + ".jpg"), 1920, 1080);
 			Assert.DoesNotContain("NullReferenceException", run);
 			// Every shipped level has a background of the size the bake takes.
