@@ -192,7 +192,7 @@ namespace Game.Tests
 		{
 			var play = new Play("GameModes.showLogo=false");
 			string shown = play.Run(Play.ToMap, "call MapController.UpdateInfo el8level3 3 100", "frames 60",
-				"click MapController/back/art/buttons/buttons/btn_4", "frames 20", "call IntroController.btnSkip", "frames 80",
+				"click MapController/back/art/buttons/buttons/btn_4", "frames 100",
 				"call windowBriffing.Ok", "frames 20", "click Level/Buildings/Well/_colliders/c0", "click Level/Buildings/GolemPlace/_colliders/c0");
 			for (int i = 0; i < 500 && iUI.instance.ResourcesLevel[3] == 0; i++) shown += play.Run("frames 1");
 			shown += play.Run("click Level/Buildings/l4_bowl/_colliders/c0", "frames 100", "click Level/Buildings/l4_bowl/_colliders/c0");
