@@ -144,6 +144,7 @@ namespace UnityEngine
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(string contents) { shader = Shader.Find(contents); }
 		internal Material() { }
+		public Material(Material source) { shader = source.shader; name = source.name + " (Instance)"; foreach (var p in source.props) props[p.Key] = p.Value; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public bool HasProperty(string name) { return props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }

@@ -10,13 +10,20 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material _material;
+		bool _own;
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
 		public int sortingOrder;
+		// As Unity: the renderer's own copy of the material it was given, made on the first read.
 		public Material material
 		{
-			get { return _material ?? (_material = new Material(Shader.Find("Sprites/Default"))); }
-			set { _material = value; }
+			get
+			{
+				if (!_own) _material = _material == null ? new Material(Shader.Find("Sprites/Default")) : new Material(_material);
+				_own = true;
+				return _material;
+			}
+			set { _material = value; _own = false; }
 		}
 		public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
 		public Material[] sharedMaterials { get { return materials; } }
