@@ -192,12 +192,9 @@ namespace UnityEngine
 				if (Live(b) && b.enabled && !b.started) { b.started = true; Call(b, "Start", null, false); }
 			foreach (var b in behaviours.ToArray())
 				if (Live(b) && b.enabled && b.started) Call(b, "Update", null, false);
-			foreach (var b in behaviours.ToArray())
-			{
-				if (!Live(b)) continue;
-				foreach (var co in b.coroutines.ToArray())
-					if (!co.done && !(co.waitFor is WaitForEndOfFrame) && !Waiting(co)) Step(co);
-			}
+			// The coroutines that wait as this pass begins: one that a coroutine starts in it goes on from the next frame.
+			foreach (var co in behaviours.Where(Live).SelectMany(b => b.coroutines).ToArray())
+				if (!co.done && Live(co.owner) && !(co.waitFor is WaitForEndOfFrame) && !Waiting(co)) Step(co);
 			foreach (var b in behaviours.ToArray())
 				if (Live(b) && b.enabled && b.started) Call(b, "LateUpdate", null, false);
 			// Each enabled camera renders (nothing is drawn); the scripts on its object get OnPostRender.
