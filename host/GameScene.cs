@@ -83,6 +83,7 @@ namespace Host
 					string with;
 					if (sharing.TryGetValue(type.Name, out with)) { Inspector(made[with].AddComponent(type)); continue; }
 					if (onCamera.Contains(type.Name)) { Inspector(cam.AddComponent(type)); continue; }
+					if (type == typeof(LayerMapController)) { Inspector(MapLayers(level).AddComponent(type)); continue; }
 					var go = made[type.Name] = new GameObject(type.Name, typeof(RectTransform));
 					string parent;
 					if (parents.TryGetValue(type.Name, out parent))
@@ -119,6 +120,15 @@ namespace Host
 		static void Manager(GameController gc)
 		{
 			gc.gameManager = new GameObject("EL8Manager").AddComponent<EL8Manager>();
+		}
+
+		// The level's map (Level/Map), where LayerMapController sits over the layers that a level's load turns on by its name:
+		// el8level22's ground, which the drained canals fade in.
+		static GameObject MapLayers(GameObject level)
+		{
+			var map = level.transform.Find("Map").gameObject;
+			Make(map, "el8level22/img").AddComponent<SpriteRenderer>();
+			return map;
 		}
 
 		// The references a controller's inspector holds: its art (blank, as art is missing here; no movie is shipped) and its prefabs,
