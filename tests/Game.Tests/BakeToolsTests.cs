@@ -94,7 +94,7 @@ namespace Game.Tests
 			Editor(play);
 			play.Run("gui AllLevelLoadFast", "frames 90");
 			Assert.Equal("el8level19", GameController.instance.LevelName);
-			Assert.Equal(2, BuildingsController.instance.Buildings.Length);
+			Assert.Equal(5, BuildingsController.instance.Buildings.Length);
 			Image(Streaming("Layouts/Game/el8level19.jpg"), 1024, 768);
 			Assert.False(File.Exists(Streaming("Backgrounds/bg/el8level19.jpg")));
 		}

@@ -12,7 +12,7 @@ namespace Game.Tests
 			var play = new Play("GameModes.showLogo=false");
 			play.Run(Play.ToMap, "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 5");
 			if (n > 10) play.Run("call MapController.btnRight", "frames 30");
-			string shown = play.Run("click MapController/back/art/buttons/buttons/btn_" + n, "frames 20", "call IntroController.btnSkip", "frames 80",
+			string shown = play.Run("click MapController/back/art/buttons/buttons/btn_" + n, "frames 100",
 				"call windowBriffing.Ok", "frames 20");
 			Assert.Contains("[scene] Level", shown);
 			return play;

@@ -11,7 +11,7 @@ namespace Game.Tests
 		{
 			var play = new Play("GameModes.showLogo=false");
 			shown = play.Run(Play.ToMap, "call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 60",
-				"click MapController/back/art/locations/page" + (n - 1) / 10 + "/buttons/btn_" + n, "frames 20", "call IntroController.btnSkip", "frames 80",
+				"click MapController/back/art/locations/page" + (n - 1) / 10 + "/buttons/btn_" + n, "frames 100",
 				"call windowBriffing.Ok", "frames 20");
 			return play;
 		}
@@ -181,6 +181,40 @@ namespace Game.Tests
 			Assert.False(place.Colliders[1].gameObject.activeSelf);
 			string won = play.Run("frames 200", "show windowWinner/window");
 			Assert.Equal(2, place.Level);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + won);
+		}
+
+		// el8level11: the scene's EL8Manager holds the win back from the start; the device's level 2 releases it five
+		// seconds later.
+		[Fact]
+		public void TheDevicesLevel2ReleasesTheHeldWin()
+		{
+			string shown;
+			var play = Level(11, out shown);
+			Assert.True(GameController.instance.delayedWin);
+			string held = play.Run("click Level/Buildings/l11_device/_colliders/c0", "frames 100", "click Level/Buildings/l11_device/_colliders/c0",
+				"frames 80", "show windowWinner/window");
+			Assert.Equal(2, B("l11_device").Level);
+			Assert.True(GameController.instance.delayedWin);
+			Assert.Contains("windowWinner/window: inactive", held);
+			string won = play.Run("frames 200", "show windowWinner/window");
+			Assert.False(GameController.instance.delayedWin);
+			Assert.Contains("windowWinner/window: active", won);
+			Assert.DoesNotContain("Exception", shown + held + won);
+		}
+
+		// el8level17: its load turns the lights on (textureFX, which lists the goblins a frame later) and dresses the fawn
+		// as the marine.
+		[Fact]
+		public void TheLoadOfLevel17LightsItAndDressesTheFawn()
+		{
+			string shown;
+			var play = Level(17, out shown);
+			var fawn = UnitsController.instance.GetAllUnits(UnitType.fawn)[0];
+			Assert.True(textureFX.instance.enabled);
+			Assert.True(fawn.transform.Find("ModelHolder/faun/MarinePelvis").gameObject.activeSelf);
+			string won = play.Run("click Level/Buildings/fawnbush/_colliders/c0", "frames 200", "show windowWinner/window");
 			Assert.Contains("windowWinner/window: active", won);
 			Assert.DoesNotContain("Exception", shown + won);
 		}
