@@ -17,8 +17,8 @@ namespace Game.Tests
 		{
 			var play = MenuScreensTests.Menu();
 			play.Run("call MenuController.btnPlay", "frames 20", "call windowMode.setNormal true", "call windowMode.Ok", "frames 40",
-				"call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 60", "click " + button, "frames 20",
-				"call IntroController.btnSkip", "frames 80", "call windowBriffing.Ok", "frames 20");
+				"call MapController.UpdateInfo el8level" + (n - 1) + " 3 100", "frames 60", "click " + button, "frames 100",
+				"call windowBriffing.Ok", "frames 20");
 			return play;
 		}
 
@@ -63,7 +63,7 @@ namespace Game.Tests
 				"call windowExtras.btnSelect windowExtras/window/content/up/buttons/ui/morph", "show windowExtras", "call windowExtras.Ok", "frames 10");
 			Assert.Contains("count: <b>Collected: 1/60</b>", extras);
 
-			play.Run("call MenuController.btnPlay", "frames 40", "click " + button, "click " + button, "frames 20", "call IntroController.btnSkip", "frames 80");
+			play.Run("call MenuController.btnPlay", "frames 40", "click " + button, "click " + button, "frames 100");
 			foreach (var name in new[] { "CEMorph", "CEGolem", "CEBook", "Gold" })
 				Assert.False(BuildingsController.instance.GetBuilding(name, 0).gameObject.activeSelf);
 		}
