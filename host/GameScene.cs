@@ -83,6 +83,7 @@ namespace Host
 					string with;
 					if (sharing.TryGetValue(type.Name, out with)) { Inspector(made[with].AddComponent(type)); continue; }
 					if (onCamera.Contains(type.Name)) { Inspector(cam.AddComponent(type)); continue; }
+					if (type == typeof(LayerMapController)) { Inspector(MapLayers(level).AddComponent(type)); continue; }
 					var go = made[type.Name] = new GameObject(type.Name, typeof(RectTransform));
 					string parent;
 					if (parents.TryGetValue(type.Name, out parent))
@@ -92,7 +93,6 @@ namespace Host
 					else Child(go, backFirst.Contains(type.Name) ? "back" : "root").SetActive(!screens.Contains(type.Name));
 					if (type == typeof(MapController)) Map(go);
 					if (type == typeof(MGController)) Make(go, "back/game");
-					if (type == typeof(LayerMapController)) MapLayers(go);
 					if (type == typeof(MoreGamesController)) for (int g = 1; g <= games.Length; g++) Make(go, "root/game" + g);
 					if (type == typeof(MenuController)) Logo(go);
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
@@ -120,6 +120,18 @@ namespace Host
 		static void Manager(GameController gc)
 		{
 			gc.gameManager = new GameObject("EL8Manager").AddComponent<EL8Manager>();
+		}
+
+		// The level's map (Level/Map), where LayerMapController sits over the layers that a level's load turns on by its name:
+		// el8level22's ground, which the drained canals fade in, level 44's field, which fades out once the generator runs,
+		// and level 45's flares that the giant's throws play.
+		static GameObject MapLayers(GameObject level)
+		{
+			var map = level.transform.Find("Map").gameObject;
+			Make(map, "el8level22/img").AddComponent<SpriteRenderer>();
+			Make(map, "el8level44/img").AddComponent<SpriteRenderer>();
+			Make(map, "el8level45").AddComponent<Animator>();
+			return map;
 		}
 
 		// The references a controller's inspector holds: its art (blank, as art is missing here; no movie is shipped) and its prefabs,
@@ -171,14 +183,6 @@ namespace Host
 			for (int b = 1; b <= 2; b++) Make(art, "ScrollView/content/buttonsMG/btn_" + b).AddComponent<UnityEngine.EventSystems.EventTrigger>();
 		}
 		static Transform[] mapPages;
-
-		// The levels' scenery layers that LayerMapController fades and animates, each under the layer named after its level:
-		// level 44's field, which fades out once the generator runs, and level 45's flares that the giant's throws play.
-		static void MapLayers(GameObject layers)
-		{
-			Make(layers, "el8level44/img").AddComponent<SpriteRenderer>();
-			Make(layers, "el8level45").AddComponent<Animator>();
-		}
 
 		// The menu's logo, a sprite of blank art (BG2Tex bakes it).
 		static void Logo(GameObject menu)
