@@ -1197,6 +1197,11 @@ public class GameController : MonoBehaviour {
 	/// mask's index, so all of them must hold at least 1920*1080 pixels after the mask is rescaled.
 	/// </summary>
 	public IEnumerator SaveTexturePath(Texture2D texture) {
+		// A level without a road, or whose background is already baked, has no road texture to bake.
+		if(!texture) {
+			Debug.Log("SaveTexturePath: no road texture in this level");
+			yield break;
+		}
 
 		Color[] pixelsBg = ((SpriteRenderer)BackgroundImage.GetComponent(typeof(SpriteRenderer))).sprite.texture.GetPixels();
 		Color[] pixelsGround = LoadRoadTexture(EditorController.instance.TexturePathSecondTexture).GetPixels();

@@ -44,14 +44,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ExportBackgroundsWithPathBakesTheLevelsUntilOneIsMissing()
+		public void ExportBackgroundsWithPathBakesTheLevelsWithARoadUntilOneIsMissing()
 		{
 			var play = Start();
 			Editor(play);
 			int missing = Enumerable.Range(1, 60).First(n => !File.Exists(Streaming("Levels/el8level" + n + ".xml")));
 			// Each level takes three frames.
 			string run = play.Run("gui ExportBackgroundsWithPath", "frames " + (3 * missing + 1));
-			for (int n = 1; n < missing; n++) Image(Streaming("Backgrounds/bg/el8level" + n + ".jpg"), 1920, 1080);
+			// Level 19 has a road; level 2 has none, and level 1's road is drawn only after the bake has read it.
+			Image(Streaming("Backgrounds/bg/el8level19.jpg"), 1920, 1080);
+			Assert.False(File.Exists(Streaming("Backgrounds/bg/el8level2.jpg")));
+			Assert.Contains("SaveTexturePath: no road texture in this level", run);
 			Assert.DoesNotContain("NullReferenceException", run);
 			// Every shipped level has a background of the size the bake takes.
 			foreach (var level in Directory.GetFiles(Streaming("Levels"), "el8level*.xml").Where(f => !f.EndsWith("_env.xml")))
