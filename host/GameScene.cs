@@ -197,8 +197,8 @@ namespace Host
 			Make(window, "window/big").SetActive(false);
 			// The guide's page, where its picture goes.
 			Make(window, "window/content/up/content/guide/content/i");
-			// The guide's list: the general guide (0) and level 1, each a button named by its number with its caption.
-			for (int n = 0; n <= 1; n++) Make(window, "window/content/up/buttons/guideButtons/" + n + "/txt").AddComponent<UnityEngine.UI.Text>();
+			// The guide's list: the general guide (0) and the 60 levels, each a button named by its number with its caption.
+			for (int n = 0; n <= 60; n++) Make(window, "window/content/up/buttons/guideButtons/" + n + "/txt").AddComponent<UnityEngine.UI.Text>();
 		}
 
 		// The object at PATH under parent, made with the objects on its way that aren't there yet.

@@ -44,22 +44,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ExportBackgroundsWithPathBakesTheLevelsWithARoadUntilOneIsMissing()
+		public void ExportBackgroundsWithPathBakesTheLevelsWithARoadThroughLevelSixty()
 		{
 			var play = Start();
 			Editor(play);
-			int missing = Enumerable.Range(1, 60).First(n => !File.Exists(Streaming("Levels/el8level" + n + ".xml")));
 			// Each level takes three frames.
-			string run = play.Run("gui ExportBackgroundsWithPath", "frames " + (3 * missing + 1));
+			string run = play.Run("gui ExportBackgroundsWithPath", "frames " + (3 * 60 + 1));
 			// Level 19 has a road; level 2 has none, and level 1's road is drawn only after the bake has read it.
 			Image(Streaming("Backgrounds/bg/el8level19.jpg"), 1920, 1080);
 			Assert.False(File.Exists(Streaming("Backgrounds/bg/el8level2.jpg")));
 			Assert.Contains("SaveTexturePath: no road texture in this level", run);
+			Assert.Contains("export: el8level59", run);
+			Assert.Contains("finish", run);
 			Assert.DoesNotContain("NullReferenceException", run);
-			// Every shipped level has a background of the size the bake takes.
+			Assert.DoesNotContain("FileNotFoundException", run);
+			// Every shipped level's background (its "back") has the size the bake takes.
 			foreach (var level in Directory.GetFiles(Streaming("Levels"), "el8level*.xml").Where(f => !f.EndsWith("_env.xml")))
-				Assert.Equal(1920 * 1080, GameController.instance.LoadBackGroundTexture(Path.GetFileNameWithoutExtension(level)).texture.GetPixels().Length);
-			Assert.Contains("FileNotFoundException: Could not find file \"" + Streaming("Levels/el8level" + missing + ".xml") + "\"", run);
+			{
+				var xml = new System.Xml.XmlDocument();
+				xml.Load(level);
+				string back = xml.SelectSingleNode("level/settings/@back").Value;
+				Assert.Equal(1920 * 1080, GameController.instance.LoadBackGroundTexture(back).texture.GetPixels().Length);
+			}
 		}
 
 		// The road mask is blurred by the level's road setting (ground:4:2), scaled to the background's 1920x1080, and

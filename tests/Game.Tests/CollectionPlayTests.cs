@@ -90,6 +90,31 @@ namespace Game.Tests
 			Assert.Contains("levelName: Level 51", level);
 		}
 
+		// A level that fills a gap in the campaign: its briefing and guide read its texts, and its win opens the next level.
+		[Fact]
+		public void WinningLevelTwentyOpensLevelTwentyOne()
+		{
+			var play = Level(20, "MapController/back/art/locations/page1/buttons/btn_20");
+			string guide = play.Run("call iUI.ShowCE", "frames 10", "show windowExtras", "call windowExtras.Ok", "frames 10");
+			Assert.Contains("guide/content/txt: Level 20: clear the road.", guide);
+			string next = play.Run("click Level/Buildings/woodblock/_colliders/c0", "frames 300", "call windowWinner.Ok", "frames 60",
+				"click MapController/back/art/locations/page2/buttons/btn_21", "frames 100", "show windowBriffing/window");
+			Assert.Contains("Name: The bonus village", next);
+			Assert.DoesNotContain("BAD KEY", guide + next);
+		}
+
+		// The win of the last bonus level plays the ending, one page with its caption; Skip leaves to the main menu.
+		[Fact]
+		public void WinningLevelSixtyPlaysTheEndingAndSkipLeavesToTheMainMenu()
+		{
+			var play = Level(60, "MapController/back/art/locations/page5/buttons/btn_60");
+			string ending = play.Run("click Level/Buildings/woodblock/_colliders/c0", "frames 300", "call windowWinner.Ok", "frames 40",
+				"show IntroController/root", "show IntroController/root/OutroCE(Clone)/page0");
+			Assert.Contains("IntroController/root/ui/text: And the new lands became a home.", ending);
+			Assert.Contains("OutroCE(Clone)/page0: active", ending);
+			Assert.Contains("[scene] MainMenu", play.Run("call IntroController.btnSkip", "frames 80"));
+		}
+
 		[Fact]
 		public void TheExtrasOpenedInALevelShowItsGuideAndBackResumesTheLevel()
 		{

@@ -17,6 +17,7 @@ namespace Game.Tests
 			Assert.Contains("tasks/prefabTask(Clone): Craft a sword", play.Run("show iUI/root/upperPanel/panel/tasksBar"));
 			string refused = play.Run(Gate, "show InfoPanel");
 			Assert.Contains("/InfoPanel/Header: An item is needed:", refused);
+			Assert.Contains("/InfoPanel/Desc: <sprite=45>", refused);
 			string panel = play.Run(Chest, "show iUI/root/UIPanel/btn1", "show iUI/root/UIPanel/btn2");
 			Assert.Contains("iUI/root/UIPanel/btn1: active", panel);
 			Assert.Contains("iUI/root/UIPanel/btn2: active", panel);
@@ -24,7 +25,7 @@ namespace Game.Tests
 			Assert.Equal(3, Inventory.instance.GetItemsCount());
 			string open = play.Run(Gate, "frames 150", "show Level/Buildings/l22_gate");
 			Assert.Contains("nothing at Level/Buildings/l22_gate", open);
-			Assert.Null(Inventory.instance.Get("key"));
+			Assert.Null(Inventory.instance.Get("crowbar"));
 			Assert.DoesNotContain("Exception", shown + refused + panel + open);
 		}
 
