@@ -98,7 +98,7 @@ namespace Host
 					if (type == typeof(windowProfiles)) Make(go, "window/content/up/List").AddComponent<UnityEngine.UI.ToggleGroup>();
 					if (type == typeof(windowAchivments)) Make(go, "window/content/List/ScrollPanel");
 					if (type == typeof(windowExtras)) Extras(go);
-					if (type == typeof(iUI)) { UIPanel(go); Make(go, "root/ceItems"); Bonuses(go); InventoryPanel(go); Objectives(go); TutorialHint(go); }
+					if (type == typeof(iUI)) { UIPanel(go); Make(go, "root/ceItems"); Bonuses(go); InventoryPanel(go); Objectives(go); Counters(go); TutorialHint(go); }
 					if (type == typeof(windowTableOfRecords)) Make(go, "window/content/up/UserList");
 					if (type == typeof(windowWinner)) WinnerStars(go);
 					if (type == typeof(Dialogue)) DialogueFrame(go);
@@ -243,6 +243,28 @@ namespace Host
 			Make(ui, "root/upperPanel/panel/tasksBar/tasks");
 			Make(ui, "root/upperPanel/panel/panelsArt/time/fill");
 			for (int s = 0; s < 3; s++) Make(ui, "root/upperPanel/panel/panelsArt/time/stars/star" + s);
+		}
+
+		// The HUD's counters (the five resources, in ResDropped's order, the coins, the workers), each with its hint, hidden until
+		// the pointer is on the counter: the counter's trigger shows the hint as the pointer enters and hides it as it leaves.
+		static void Counters(GameObject ui)
+		{
+			string[] counters = { "r1", "r2", "r3", "r4", "r5", "coins", "workers" }, hints = { "wood", "food", "crystal", "water", "alchemy", "coins", "workers" };
+			for (int c = 0; c < counters.Length; c++)
+			{
+				var counter = Make(ui, "root/upperPanel/panel/" + counters[c]);
+				counter.AddComponent<UnityEngine.UI.Text>();
+				var hint = Child(counter, "hint");
+				Child(hint, "txt").AddComponent<UnityEngine.UI.Text>().text = "UI.Hint." + hints[c];
+				hint.SetActive(false);
+				var trigger = counter.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+				var enter = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerEnter };
+				enter.callback.AddListener(d => UIAnim.instance.HintShow(counter.transform));
+				var exit = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerExit };
+				exit.callback.AddListener(d => UIAnim.instance.HintHide(counter.transform));
+				trigger.delegates.Add(enter);
+				trigger.delegates.Add(exit);
+			}
 		}
 
 		// The win window's three stars, hidden until won, on the object that receives their flight's animation events.

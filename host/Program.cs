@@ -1,6 +1,6 @@
 // The start: Unity's part and no more. It builds the scene, runs the frame loop and takes a player's commands,
 // one a line, from standard input or from the file named as an argument, and prints what a player would see.
-//   frames N | call Type.Method [args] | click PATH | drag PATH DX DY | key NAME[+NAME] [COMMAND] | type TEXT | gui TEXT
+//   frames N | call Type.Method [args] | click PATH | hover [PATH] | drag PATH DX DY | key NAME[+NAME] [COMMAND] | type TEXT | gui TEXT
 //   | show PATH | show gui
 // Other arguments "Type.field=value" set inspector values before the first frame.
 using System;
@@ -15,7 +15,7 @@ namespace Host
 	{
 		readonly TextWriter output;
 		Scene lastScene = Scene.undefined;
-		// The object the mouse is over: the last one clicked or dragged.
+		// The object the mouse is over: the last one clicked, dragged or hovered.
 		GameObject over;
 
 		public Program(TextWriter output) { this.output = output; }
@@ -62,6 +62,7 @@ namespace Host
 					case "frames": Frames(int.Parse(arg)); break;
 					case "call": Call(arg); Frames(1); break;
 					case "click": Click(arg); break;
+					case "hover": Hover(arg); break;
 					case "drag": Drag(arg); break;
 					// Keys held together are joined by '+': "key LeftControl+F1"; a command after them runs with them held
 					// in its first frame: "key LeftControl gui ↑".
@@ -123,6 +124,18 @@ namespace Host
 			foreach (var msg in new[] { "OnMouseEnter", "OnMouseDown" }) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
 			Frames(1);
 			return go;
+		}
+
+		// The mouse moves onto the object at PATH without a press (with no PATH, off every object): the object it leaves gets
+		// OnMouseExit, the one it enters OnMouseEnter.
+		void Hover(string path)
+		{
+			var go = path == "" ? null : GameScene.At(path);
+			if (path != "" && !go) { output.WriteLine("nothing at " + path); return; }
+			if (over && over != go) over.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+			if (go && go != over) go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+			over = go;
+			Frames(1);
 		}
 
 		// The mouse messages Unity sends for a click on the object at PATH.

@@ -151,6 +151,25 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", none + hint + asked + brief + replay);
 		}
 
+		// A counter of the HUD shows its hint in the language's text while the pointer is on it; a click there, over the UI, leaves
+		// the tutorial's hint up, where a click on the level passes it.
+		[Fact]
+		public void ACountersHintShowsWhileThePointerIsOnItAndAClickThereLeavesTheTutorialsHintUp()
+		{
+			var play = Level();
+			Until(play, () => Tutorial.instance.isShown);
+			string on = play.Run("hover iUI/root/upperPanel/panel/r1", "show iUI/root/upperPanel/panel/r1/hint");
+			Assert.Contains("r1/hint: active", on);
+			Assert.Contains("r1/hint/txt: Wood", on);
+			string clicked = play.Run("click iUI/root/upperPanel/panel/r1", "frames 5");
+			Assert.True(Tutorial.instance.isShown);
+			string off = play.Run("hover", "show iUI/root/upperPanel/panel/r1/hint");
+			Assert.Contains("r1/hint: inactive", off);
+			play.Run("click Level/Background", "frames 5");
+			Assert.False(Tutorial.instance.isShown);
+			Assert.DoesNotContain("Exception", on + clicked + off);
+		}
+
 		static string Hint()
 		{
 			return Tutorial.instance.isShown ? iUI.instance.transform.Find("root/Tutorial/root/window/text").GetComponent<UnityEngine.UI.Text>().text : "";
