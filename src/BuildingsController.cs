@@ -126,9 +126,9 @@ public class BuildingsController : MonoBehaviour
                         if(AddCallStack == 0)
                         {
                             AddCallStack++;
-                            // This call passes no config, so the config argument of the original
-                            // call is not carried into the retry.
-                            return Add(name); //refresh links and try load again (to dirty prefab links refresh)
+                            // This call passes the config on, so the config argument of the original
+                            // call is carried into the retry.
+                            return Add(name, config); //refresh links and try load again (to dirty prefab links refresh)
                         }
                         else //prefab still not found, create from config
                         {
@@ -500,7 +500,7 @@ public class BuildingsController : MonoBehaviour
             int ind = 0;
             int[] r = bc.Give;
             // Buildings whose Give is all zeros are skipped.
-            if(r != null && r.SequenceEqual(new int[6])) { continue; } //zero array
+            if(r == null || r.SequenceEqual(new int[6])) { continue; } //zero array
             
             if(		(res[0] > 0 && r[0] > 0)
                 || (res[1] > 0 && r[1] > 0)
