@@ -129,7 +129,7 @@ public class CinemaController : MonoBehaviour {
         for (int i = 0; i < cinemations.Length; i++) {
             // Starts only the first cinemation with this name that has not yet been seen. Later
             // calls with the same name do nothing.
-            if (cinemations[i].name == cmd && !cinemations[i].view) {
+            if (!cinemaPlaying && cinemations[i].name == cmd && !cinemations[i].view) {
                 cinemationActive = i;
                 StartCoroutine(Play());
                 break;
@@ -441,7 +441,7 @@ public class CinemaController : MonoBehaviour {
         // Playback is time-based: timePos grows by real frame time and ends at timeLength, or
         // sooner when cinemaStop is set. Example: with timeLength 10 at 60 frames per second, the
         // loop runs about 600 frames.
-        while (timePos < cinemations[cinemationActive].timeLength && !cinemaStop) {
+        while (!cinemaStop && timePos < cinemations[cinemationActive].timeLength) {
             // Time does not advance while a dialogue box is open or playback is paused, so
             // dialogue lines hold the timeline until closed. Skip overrides both.
             if ((!Dialogue.instance.IsShown() && !cinemaPause) || skip) {
