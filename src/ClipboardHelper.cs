@@ -19,8 +19,9 @@ public class ClipboardHelper {
         }
         get
         {
-            // Paste replaces the editor's text with the clipboard content, which the getter then
-            // returns.
+            // The whole text is selected so Paste replaces it with the clipboard content, which the
+            // getter then returns.
+            _textEditor.SelectAll();
             _textEditor.Paste();
             return _textEditor.text;
         }

@@ -44,9 +44,12 @@ namespace UnityEngine
 	public sealed class TextEditor
 	{
 		public string text = "";
+		bool all;
 		public void OnFocus() { }
+		public void SelectAll() { all = true; }
 		public void Copy() { GUIUtility.systemCopyBuffer = text; }
-		public void Paste() { text = GUIUtility.systemCopyBuffer; }
+		// Paste replaces the selection, or adds at the end (the cursor) when nothing is selected.
+		public void Paste() { text = (all ? "" : text) + GUIUtility.systemCopyBuffer; all = false; }
 	}
 
 	public static class GUI
