@@ -230,7 +230,7 @@ public partial class Dropbox : MonoBehaviour
 			// On a 429 write limit, waits the server's Retry-After seconds, clears the marker and
 			// restarts the upload as a new coroutine; the caller's callback is passed on and
 			// called only by the retry.
-			if (www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 too_many_write_operations/")==0){
+			if (www.responseHeaders.ContainsKey("STATUS") && www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 too_many_write_operations/")==0){
 				int sec = int.Parse (www.responseHeaders ["RETRY-AFTER"]);
 				yield return new WaitForSeconds (sec);
 				// The marker is cleared before the retry because the new Upload adds it again,
@@ -276,7 +276,7 @@ public partial class Dropbox : MonoBehaviour
 		yield return www;
 		if (www.error != (string)null)
 		{
-			if (www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 Too Many Requests")==0){
+			if (www.responseHeaders.ContainsKey("STATUS") && www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 Too Many Requests")==0){
 				int sec = int.Parse (www.responseHeaders ["RETRY-AFTER"]);
 				yield return new WaitForSeconds (sec);
 				UpdateFile (file, 0);
