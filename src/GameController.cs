@@ -1076,8 +1076,8 @@ public class GameController : MonoBehaviour {
 			tex2 = null;
 		}
 		
-		// If only the "_" image loads, the merge branch is taken even though tex is null.
-		if(tex==null && tex2==null) return null; else
+		// If the main image is missing, nothing is returned even when the "_" image loads.
+		if(tex==null) return null; else
 		if(tex!=null && tex2==null) return Sprite.Create(
 			tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f), 1
 		);
@@ -1321,7 +1321,7 @@ public class GameController : MonoBehaviour {
 			CinemaController.instance.Show(
 				gs+":"+
 				UnityScript.Lang.UnityRuntimeServices.GetTypeOf(param[0])+
-				":"+b.building.Name+"("+b.Level.ToString()+"):"+b.ConnectedPoint.Index
+				":"+b.building.Name+"("+b.Level.ToString()+")"+(b.ConnectedPoint!=null ? ":"+b.ConnectedPoint.Index : "")
 			);
 			if(gs==GameState.unitfinished)
 				ScoreController.instance.Add(b);
