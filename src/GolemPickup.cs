@@ -43,7 +43,7 @@ public class GolemPickup : BuildingComponent
 		bool flag1 = Unit == UnitType.golem;
 		if (flag1)
 		{
-			bool flag2 = Levels == Levels - 1 && Level != 0;
+			bool flag2 = Level == Levels - 1 && Level != 0;
 			if (flag2)
 			{
 				ret1 = base.GetReachable();
