@@ -577,7 +577,7 @@ public class GolemPlace : UnitComponent
 			{
 				Item b = Inventory.instance.Get(building.LevelParams[Level].ItemNeed);
 				bool flag3 = b == null;
-				ret_2 = flag3 ? ReachableType.notready : ReachableType.reachable;
+				ret_2 = flag3 ? ReachableType.noitem : ReachableType.reachable;
 			}
 			else
 			{
