@@ -43,9 +43,10 @@ public class IconsController : UnityEngine.MonoBehaviour
         UnitIcon[] array = icons;
         for (int length = array.Length; num < length; num++)
             UnityEngine.Object.Destroy((UnityEngine.Object)array[num].t.gameObject);
-        // Old icon objects are destroyed first, but the icons array is only emptied further down.
-        // On null or empty input the method returns early, so icons still points at destroyed
-        // transforms until the next non-empty Setup.
+        icons = new UnitIcon[0];
+        // Old icon objects are destroyed first and the icons array is emptied right after them.
+        // On null or empty input the method returns early, leaving icons empty until the next
+        // non-empty Setup.
         if (units == null || RuntimeServices.op_Equality((System.Array)units, (System.Array)new object[0]))
             return;
         icons = new UnitIcon[0];
