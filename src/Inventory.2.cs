@@ -73,7 +73,7 @@ public class Item {
 		_c.OnOut = go => ItemOut();
 
 		_counter = _go.transform.FindChild("counter/txt").GetComponent("Text") as Text;
-		_count = p.count;
+		count = p.count;
 
 		Sprite img = Resources.Load("Art/Inventory/" + _id, typeof(Sprite)) as Sprite;
 		if (img) (_go.transform.FindChild("img").GetComponent("Image") as Image).sprite = img;
