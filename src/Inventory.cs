@@ -134,7 +134,7 @@ public class Inventory : MonoBehaviour
 
     virtual public Item Add(string id)
     {
-        Item i = Get(id);
+        Item i = Get(new ItemParam(id).id);
         Item rt;
         if (i != null)
         {
