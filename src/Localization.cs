@@ -74,7 +74,7 @@ public class Localization : MonoBehaviour
     {
         get
         {
-            return "\\";
+            return "/";
         }
     }
 
@@ -91,12 +91,28 @@ public class Localization : MonoBehaviour
         string filePath = Path.Combine(Application.streamingAssetsPath, "Localization" + slash + "config.xml");
 
         // Paths containing a scheme cannot be read through File, so they are fetched with WWW;
-        // that branch parses the text but never fills _params.
+        // that branch fills _params once the download completes and then applies the offsets.
         if (filePath.Contains("://"))
         {
             WWW www = new WWW(filePath);
             yield return www;
-            xml.LoadXml(www.text);
+            try
+            {
+                xml.LoadXml(www.text);
+                _params = new Dictionary<string, Vector2>();
+                foreach (XmlNode _i in xml.SelectSingleNode("config").SelectSingleNode("images").SelectNodes("img"))
+                {
+                    string _x = _i.Attributes.GetNamedItem("x").Value;
+                    string _y = _i.Attributes.GetNamedItem("y").Value;
+                    string _name = _i.Attributes.GetNamedItem("name").Value;
+                    _params[_name] = new Vector2(int.Parse(_x), int.Parse(_y));
+                }
+                ApplyOffsets();
+            }
+            catch (XmlException e)
+            {
+                Debug.Log(e);
+            }
         }
         else
         if (File.Exists(filePath))
@@ -128,6 +144,20 @@ public class Localization : MonoBehaviour
         {
             Debug.Log("Нет файла конфигурации с дополнительными параметрами");           
         }
+    }
+
+    private void ApplyOffsets()
+    {
+        string lang = iUI.instance.Language.ToString();
+        Transform extras = CEController.instance.transform.FindChild("back/back/extras");
+        Transform logo = CEController.instance.transform.FindChild("back/back/logo");
+        Transform menuLogo = MenuController.instance.transform.FindChild("back/art/logo");
+        if (_params.ContainsKey("extras_" + lang))
+            extras.localPosition += (Vector3)_params["extras_" + lang];
+        if (_params.ContainsKey("logo_" + lang))
+            logo.localPosition += (Vector3)_params["logo_" + lang];
+        if (_params.ContainsKey("menu_logo_" + lang))
+            menuLogo.localPosition += (Vector3)_params["menu_logo_" + lang];
     }
 
     public Texture2D GetLocalizationImage(string file)
