@@ -238,7 +238,11 @@ public class ManipulatorComponent : MonoBehaviour
     {
         bool flag = true;
         // iterator picks the next command in a round-robin. If the level's list became shorter
-        // since the last run, this index can fall outside it.
+        // since the last run, this index restarts from the first command.
+        if (((System.Array)this.manipulatedPoints).Length <= this.iterator)
+        {
+            this.iterator = 0;
+        }
         int pointIndex = this.manipulatedPoints[this.iterator].PointIndex;
         string text = this.manipulatedPoints[this.iterator].PointCommand;
         int num = 0;
