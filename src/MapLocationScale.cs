@@ -58,8 +58,8 @@ public class MapLocationScale : UnityEngine.MonoBehaviour
                     UnityEngine.Vector3 vector = array2[j].velocity;
                     array2[j].velocity = array2[j].velocity * num;
                     // Position is scaled by the new-to-old velocity ratio per axis; an axis with
-                    // zero velocity collapses to zero.
-                    array2[j].position = new UnityEngine.Vector3(array2[j].position.x * (vector.x != 0 ? array2[j].velocity.x / vector.x : 0), array2[j].position.y * (vector.y != 0 ? array2[j].velocity.y / vector.y : 0), array2[j].position.z * (vector.z != 0 ? array2[j].velocity.z / vector.z : 0));
+                    // zero velocity is scaled by the scale ratio.
+                    array2[j].position = new UnityEngine.Vector3(array2[j].position.x * (vector.x != 0 ? array2[j].velocity.x / vector.x : num), array2[j].position.y * (vector.y != 0 ? array2[j].velocity.y / vector.y : num), array2[j].position.z * (vector.z != 0 ? array2[j].velocity.z / vector.z : num));
                 }
                 ps.SetParticles(array2, particles);
             }
