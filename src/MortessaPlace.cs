@@ -47,6 +47,7 @@ public class MortessaPlace : UnitComponent{
 			// it is set.
 			if(unitState == value)return;
 			Animator anim = unitAnimator();
+			if(anim == null)return;
 			unitState = value;
 			anim.Play(unitState);
 		}
