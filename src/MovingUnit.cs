@@ -280,7 +280,7 @@ public class MovingUnit : MonoBehaviour, ICinemaUnit {
 		switch (k) {
 			case "movingPoins":
 			// Values are joined with '*', the same format GetAttributes writes.
-			foreach (string s in v.Split('*')) movingPoins = movingPoins.Concat(new[] { UnityScript.Lang.UnityBuiltins.parseInt(s) }).ToArray();
+			movingPoins = v.Split(new[] { '*' }, System.StringSplitOptions.RemoveEmptyEntries).Select(s => UnityScript.Lang.UnityBuiltins.parseInt(s)).ToArray();
 			break;
 			case "pause":
 			pause = UnityScript.Lang.UnityBuiltins.parseInt(v);
