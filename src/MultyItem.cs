@@ -193,6 +193,8 @@ public class MultyItemPanel : MonoBehaviour
 			UnityScript.Lang.Array array = MultyItems;
 			array.Remove(multyItem);
 			MultyItems = (MultyItem[]) array.ToBuiltin(typeof (MultyItem));
+			// The entry is gone from the list, so Del only restacks the rest.
+			Del(multyItem);
 			Destroy(t.gameObject);
 			return;
 		}
