@@ -117,7 +117,7 @@ public class Sonya : Unit
 			}
 			else if (oldCurrentState == State.Wait)
         			    ownbuilding.UnitOut(this);
-        		else if (oldCurrentState == State.Damaged)
+        		if (oldCurrentState == State.Damaged)
         			ownbuilding.Colliders[0].transform.parent.active = true;
 		}
 	}
