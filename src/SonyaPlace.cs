@@ -71,6 +71,7 @@ public class SonyaPlace : UnitComponent
             // Skipping an unchanged state avoids restarting the same animation from the beginning.
             if (unitState == value) return;
 			Animator animator = unitAnimator();
+			if (animator == null) return;
             unitState = value;
 			animator.Play(unitState);
 		}
