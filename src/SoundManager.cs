@@ -153,13 +153,19 @@ public class SoundManager : MonoBehaviour
 			yield break;
 
 		// State 1 marks the clip as loading so a second request or PreloadAudio waits instead of
-		// starting another load; 2 means loaded.
+		// starting another load; 2 means loading has finished.
 		sc.state = 1;
 		string url = "Sounds" + PlatformPath + "/" + sc.filename;
 		// Resources.Load takes a path without extension, so the last four characters are cut, e.g.
 		// "Sounds" + PlatformPath + "/theme.ogg" becomes "Sounds" + PlatformPath + "/theme".
 		url = url.Substring(0, url.Length - 4);
 		sc.clip = (AudioClip)Resources.Load(url, typeof(AudioClip));
+		if (sc.clip == null)
+		{
+			Debug.LogWarning("Sound file not found: " + url);
+			sc.state = 2;
+			yield break;
+		}
 		while(!sc.clip.isReadyToPlay) yield return null;
 		Log("load compleete: ", sc.name);
 		sc.state = 2;
