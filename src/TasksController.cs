@@ -393,7 +393,7 @@ using UnityEngine.UI;
 						    return true;
 						}
 						else
-						if ((_arr[i].building+":"+_arr[i].condition).IndexOf (e)==0)
+						if ((_arr[i].building+":"+_arr[i].condition).IndexOf (e+":")==0)
 						{
 
 
