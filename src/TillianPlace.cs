@@ -70,6 +70,7 @@ public class TillianPlace : UnitComponent
             // Skipping an unchanged state avoids restarting the same animation from the beginning.
             if (unitState == value) return;
 			Animator animator = unitAnimator();
+			if (animator == null) return;
             unitState = value;
 			animator.Play(unitState);
 		}
