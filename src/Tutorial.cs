@@ -422,7 +422,7 @@ public class Tutorial : MonoBehaviour
 		StartCoroutine(Show(text, new BuildingComponent[0], new Vector3[] { go.transform.position }, next, null));
 		// This is set after the coroutine starts, and Show does not touch it before its first
 		// yield, so the button stays the click target.
-		UIButton = go;
+		UIButton = dontShowAgain ? null : go;
 	}
 
 	public virtual void Show(string text, BuildingComponent[] bb, OnComplete next)
