@@ -39,7 +39,7 @@ public class UIPanel_items : UIPanel
 		float panelSize = 92.3f;
 		base.SetupUI();
 		GiveItem[] giveItemArray = building.building.LevelParams[building.Level].GiveItems;
-		if (giveItemArray.Length == 0)
+		if (giveItemArray.Length == 0 && !(bool)building.buildingPlace)
 		{
 			Debug.Log("У этого здания нет предметов");
 		}
