@@ -127,7 +127,8 @@ public class Unit : MonoBehaviour {
 		if (Freeze) {
 			// Records that walking was interrupted so RestorePreviousState can switch back to
 			// "Run" when the freeze ends.
-			PreviousState = BeforeFreezeState.Walk;
+			if (PreviousState == BeforeFreezeState.Idle && (walkState == WalkState.walk || walkState == WalkState.workpoint))
+				PreviousState = BeforeFreezeState.Walk;
 			UnitsController.instance.SetUnitState(this, "Idle");
 			return;
 
