@@ -381,7 +381,7 @@ public class UnitsController : MonoBehaviour {
 		// Cleared as soon as one eligible unit is seen. If none is seen, the method returns before
 		// the selection loop.
 		igraideexists = false;
-		if(u.ownbuilding) curpoint = u.CurrentPosition;
+		curpoint = u.ownbuilding ? u.CurrentPosition : null;
 		if(curpoint == connectedpoint) 
 		{
 		canrununits = canrununits.Concat(new Unit[] { u }).ToArray();
@@ -395,7 +395,7 @@ public class UnitsController : MonoBehaviour {
 		distances = distances.Concat(new float[] { Distance(paths) }).ToArray();
 		found = true;
 		}
-		else
+		else if(u.ownbuilding)
 		{
 		if(u.ownbuilding.ConnectedPoint == null) Debug.LogWarning("здание не привязано");
 		brpath = WayPointsController.instance.GetBrokenPath(u.ownbuilding.ConnectedPoint, connectedpoint);
