@@ -197,7 +197,7 @@ public class Worker : Unit
 		if(r) {			
 			if(work)	VoiceOver();
 			
-			if(TargetBuilding.GetType() == ownbuilding.GetType() )
+			if(!ownbuilding || TargetBuilding.GetType() == ownbuilding.GetType() )
 				if(work)
 					CurrentState = State.Run;
 				else
@@ -221,7 +221,7 @@ public class Worker : Unit
 												
 		// At a building of the own type, or with no own building, only the unit the building waits
 		// for may work; others park.
-		if(TargetBuilding.GetType() == ownbuilding.GetType() || !ownbuilding  ) {
+		if(!ownbuilding || TargetBuilding.GetType() == ownbuilding.GetType()  ) {
 			if(TargetBuilding.WaitingFor!=this) {
 				CurrentState = State.Wait;
 				return;
