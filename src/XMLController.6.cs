@@ -27,7 +27,7 @@ public partial class XmlController : MonoBehaviour {
 	public virtual System.Collections.Generic.Dictionary<int,ManipulatedPoint[]> ManipulatorFromString (String s)
 	{
 		Dictionary<int, ManipulatedPoint[]> result = new Dictionary<int, ManipulatedPoint[]>();
-		foreach (string p in s.Split(new char[]{";"[0]})) {
+		foreach (string p in s.Split(new char[]{";"[0]}, StringSplitOptions.RemoveEmptyEntries)) {
 			string[] param = p.Split(new char[]{"!"[0]});
 			string pointsText = param[1];
 			var points = new ManipulatedPoint[0];
