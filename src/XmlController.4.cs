@@ -230,7 +230,9 @@ public partial class XmlController : MonoBehaviour
 			// Special case - не заполняется вручную - всегда создается новый экземпляр здания при запуске игры
 			
 			// disable CEMorph and GoldCoins if necessary
-			if (buildingName == "CEMorph" || buildingName == "CEGolem" || buildingName == "CEBook") {
+			if (buildingComponent == null) {
+				// reported and skipped below
+			} else if (buildingName == "CEMorph" || buildingName == "CEGolem" || buildingName == "CEBook") {
 				// Collectibles are hidden when the CE mode is off, or when the flag for the
 				// previous level index (levelIndexOnLoad - 1) is already set; index 0 or below
 				// skips the flag checks.
@@ -248,7 +250,7 @@ public partial class XmlController : MonoBehaviour
 				}
 			}
 			
-			// This check comes after the code above has already read buildingComponent.gameObject.
+			// This check comes after the special cases above, which leave a missing building untouched.
 			if (buildingComponent == null) {
 				Debug.Log ("Возможно здание \"" + buildingName + "\" уже отсутствует в редакторе. Пересохраните уровень.");
 				continue;
