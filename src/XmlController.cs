@@ -93,6 +93,9 @@ public partial class XmlController : MonoBehaviour {
 				XmlAttribute giveAttribute = xmlDocument.CreateAttribute("give");
 				giveAttribute.Value = XmlController.ToString(levelParams[i].Give);
 				levelNode.Attributes.Append(giveAttribute);
+				XmlAttribute dropAttribute = xmlDocument.CreateAttribute("drop");
+				dropAttribute.Value = XmlController.ToString(levelParams[i].Drop);
+				levelNode.Attributes.Append(dropAttribute);
 				// Empty item strings are left out; the loader leaves Item unset when the attribute
 				// is absent.
 				if (levelParams[i].Item != string.Empty) {
@@ -224,6 +227,9 @@ public partial class XmlController : MonoBehaviour {
 		try {
 			xmlDocument.Load(filePath);
 		} catch (XmlException ex) {
+			Debug.LogWarning(ex);
+			return null;
+		} catch (System.IO.IOException ex) {
 			Debug.LogWarning(ex);
 			return null;
 		}
