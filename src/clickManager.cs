@@ -247,6 +247,7 @@ public class clickManager : MonoBehaviour
 		if (CanPass(ob.transform))
 		{
 			msDown = false;
+			ob.MouseDown = false;
 			if (ob.OnUp != null)
 			{
 				ob.OnUp(ob.gameObject);
