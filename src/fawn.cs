@@ -32,7 +32,7 @@ public class fawn : UnitComponent
 			unitState = value;
 			if((this.unitState == "Idle"))
 				animator.SetTrigger("idle");
-			else if((this.unitState == "Run"))
+			else if((this.unitState == "Walk") || (this.unitState == "Run"))
                 animator.SetTrigger("walk");
 			else if((this.unitState == "Broke"))
 				animator.SetTrigger("broke");
