@@ -70,13 +70,14 @@ public class mgBarleyBreak : MonoBehaviour
 
     public virtual void Mix()
     {
-        // 100 random swaps of any two cells, including the empty one, so the result is not
-        // guaranteed to be solvable.
+        // 100 random slides of a neighbouring tile into the empty cell, so the result stays
+        // solvable.
         for (int i = 0; i < 100; i++)
         {
-            Vector2 pos1 = new Vector2(Mathf.Floor(UnityEngine.Random.value * fieldSize), Mathf.Floor(UnityEngine.Random.value * fieldSize));
-            Vector2 pos2 = new Vector2(Mathf.Floor(UnityEngine.Random.value * fieldSize), Mathf.Floor(UnityEngine.Random.value * fieldSize));
-            if (pos1 != pos2)
+            Vector2 pos1 = GetCell(null);
+            Vector2 dir = UnityEngine.Random.value < 0.5f ? new Vector2(1, 0) : new Vector2(0, 1);
+            Vector2 pos2 = pos1 + (UnityEngine.Random.value < 0.5f ? dir : -dir);
+            if (pos2.x >= 0 && pos2.x < fieldSize && pos2.y >= 0 && pos2.y < fieldSize)
             {
                 Swap(pos1, pos2);
             }

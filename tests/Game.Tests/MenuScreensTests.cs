@@ -62,7 +62,7 @@ namespace Game.Tests
 		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
 
 		// The numbers of the tiles to click, in turn, that put the floor plan together from where its tiles lie; null when
-		// no clicks can (the mix swaps any two cells, so half the mixes can't be put together).
+		// no clicks can.
 		static List<int> Solution(mgBarleyBreak mg)
 		{
 			string start = string.Concat(Enumerable.Range(0, 9).Select(c => mg.field[c % 3, c / 3]).Select(t => t == null ? "0" : t.GetChild(0).GetComponent<Text>().text));
@@ -100,14 +100,14 @@ namespace Game.Tests
 			play.Run("call SceneController.SetScene Map", "frames 40", MiniGame1, MiniGame1, "frames 40");
 			mgBarleyBreak mg = null;
 			List<int> clicks = null;
-			// Opened again until its mix can be put together.
-			for (int i = 0; i < 20 && clicks == null; i++)
+			// Every mix can be put together.
+			for (int i = 0; i < 8; i++)
 			{
 				if (i > 0) play.Run("call MGController.GoToMainMenu", "frames 40", "call MapController.btnPlay", "frames 40");
 				mg = (mgBarleyBreak)Object.FindObjectsOfType(typeof(mgBarleyBreak)).Single();
 				clicks = Solution(mg);
+				Assert.NotNull(clicks);
 			}
-			Assert.NotNull(clicks);
 			string tile = "click " + Path(mg.transform) + "/field/t";
 
 			// A tile two cells away from the empty one stays.
