@@ -78,7 +78,7 @@ public class ui_button : MonoBehaviour
 	
 	public void Click()
 	{
-		cl.MouseOver = false;
+		if (cl) cl.MouseOver = false;
 		bgMusic.inst.play("button");
 	}
 
@@ -87,7 +87,7 @@ public class ui_button : MonoBehaviour
 		if (!hl) return;
 
 		// The highlight fades in or out over half a second using Time2.deltaTime.
-		if (cl.MouseOver)
+		if (cl && cl.MouseOver)
 			alfa += Time2.deltaTime * 2;
 		else
 			alfa -= Time2.deltaTime * 2;
