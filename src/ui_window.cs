@@ -367,6 +367,8 @@ public class ui_window : MonoBehaviour
 		transform.FindChild("window").active = false;
 
 		mainCam.targetTexture = null;
+		_fogOfWarRenderTexture.Release();
+		UnityEngine.Object.Destroy(_fogOfWarRenderTexture);
 		mainCam.clearFlags = CameraClearFlags.Depth;
 		v3 = mainCam.transform.localPosition;
 		v3.z = camZPos;

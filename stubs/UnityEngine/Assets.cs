@@ -113,6 +113,7 @@ namespace UnityEngine
 			pixels = new Texture2D(width, height);
 		}
 		public bool Create() { return true; }
+		public void Release() { }
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
 		public static void ReleaseTemporary(RenderTexture t) { }
 	}
