@@ -46,6 +46,7 @@ public class FawnPlace : UnitComponent {
 			// Setting the same state again does not restart the animation.
 			if ( unitState == value ) return;
 			Animator anim = unitAnimator();
+			if ( !anim ) return;
 			unitState = value;
 			anim.Play(unitState);
 		}
@@ -53,7 +54,7 @@ public class FawnPlace : UnitComponent {
 	
 	/// <summary>
 	/// Returns the animator of the first waiting Fawn, or null when none waits; CurrentState then
-	/// calls Play on null.
+	/// keeps the old state.
 	/// </summary>
 	public virtual Animator unitAnimator () {
 		int i = 0;

@@ -63,8 +63,8 @@ public class WitcherPlace : UnitComponent
             // Repeating the current state is ignored so the animation is not restarted.
             if (unitState == value) return;
             Animator u = unitAnimator();
-            // unitAnimator may return null when no witcher is waiting, and Play is then called on
-            // it.
+            // unitAnimator returns null when no witcher is waiting, and the old state is kept.
+            if (u == null) return;
             unitState = value;
             u.Play(unitState);
         }
