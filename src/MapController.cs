@@ -198,10 +198,10 @@ public class MapController : MonoBehaviour {
 		}
 		locButtons = locs[CurrentPage].FindChild("buttons");
 		// Captured by the coroutine below so the old page can be parked once the animation ends.
-		Transform bdy = locPrev;
+		Transform previousPage = locPrev;
 		locPrev = locs[CurrentPage];
-		StartCoroutine(animlocIxxx());
-		IEnumerator animlocIxxx()
+		StartCoroutine(FinishPageSwitch());
+		IEnumerator FinishPageSwitch()
 		{
 			
 			yield return new WaitForSeconds(0.75f);
@@ -211,10 +211,10 @@ public class MapController : MonoBehaviour {
 			locButtons.localScale = Vector3.one;
 			LocSwitchAnim = false;
 			
-			bdy.SetParent(locsRoot);
+			previousPage.SetParent(locsRoot);
 			
 			// Particle systems under the old page are restarted. Inactive ones are skipped.
-			Component[] psystems = bdy.GetComponentsInChildren(typeof(ParticleSystem),true); foreach(ParticleSystem v in psystems)
+			Component[] psystems = previousPage.GetComponentsInChildren(typeof(ParticleSystem),true); foreach(ParticleSystem v in psystems)
 			 {
 				if(!v.active)
 					continue;
@@ -960,8 +960,8 @@ public class MapController : MonoBehaviour {
 			b = transform.FindChild("back/art/ScrollView/content/buttonsMG/btn_"+(n+1));
 		}
 		
-		StartCoroutine(animselectxx());
-		IEnumerator animselectxx()
+		StartCoroutine(FollowSelectedButton());
+		IEnumerator FollowSelectedButton()
 		{
 			selected.active = b.active;
 			
