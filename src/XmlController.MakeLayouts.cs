@@ -142,11 +142,11 @@ public partial class XmlController : MonoBehaviour
 				//загружаем строения
 				int levelIndex = CEController.instance.GetLevelIndexByName(GameController.instance.LevelName);
 				XmlNodeList buildingList = level.SelectSingleNode("buildings").SelectNodes("building");
-				foreach (XmlNode xuuilding in buildingList)
+				foreach (XmlNode buildingNode in buildingList)
 				{
-					string buildingName = xuuilding.Attributes.GetNamedItem("name").Value;
+					string buildingName = buildingNode.Attributes.GetNamedItem("name").Value;
 					BuildingComponent building = null;
-					var xconfig = xuuilding.Attributes.GetNamedItem("config");
+					var xconfig = buildingNode.Attributes.GetNamedItem("config");
 					if(xconfig != null)
 					{
 						building = BuildingsController.instance.Add(buildingName, xconfig.Value);
@@ -163,7 +163,7 @@ public partial class XmlController : MonoBehaviour
 						continue;
 					}
 
-					foreach (XmlAttribute attribute in xuuilding.Attributes) //получаем аттрибуты количества строений на уровнях
+					foreach (XmlAttribute attribute in buildingNode.Attributes) //получаем аттрибуты количества строений на уровнях
 					{
 						string paramName = attribute.Name;
 
