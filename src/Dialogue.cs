@@ -25,7 +25,7 @@ public class Dialogue : MonoBehaviour
 
 	
 	private bool _show = false;
-	private int _animavain = 0;
+	private int _avatarAnimsRunning = 0;
 
 	private string avatar1_prevName = string.Empty, avatar2_prevName = string.Empty;
 
@@ -300,8 +300,8 @@ public class Dialogue : MonoBehaviour
 	{
 		if (!_show)
 			return;
-		// _animavain is never set above zero in this class, so this guard never blocks here.
-		if (_animavain != 0)
+		// _avatarAnimsRunning is never set above zero in this class, so this guard never blocks here.
+		if (_avatarAnimsRunning != 0)
 			return;
 		if (_currentPhrase < _currentSpeech.count) {
 			_text.text = _currentSpeech.phrases [_currentPhrase++];
