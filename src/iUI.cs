@@ -60,7 +60,7 @@ public class iUI : MonoBehaviour {
 	private Transform _iconroot;
 	private iUI.InfoPanelAnimType IPAnimType = iUI.InfoPanelAnimType.wait;
 	private BuildingComponent IPBuilding;
-	private int usb = 0;
+	private int selectBuildingCalls = 0;
 	private ReachableType select_rt;
 	private BuildingComponent select_b;
 	private bool select_forcedbreak = false;
@@ -541,15 +541,15 @@ public class iUI : MonoBehaviour {
 
 
 	/// <summary>
-	/// The usb counter is bumped on every call. Setting select_forcedbreak for one frame ends the
+	/// The selectBuildingCalls counter is bumped on every call. Setting select_forcedbreak for one frame ends the
 	/// loops of an older running copy of this coroutine, so only the newest copy drives the marker.
 	/// </summary>
 	public virtual IEnumerator UpdateSelectBuilding() {
 		float scaleX = 0, scaleY = 0;
 		BuildingComponent b = GameController.instance.activeBuilding;
 		ReachableType rt = GameController.instance.reachableType;
-		usb++;
-		int _usb = usb;
+		selectBuildingCalls++;
+		int thisCall = selectBuildingCalls;
 		SpriteRenderer spr = (SpriteRenderer)buildingSelect.GetComponent(typeof(SpriteRenderer));
 		switch (rt) {
 		case ReachableType.notaccessable:
