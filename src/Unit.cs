@@ -139,7 +139,7 @@ public class Unit : MonoBehaviour {
 		if (iUI.instance.ActiveCloud) return;
 
 
-		int ddd = 2;
+		int ellipseTest = 2;
 		int l = 0;
 				
 		try {
@@ -175,7 +175,7 @@ public class Unit : MonoBehaviour {
 					// spanned by the bounds' extents. With extents 4x2 and an offset of (2,1),
 					// 4/16 + 1/4 = 0.5, which truncates to 0. Left at 2 when no building or not on
 					// the last leg, so it never triggers arrival on its own.
-					ddd = (int)(p1 * p1 / sq1 * 1 + p2 * p2 / sq2 * 1);	
+					ellipseTest = (int)(p1 * p1 / sq1 * 1 + p2 * p2 / sq2 * 1);	
 				}
 				#endregion
 				
@@ -226,15 +226,15 @@ public class Unit : MonoBehaviour {
 				} 
 			} 
 			// Arrival has two triggers: the path index ran past the last waypoint, or the ellipse
-			// test above put the unit inside the target building's bounds (ddd < 1) before the
+			// test above put the unit inside the target building's bounds (ellipseTest < 1) before the
 			// final waypoint was reached.
-			if (currentPoint > path.Length-1 || ddd < 1) {
+			if (currentPoint > path.Length-1 || ellipseTest < 1) {
 				CurrentPosition = path[path.Length-1];
 				
 				if (pointListeners != null && pointListeners.ContainsKey(CurrentPosition.Index))
 					pointListeners[CurrentPosition.Index]();
 				
-				if (ddd < 1) { 
+				if (ellipseTest < 1) { 
 					// если здание квадратное, мы должны остановиться на его пути
 					TargetPosition = null;
 					if (workP != null) {
