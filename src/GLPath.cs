@@ -112,21 +112,19 @@ public class GLPath : MonoBehaviour
         drawcircle(center, radius, (object)radius);
     }
     /// <summary>
-    /// Draws a fan of 36 triangles, 10 degrees each, around the centre. The constant is pi/180,
-    /// which converts degrees to radians.
+    /// Draws a fan of 36 triangles, 10 degrees each, around the centre.
     /// </summary>
     public virtual void drawcircle(Vector3 center, float radiusX, object radiusY)
     {
         GL.Begin(GL.TRIANGLES);
 
-        float pi = 0.017453292f;
-        float tha;
+        float degrees;
 
-        for (tha = 0; tha < 360; tha += 10)
+        for (degrees = 0; degrees < 360; degrees += 10)
         {
             GL.Vertex3(center.x, center.y, center.z);
-            GL.Vertex3(Mathf.Sin((float)tha * pi) * radiusX + center.x, RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Multiply", Mathf.Cos(tha * pi), radiusY), center.y)), center.z);
-            GL.Vertex3(Mathf.Sin((tha + 10) * pi) * radiusX + center.x, RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Multiply", Mathf.Cos((tha + 10) * pi), radiusY), center.y)), center.z);
+            GL.Vertex3(Mathf.Sin(degrees * Mathf.Deg2Rad) * radiusX + center.x, RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Multiply", Mathf.Cos(degrees * Mathf.Deg2Rad), radiusY), center.y)), center.z);
+            GL.Vertex3(Mathf.Sin((degrees + 10) * Mathf.Deg2Rad) * radiusX + center.x, RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Multiply", Mathf.Cos((degrees + 10) * Mathf.Deg2Rad), radiusY), center.y)), center.z);
         }
 
         GL.End();
