@@ -132,15 +132,15 @@ public class Witcher : Unit
 		if(b.building.LevelParams[b.Level].Time > 0) {
 			string anim = b.building.LevelParams[b.Level].UnitAnim;
 			int n = 0;
-			State iname = State.Attack;
+			State matchedState = State.Attack;
 			foreach(string name in System.Enum.GetNames(typeof(State))) {
 				if(name == anim) {
-					iname = (State)n;
+					matchedState = (State)n;
 					break;
 				} 
 				n++;
 			}
-			CurrentState = iname;		
+			CurrentState = matchedState;		
 			StartCoroutine(AnimFX(b));
 		}
 		

@@ -252,15 +252,15 @@ public class Worker : Unit
 			// WorkWood.
 			string anim = b.building.LevelParams[b.Level].UnitAnim;
 			int n = 0;
-			State iname = State.WorkWood;
+			State matchedState = State.WorkWood;
 			foreach(string name in System.Enum.GetNames(typeof(State))) {
 				if(name == anim) {
-					iname = (State)n;
+					matchedState = (State)n;
 					break;
 				} 
 				n++;
 			}
-			CurrentState = iname;
+			CurrentState = matchedState;
 		
 			StartCoroutine(AnimFX(b));
 			
