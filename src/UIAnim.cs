@@ -68,7 +68,7 @@ public class UIAnim : MonoBehaviour {
 		// Each live counter for this building lifts the new one by 30 units, so simultaneous
 		// rewards stack instead of overlapping; the first gets offset 0, the third 60.
 		rui.transform.position=building.InfoPos+ (Vector2)new Vector3(0,Count(building)*30,0);
-		float  sdvig=-100; var vec=rui.transform.localPosition; vec.z=sdvig; rui.transform.localPosition=vec;
+		float  zOffset=-100; var vec=rui.transform.localPosition; vec.z=zOffset; rui.transform.localPosition=vec;
 		// Registered after Count is read, so this counter's own entry never shifts itself; it is
 		// removed two seconds later, freeing its slot for the next counter.
 		stackposition.Add(building);
