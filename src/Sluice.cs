@@ -26,7 +26,7 @@ public class Sluice : BuildingComponent
 		{
 			((Animator)transform.FindChild("shest").GetComponent(typeof(Animator))).Play("shest");
 			// Picks lever "r" plus (Level - 1). At level 3 this is "r2".
-			StartCoroutine_Auto(AnimRichag(transform.FindChild(Runtime.RuntimeServices.op_Addition("r", (Level-1).ToString()))));
+			StartCoroutine_Auto(AnimLever(transform.FindChild(Runtime.RuntimeServices.op_Addition("r", (Level-1).ToString()))));
 
 			if((this.Level == 4))
 			{
@@ -37,7 +37,7 @@ public class Sluice : BuildingComponent
 	/// <summary>
 	/// Over about one second the lever's z angle eases smoothly from 60 down to 0.
 	/// </summary>
-	public virtual System.Collections.IEnumerator AnimRichag(Transform t)
+	public virtual System.Collections.IEnumerator AnimLever(Transform t)
 	{
 		float tmr = 0;
 		while(tmr < 1)
