@@ -48,7 +48,7 @@ using UnityEngine;
 	public CinemaEvent (string s ) {
 		// Unlike the other constructor, this one leaves gptype and gpback at 0 rather than -1.
 		this = default(CinemaEvent);
-		type = CinevaTypeFromStr(s); start=0; 
+		type = CinemaTypeFromString(s); start=0; 
 		length = 1;
 		dialogueText = string.Empty;
 		if (type == cinemaTypes.cameraMove) {camStartScale = 1.0f; camEndScale = 1.0f;}
@@ -58,7 +58,7 @@ using UnityEngine;
 	/// Unknown strings are logged and fall back to the enum's default member, so a typo silently
 	/// yields that type.
 	/// </summary>
-	public cinemaTypes CinevaTypeFromStr(string s) {
+	public cinemaTypes CinemaTypeFromString(string s) {
 		cinemaTypes cineType = default(cinemaTypes);
 		switch (s) {
 			case "fade":		cineType = cinemaTypes.fade; break;
