@@ -172,61 +172,61 @@ public class UnitsController : MonoBehaviour {
 		_units = _units.Concat(new Unit[] { unit }).ToArray();
 		return unit;		
 	}
-	public virtual void DelUnit(Unit delunut)
+	public virtual void DelUnit(Unit unitToDelete)
 	{
 		Unit[] ti = new Unit[0];
-		foreach (var unut in _units)
+		foreach (var unit in _units)
 		{
-			if(unut == delunut)
+			if(unit == unitToDelete)
 			{
 				// Destroy takes effect at the end of the frame, but the unit leaves the list at
 				// once.
-				Destroy(unut.gameObject);
+				Destroy(unit.gameObject);
 			}
 			else
-				ti = ti.Concat(new Unit[] { unut }).ToArray();
+				ti = ti.Concat(new Unit[] { unit }).ToArray();
 		}
 		_units = ti;
 	}
 	public virtual void DelUnits()
 	{
-		foreach (var unut in _units)
+		foreach (var unit in _units)
 		{
-			Destroy(unut.gameObject);
+			Destroy(unit.gameObject);
 		}
 		_units = new Unit[0];
 	}
 	public virtual void DelUnits(BuildingComponent own, UnitType ut)
 	{
 		Unit[] ti = new Unit[0];
-		foreach (var unut in _units)
+		foreach (var unit in _units)
 		{
-			if(unut.ownbuilding == own && unut.unitType == ut)
-				Destroy(unut.gameObject);
+			if(unit.ownbuilding == own && unit.unitType == ut)
+				Destroy(unit.gameObject);
 			else
-				ti = ti.Concat(new Unit[] { unut }).ToArray();
+				ti = ti.Concat(new Unit[] { unit }).ToArray();
 		}
 		_units = ti;
 	}
 	public virtual void DelUnits(BuildingComponent own)
 	{
 		Unit[] ti = new Unit[0];
-		foreach (var unut in _units)
+		foreach (var unit in _units)
 		{
-			if(unut.ownbuilding == own)
-				Destroy(unut.gameObject);
+			if(unit.ownbuilding == own)
+				Destroy(unit.gameObject);
 			else
-				ti = ti.Concat(new Unit[] { unut }).ToArray();
+				ti = ti.Concat(new Unit[] { unit }).ToArray();
 		}
 		_units = ti;
 	}
 	public virtual Unit[] GetUnits(BuildingComponent own, UnitType ut)
 	{
 		Unit[] ti = new Unit[0];
-		foreach (var unut in _units)
+		foreach (var unit in _units)
 		{
-			if(unut.ownbuilding == own && unut.unitType == ut)
-				ti = ti.Concat(new Unit[] { unut }).ToArray();
+			if(unit.ownbuilding == own && unit.unitType == ut)
+				ti = ti.Concat(new Unit[] { unit }).ToArray();
 		}
 		return ti;
 	}
@@ -362,7 +362,7 @@ public class UnitsController : MonoBehaviour {
 		// A broken path is kept only if it is shorter than this bound and shorter than any kept
 		// before.
 		float min_distance = 10000;
-		bool igraideexists = true;
+		bool noEligibleUnit = true;
 		// broken_path ends up holding the shortest broken path among units that had no full path,
 		// or stays empty.
 		WayPointsController.instance.broken_path = new WayPoint[0];
@@ -380,7 +380,7 @@ public class UnitsController : MonoBehaviour {
 			}
 		// Cleared as soon as one eligible unit is seen. If none is seen, the method returns before
 		// the selection loop.
-		igraideexists = false;
+		noEligibleUnit = false;
 		curpoint = u.ownbuilding ? u.CurrentPosition : null;
 		if(curpoint == connectedpoint) 
 		{
@@ -407,7 +407,7 @@ public class UnitsController : MonoBehaviour {
 			}
 		}
 		}
-		if(igraideexists) return found;
+		if(noEligibleUnit) return found;
 		float dist;
 		if(canrununits.Length > 0)
 		{
