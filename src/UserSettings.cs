@@ -72,9 +72,9 @@ public class UserSettings : MonoBehaviour
         bgMusic.inst.setVolMus();
         // The profile folder is AppData, then company, then product, joined with a backslash. Only
         // the existence check uses this path; the loader receives the bare file name.
-        string depwath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + slash + LevelSerializer.companyName + slash + LevelSerializer.productName + slash;
-        depwath.Replace("/", "\\");
-        if (File.Exists(depwath + Players.instance.ActiveUser.filename))
+        string profileFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + slash + LevelSerializer.companyName + slash + LevelSerializer.productName + slash;
+        profileFolder.Replace("/", "\\");
+        if (File.Exists(profileFolder + Players.instance.ActiveUser.filename))
         {
             // A failed load is treated as corrupt data. The profile is reset, HasChanges is forced
             // so that Save does not return early, and the fresh profile is written over the bad
