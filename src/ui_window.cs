@@ -313,15 +313,15 @@ public class ui_window : MonoBehaviour
 		go.AddComponent(typeof(MeshRenderer));
 		axiTools.CreateMesh(go, Screen.width, Screen.height, 0,1);
 
-		RenderTexture _fogOfWarRenderTexture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
-		_fogOfWarRenderTexture.anisoLevel = 0;
-		_fogOfWarRenderTexture.filterMode = FilterMode.Bilinear;
-		_fogOfWarRenderTexture.useMipMap = false;
-		_fogOfWarRenderTexture.Create();
+		RenderTexture snapshotRenderTexture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
+		snapshotRenderTexture.anisoLevel = 0;
+		snapshotRenderTexture.filterMode = FilterMode.Bilinear;
+		snapshotRenderTexture.useMipMap = false;
+		snapshotRenderTexture.Create();
 
-		var newMaterialFogMaskComposite = new Material(ui_helper.instance.shader);
-		newMaterialFogMaskComposite.mainTexture = _fogOfWarRenderTexture;
-		go.renderer.material = newMaterialFogMaskComposite;
+		var snapshotMaterial = new Material(ui_helper.instance.shader);
+		snapshotMaterial.mainTexture = snapshotRenderTexture;
+		go.renderer.material = snapshotMaterial;
 
 		axiTools.SetColor(go, new UnityEngine.Color(1, 1, 1, 1));
 
@@ -345,7 +345,7 @@ public class ui_window : MonoBehaviour
 		v3.x = 0;
 		mainCam.transform.localPosition = v3;
 
-		mainCam.targetTexture = _fogOfWarRenderTexture;
+		mainCam.targetTexture = snapshotRenderTexture;
 
 		transform.FindChild("window").active = true;
 
@@ -355,20 +355,20 @@ public class ui_window : MonoBehaviour
 
 		// ReadPixels reads from the active render texture, so it has to be set before the copy and
 		// cleared after.
-		RenderTexture.active = _fogOfWarRenderTexture;
+		RenderTexture.active = snapshotRenderTexture;
 		texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		texture.Apply();
 
-		newMaterialFogMaskComposite.mainTexture = texture;
-		go.renderer.material = newMaterialFogMaskComposite;
+		snapshotMaterial.mainTexture = texture;
+		go.renderer.material = snapshotMaterial;
 
 		RenderTexture.active = null;
 
 		transform.FindChild("window").active = false;
 
 		mainCam.targetTexture = null;
-		_fogOfWarRenderTexture.Release();
-		UnityEngine.Object.Destroy(_fogOfWarRenderTexture);
+		snapshotRenderTexture.Release();
+		UnityEngine.Object.Destroy(snapshotRenderTexture);
 		mainCam.clearFlags = CameraClearFlags.Depth;
 		v3 = mainCam.transform.localPosition;
 		v3.z = camZPos;
