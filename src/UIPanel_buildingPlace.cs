@@ -226,31 +226,31 @@ public class UIPanel_buildingPlace : UIPanel {
 		
 		// установка компонентов зданий на экран
 		foreach (Transform bts in Buttons) {
-			EventTrigger.Entry etMd = new EventTrigger.Entry();
+			EventTrigger.Entry enterEntry = new EventTrigger.Entry();
 			// Mouse enter event
-			etMd.eventID = EventTriggerType.PointerEnter;
-			etMd.callback.AddListener( (eventData) => { OnMouseIn(bts.gameObject); } );
-			etMd.callback.AddListener( (eventData) => { _ButtomZoomIn(bts.gameObject); } );
+			enterEntry.eventID = EventTriggerType.PointerEnter;
+			enterEntry.callback.AddListener( (eventData) => { OnMouseIn(bts.gameObject); } );
+			enterEntry.callback.AddListener( (eventData) => { _ButtomZoomIn(bts.gameObject); } );
 
-			EventTrigger.Entry etMu = new EventTrigger.Entry();
+			EventTrigger.Entry exitEntry = new EventTrigger.Entry();
 			// Mouse exit event
-			etMu.eventID = EventTriggerType.PointerExit;
-			etMu.callback.AddListener(  (eventData) => {OnMouseOut(bts.gameObject); } );
-			etMu.callback.AddListener(  (eventData) => {_ButtomZoomOut(bts.gameObject); } );
+			exitEntry.eventID = EventTriggerType.PointerExit;
+			exitEntry.callback.AddListener(  (eventData) => {OnMouseOut(bts.gameObject); } );
+			exitEntry.callback.AddListener(  (eventData) => {_ButtomZoomOut(bts.gameObject); } );
 
 
-			EventTrigger.Entry etMc = new EventTrigger.Entry();
+			EventTrigger.Entry clickEntry = new EventTrigger.Entry();
 			// Mouse click event
-			etMc.eventID = EventTriggerType.PointerClick;
-			etMc.callback.AddListener(  (eventData) => {OnMouseClick(bts.gameObject); } );
+			clickEntry.eventID = EventTriggerType.PointerClick;
+			clickEntry.callback.AddListener(  (eventData) => {OnMouseClick(bts.gameObject); } );
 			
 			EventTrigger et = (EventTrigger)bts.GetComponent(typeof(EventTrigger));
 			// Buttons are reused between calls, so old entries are cleared first. Otherwise each
 			// SetupUI would stack one more set of handlers.
 			et.delegates.Clear();
-			et.delegates.Add(etMd);
-			et.delegates.Add(etMu);
-			et.delegates.Add(etMc);
+			et.delegates.Add(enterEntry);
+			et.delegates.Add(exitEntry);
+			et.delegates.Add(clickEntry);
 
 			bts.gameObject.SetActive (true);
 

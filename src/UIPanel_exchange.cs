@@ -115,28 +115,28 @@ public class UIPanel_exchange : UIPanel {
 		var i = 0;
 		foreach(Transform g in Buttons) {
 			
-			EventTrigger.Entry etMd = new EventTrigger.Entry();
+			EventTrigger.Entry enterEntry = new EventTrigger.Entry();
 			// Mouse enter event
-			etMd.eventID =  EventTriggerType.PointerEnter;
-			etMd.callback.AddListener( (eventData) => { OnMouseIn(g.gameObject); } );
+			enterEntry.eventID =  EventTriggerType.PointerEnter;
+			enterEntry.callback.AddListener( (eventData) => { OnMouseIn(g.gameObject); } );
 
-			EventTrigger.Entry etMu = new EventTrigger.Entry();
+			EventTrigger.Entry exitEntry = new EventTrigger.Entry();
 			// Mouse exit event
-			etMu.eventID = EventTriggerType.PointerExit;
-			etMu.callback.AddListener(  (eventData) => {OnMouseOut(g.gameObject); } );
+			exitEntry.eventID = EventTriggerType.PointerExit;
+			exitEntry.callback.AddListener(  (eventData) => {OnMouseOut(g.gameObject); } );
 			
 			
-			EventTrigger.Entry etMc = new EventTrigger.Entry();
+			EventTrigger.Entry clickEntry = new EventTrigger.Entry();
 			// Mouse click event
-			etMc.eventID = EventTriggerType.PointerClick;
-			etMc.callback.AddListener(  (eventData) => {OnMouseClick(g.gameObject); } );
+			clickEntry.eventID = EventTriggerType.PointerClick;
+			clickEntry.callback.AddListener(  (eventData) => {OnMouseClick(g.gameObject); } );
 			
 			EventTrigger et = (EventTrigger)g.GetComponent(typeof(EventTrigger));
 			// Cleared so that repeated setups on reused buttons do not add duplicate handlers.
 			et.delegates.Clear();
-			et.delegates.Add(etMd);
-			et.delegates.Add(etMu);
-			et.delegates.Add(etMc);
+			et.delegates.Add(enterEntry);
+			et.delegates.Add(exitEntry);
+			et.delegates.Add(clickEntry);
 
 			int resID;
 			var give = exchangeResources[i].Give;
