@@ -72,11 +72,11 @@ public class UnitStack : MonoBehaviour {
 			var ar = ut.WaitingFor as Aerin;
 			var son = ut.WaitingFor as Sonya;
 			var gr = ut.WaitingFor as Griffin;
-			var god = ut.WaitingFor as Golem;
+			var golem = ut.WaitingFor as Golem;
 			var faw = ut.WaitingFor as Fawn;
 			// Marker is changed only if the assigned unit has actually started running; the casts
 			// cover each unit class that can be waited for.
-			if (w && w.CurrentState == Worker.State.Run || ar && ar.CurrentState==Aerin.State.Run || son && son.CurrentState==Sonya.State.Run || gr && gr.CurrentState==Griffin.State.Run || god && god.CurrentState==Golem.State.Run || faw && faw.CurrentState==Fawn.State.Run)
+			if (w && w.CurrentState == Worker.State.Run || ar && ar.CurrentState==Aerin.State.Run || son && son.CurrentState==Sonya.State.Run || gr && gr.CurrentState==Griffin.State.Run || golem && golem.CurrentState==Golem.State.Run || faw && faw.CurrentState==Fawn.State.Run)
 				if (ver == 0)
 					AddStackNow(ut);
 				else
