@@ -265,8 +265,8 @@ public class EL8Manager : GameManager
             case GameState.itempickup:
                 if ((param[0] as Item).id == "flute")
                 {
-                    Fawn lfawun = UnitsController.instance.GetAllUnits(UnitType.fawn)[0] as Fawn;
-                    lfawun.CurrentState = Fawn.State.Pipe;
+                    Fawn fluteFawn = UnitsController.instance.GetAllUnits(UnitType.fawn)[0] as Fawn;
+                    fluteFawn.CurrentState = Fawn.State.Pipe;
                 }
                 break;
             case GameState.dialogevent:
@@ -407,12 +407,12 @@ public class EL8Manager : GameManager
 		BuildingComponent l38_boss = Tutorial.instance.GetBuilding("l38_boss", 0);
 		if (l38_boss.Level == 2)
 			yield break;
-		ParticleSystem patricles = (LayerMapController.instance.transform.FindChild("el8level38/el8loc38") as Transform).GetComponent(typeof(ParticleSystem)) as ParticleSystem;
-		patricles.Play();
+		ParticleSystem particles = (LayerMapController.instance.transform.FindChild("el8level38/el8loc38") as Transform).GetComponent(typeof(ParticleSystem)) as ParticleSystem;
+		particles.Play();
 		yield return new WaitForSeconds(2);
 		// If this check fails the timer is not reset, so Update does not start any further
 		// attacks.
-		if (l38_boss && l38_boss.Level < 4 && (patricles.transform.parent as Transform).gameObject.activeInHierarchy)
+		if (l38_boss && l38_boss.Level < 4 && (particles.transform.parent as Transform).gameObject.activeInHierarchy)
 		{	
 			foreach (var item in Stack)
 				if (item)
@@ -424,7 +424,7 @@ public class EL8Manager : GameManager
 			
 			yield return new WaitForSeconds(5);
 			
-			patricles.Stop();
+			particles.Stop();
 
 			foreach (var item in Stack)
                 if (item)
