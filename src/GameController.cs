@@ -1143,9 +1143,9 @@ public class GameController : MonoBehaviour {
 		if(!BackgroundImage) return;
 		Texture old = BackgroundImage.renderer.material.GetTexture("_FilTex");
 		if(old) DestroyImmediate(old);
-		LinearBlur lmaker = new LinearBlur();
-		texture = lmaker.Blur(texture, EditorController.instance.TexturePathBlur, 1);
-		lmaker = null;
+		LinearBlur blur = new LinearBlur();
+		texture = blur.Blur(texture, EditorController.instance.TexturePathBlur, 1);
+		blur = null;
 		BackgroundImage.renderer.material.SetTexture("_FilTex", texture);
 		BackgroundImage.renderer.material.SetTextureScale ("_FilTex", new Vector2(1, 1));
 		BackgroundImage.renderer.material.SetTextureOffset ("_FilTex", new Vector2(0, 0));
