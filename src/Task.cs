@@ -26,8 +26,8 @@ public class Task {
         _go.transform.localScale = new Vector3(1, 1, 1);
 
         Text text1 = _go.GetComponent(typeof(Text)) as Text;
-        string nova = LanguageManager_js.GetText(_task_text);
-        text1.text = nova;
+        string taskText = LanguageManager_js.GetText(_task_text);
+        text1.text = taskText;
 
         _hidden_task_building = hiddenbuilding;
         _hidden_task_condition = hiddencondition;
@@ -134,7 +134,7 @@ public class Task {
             for (int i = 0; i < BuildingsController.instance.Buildings.Length; i++) {
                 BuildingComponent ui = BuildingsController.instance.Buildings[i];
 
-                bool PICKUPplus = false;
+                bool listedForPickup = false;
                 Boo.Lang.Builtins.print(building);
 
                 // "PICKUP" tasks match every building the condition lists, compared
@@ -143,11 +143,11 @@ public class Task {
                     string[] buildings = windowItemMulty.instance.GetBuildings(condition);
                     for (int x = 0; x < buildings.Length; x++) {
                         if (ui.building.Name.ToUpper() == buildings[x].ToUpper())
-                            PICKUPplus = true;
+                            listedForPickup = true;
                     }
                 }
 
-                if (building == ui.building.Name || PICKUPplus) {
+                if (building == ui.building.Name || listedForPickup) {
                     Transform icons = ui.transform.FindChild("icons");
                     // The icons holder is placed at the building's info point with local z set to
                     // -120 before parenting.
