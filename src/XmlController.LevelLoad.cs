@@ -179,8 +179,8 @@ public partial class XmlController : MonoBehaviour
 						connected = new int[0];
 						// "3,7,12" becomes the array {3, 7, 12}; every entry must parse as an int
 						// or the whole load throws.
-						foreach (string outedpoint in connectedtmp.Split ("," [0])) {
-							connected = AppendToArray (connected, int.Parse (outedpoint));
+						foreach (string pointIndex in connectedtmp.Split ("," [0])) {
+							connected = AppendToArray (connected, int.Parse (pointIndex));
 						}
 						// Keyed by this point's index as read so far, so "index" must come before
 						// "connected" in the attribute order; a second point with the same index
