@@ -104,11 +104,11 @@ public partial class XmlController : UnityEngine.MonoBehaviour
             EnvironmentWaterFoam foam = envComponent as EnvironmentWaterFoam;
             if (foam && foam.FoamAngle != 0) item["angleFoam"] = foam.FoamAngle.ToString();
 
-            EnvironmentWaterfall vfoam = envComponent as EnvironmentWaterfall;
-            if (vfoam)
+            EnvironmentWaterfall waterfall = envComponent as EnvironmentWaterfall;
+            if (waterfall)
             {
-                if (vfoam.FoamAngleX != 0) item["FoamAngleX"] = vfoam.FoamAngleX.ToString();
-                if (vfoam.FoamAngleY != 0) item["FoamAngleY"] = vfoam.FoamAngleY.ToString();
+                if (waterfall.FoamAngleX != 0) item["FoamAngleX"] = waterfall.FoamAngleX.ToString();
+                if (waterfall.FoamAngleY != 0) item["FoamAngleY"] = waterfall.FoamAngleY.ToString();
             }
 
             foreach (System.Collections.Generic.KeyValuePair<string, string> kvp in item)
@@ -280,14 +280,14 @@ public partial class XmlController : UnityEngine.MonoBehaviour
                 if (attribute != null) foam.FoamAngle = float.Parse(attribute.Value);
             }
 
-            EnvironmentWaterfall vfoam = envComponent as EnvironmentWaterfall;
-            if (vfoam)
+            EnvironmentWaterfall waterfall = envComponent as EnvironmentWaterfall;
+            if (waterfall)
             {
                 attribute = (System.Xml.XmlAttribute)env.Attributes.GetNamedItem("FoamAngleX");
-                if (attribute != null) vfoam.FoamAngleX = float.Parse(attribute.Value);
+                if (attribute != null) waterfall.FoamAngleX = float.Parse(attribute.Value);
                 
                 attribute = (System.Xml.XmlAttribute)env.Attributes.GetNamedItem("FoamAngleY");
-                if (attribute != null) vfoam.FoamAngleY = float.Parse(attribute.Value);
+                if (attribute != null) waterfall.FoamAngleY = float.Parse(attribute.Value);
             }
         }
     }
