@@ -326,7 +326,7 @@ public partial class Dropbox : MonoBehaviour
 		const int btw = 26;
 		const int bth = 24;
 
-		Color orgbg;
+		Color savedBackgroundColor;
 
 		switch (DropboxStatus) {
 		case DropboxStatusType.disconnected:
@@ -417,7 +417,7 @@ public partial class Dropbox : MonoBehaviour
 			foreach (localFileType fo in filescurrent) {
 			GUILayout.BeginHorizontal ();
 				if (fo.type == 0) { // folder
-					orgbg = GUI.backgroundColor;
+					savedBackgroundColor = GUI.backgroundColor;
 					if (fo.updating != 0) {
 						// Folder rows test bits, since one folder may hold files in several
 						// transfers at once.
@@ -454,11 +454,11 @@ public partial class Dropbox : MonoBehaviour
 						}
 					}
 
-					GUI.backgroundColor = orgbg;
+					GUI.backgroundColor = savedBackgroundColor;
 
 
 				} else if (fo.type == 1) {
-					orgbg = GUI.backgroundColor;
+					savedBackgroundColor = GUI.backgroundColor;
 
 					if (fo.updating != 0) {
 						if (fo.updating == 1)
@@ -512,14 +512,14 @@ public partial class Dropbox : MonoBehaviour
 					}
 
 
-					GUI.backgroundColor = orgbg;
+					GUI.backgroundColor = savedBackgroundColor;
 
 				} else {
 					Debug.LogWarning ("unknown entrie type : " + fo.type);
 				}
 
 				if (controlKeyLeft && fo.updating == 0) {
-					orgbg = GUI.backgroundColor;
+					savedBackgroundColor = GUI.backgroundColor;
 					GUI.backgroundColor = Color.red;
 					if (GUILayout.Button ("x", GUILayout.Width (btw), GUILayout.Height (bth))) {
 						if (fo.type == 0) {
@@ -533,7 +533,7 @@ public partial class Dropbox : MonoBehaviour
 							}));
 						}
 					}
-					GUI.backgroundColor = orgbg;
+					GUI.backgroundColor = savedBackgroundColor;
 				} else {
 					GUILayout.Box ("x", GUILayout.Width (btw), GUILayout.Height (bth));
 				}
