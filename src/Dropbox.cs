@@ -230,7 +230,7 @@ public partial class Dropbox : MonoBehaviour
 			// On a 429 write limit, waits the server's Retry-After seconds, clears the marker and
 			// restarts the upload as a new coroutine; the caller's callback is passed on and
 			// called only by the retry.
-			if (www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 too_many_write_operations/")==0){
+			if (www.responseHeaders.ContainsKey("STATUS") && www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 too_many_write_operations/")==0){
 				int sec = int.Parse (www.responseHeaders ["RETRY-AFTER"]);
 				yield return new WaitForSeconds (sec);
 				// The marker is cleared before the retry because the new Upload adds it again,
@@ -276,7 +276,7 @@ public partial class Dropbox : MonoBehaviour
 		yield return www;
 		if (www.error != (string)null)
 		{
-			if (www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 Too Many Requests")==0){
+			if (www.responseHeaders.ContainsKey("STATUS") && www.responseHeaders["STATUS"].IndexOf("HTTP/1.1 429 Too Many Requests")==0){
 				int sec = int.Parse (www.responseHeaders ["RETRY-AFTER"]);
 				yield return new WaitForSeconds (sec);
 				UpdateFile (file, 0);
@@ -326,7 +326,7 @@ public partial class Dropbox : MonoBehaviour
 		const int btw = 26;
 		const int bth = 24;
 
-		Color orgbg;
+		Color savedBackgroundColor;
 
 		switch (DropboxStatus) {
 		case DropboxStatusType.disconnected:
@@ -417,7 +417,7 @@ public partial class Dropbox : MonoBehaviour
 			foreach (localFileType fo in filescurrent) {
 			GUILayout.BeginHorizontal ();
 				if (fo.type == 0) { // folder
-					orgbg = GUI.backgroundColor;
+					savedBackgroundColor = GUI.backgroundColor;
 					if (fo.updating != 0) {
 						// Folder rows test bits, since one folder may hold files in several
 						// transfers at once.
@@ -454,11 +454,11 @@ public partial class Dropbox : MonoBehaviour
 						}
 					}
 
-					GUI.backgroundColor = orgbg;
+					GUI.backgroundColor = savedBackgroundColor;
 
 
 				} else if (fo.type == 1) {
-					orgbg = GUI.backgroundColor;
+					savedBackgroundColor = GUI.backgroundColor;
 
 					if (fo.updating != 0) {
 						if (fo.updating == 1)
@@ -512,14 +512,14 @@ public partial class Dropbox : MonoBehaviour
 					}
 
 
-					GUI.backgroundColor = orgbg;
+					GUI.backgroundColor = savedBackgroundColor;
 
 				} else {
 					Debug.LogWarning ("unknown entrie type : " + fo.type);
 				}
 
 				if (controlKeyLeft && fo.updating == 0) {
-					orgbg = GUI.backgroundColor;
+					savedBackgroundColor = GUI.backgroundColor;
 					GUI.backgroundColor = Color.red;
 					if (GUILayout.Button ("x", GUILayout.Width (btw), GUILayout.Height (bth))) {
 						if (fo.type == 0) {
@@ -533,7 +533,7 @@ public partial class Dropbox : MonoBehaviour
 							}));
 						}
 					}
-					GUI.backgroundColor = orgbg;
+					GUI.backgroundColor = savedBackgroundColor;
 				} else {
 					GUILayout.Box ("x", GUILayout.Width (btw), GUILayout.Height (bth));
 				}

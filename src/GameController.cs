@@ -1076,8 +1076,8 @@ public class GameController : MonoBehaviour {
 			tex2 = null;
 		}
 		
-		// If only the "_" image loads, the merge branch is taken even though tex is null.
-		if(tex==null && tex2==null) return null; else
+		// If the main image is missing, nothing is returned even when the "_" image loads.
+		if(tex==null) return null; else
 		if(tex!=null && tex2==null) return Sprite.Create(
 			tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f), 1
 		);
@@ -1143,9 +1143,9 @@ public class GameController : MonoBehaviour {
 		if(!BackgroundImage) return;
 		Texture old = BackgroundImage.renderer.material.GetTexture("_FilTex");
 		if(old) DestroyImmediate(old);
-		LinearBlur lmaker = new LinearBlur();
-		texture = lmaker.Blur(texture, EditorController.instance.TexturePathBlur, 1);
-		lmaker = null;
+		LinearBlur blur = new LinearBlur();
+		texture = blur.Blur(texture, EditorController.instance.TexturePathBlur, 1);
+		blur = null;
 		BackgroundImage.renderer.material.SetTexture("_FilTex", texture);
 		BackgroundImage.renderer.material.SetTextureScale ("_FilTex", new Vector2(1, 1));
 		BackgroundImage.renderer.material.SetTextureOffset ("_FilTex", new Vector2(0, 0));
@@ -1321,7 +1321,7 @@ public class GameController : MonoBehaviour {
 			CinemaController.instance.Show(
 				gs+":"+
 				UnityScript.Lang.UnityRuntimeServices.GetTypeOf(param[0])+
-				":"+b.building.Name+"("+b.Level.ToString()+"):"+b.ConnectedPoint.Index
+				":"+b.building.Name+"("+b.Level.ToString()+")"+(b.ConnectedPoint!=null ? ":"+b.ConnectedPoint.Index : "")
 			);
 			if(gs==GameState.unitfinished)
 				ScoreController.instance.Add(b);

@@ -197,7 +197,7 @@ public class Worker : Unit
 		if(r) {			
 			if(work)	VoiceOver();
 			
-			if(TargetBuilding.GetType() == ownbuilding.GetType() )
+			if(!ownbuilding || TargetBuilding.GetType() == ownbuilding.GetType() )
 				if(work)
 					CurrentState = State.Run;
 				else
@@ -221,7 +221,7 @@ public class Worker : Unit
 												
 		// At a building of the own type, or with no own building, only the unit the building waits
 		// for may work; others park.
-		if(TargetBuilding.GetType() == ownbuilding.GetType() || !ownbuilding  ) {
+		if(!ownbuilding || TargetBuilding.GetType() == ownbuilding.GetType()  ) {
 			if(TargetBuilding.WaitingFor!=this) {
 				CurrentState = State.Wait;
 				return;
@@ -252,15 +252,15 @@ public class Worker : Unit
 			// WorkWood.
 			string anim = b.building.LevelParams[b.Level].UnitAnim;
 			int n = 0;
-			State iname = State.WorkWood;
+			State matchedState = State.WorkWood;
 			foreach(string name in System.Enum.GetNames(typeof(State))) {
 				if(name == anim) {
-					iname = (State)n;
+					matchedState = (State)n;
 					break;
 				} 
 				n++;
 			}
-			CurrentState = iname;
+			CurrentState = matchedState;
 		
 			StartCoroutine(AnimFX(b));
 			
