@@ -49,7 +49,6 @@ public class IconsController : UnityEngine.MonoBehaviour
         // non-empty Setup.
         if (units == null || RuntimeServices.op_Equality((System.Array)units, (System.Array)new object[0]))
             return;
-        icons = new UnitIcon[0];
         string[] array2 = new string[0];
         int num2 = default(int);
         UnitIcon[] array3 = default(UnitIcon[]);
