@@ -45,11 +45,11 @@ public class TillianHouse : BuildingComponent
 	{
 		base.Start();
 		UpdateLevel = new CompilerGenerated.xn(((TillianHouse) this).updateLevel);
-		((TillianHouse) this).updateLevel();
 		((TillianHouse) this).TurnOnRightPatricles();
 		Transform icon = ((GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) global::Res.instance.prefabIconCraft)).transform;
 		((Transform) icon).SetParent(((Component) this).transform);
 		((TillianHouse) this).Craft = (IconUpgrade) ((Component) icon).GetComponent(typeof(IconUpgrade));
+		((TillianHouse) this).updateLevel();
 		Vector3 position = ((Transform) icon).localPosition;
 		position.z = (float) -50;
 		((Transform) icon).localPosition = position;

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Game.Tests
@@ -83,6 +84,18 @@ namespace Game.Tests
 			Assert.NotNull(Inventory.instance.Get("potion"));
 			Assert.Null(Inventory.instance.Get("herb"));
 			Assert.Null(Inventory.instance.Get("water"));
+		}
+
+		[Fact]
+		public void TillianHouseBuiltFromTheStartWithBothIngredientsAtHandStartsWithoutAnError()
+		{
+			var play = new Play("GameModes.showLogo=false", "GameModes.Cheater=true");
+			string level = Path.Combine(Play.CopyAssets(), "StreamingAssets/Levels/el8level25.xml");
+			File.WriteAllText(level, File.ReadAllText(level).Replace("name=\"l22_alchemy\" point", "name=\"l22_alchemy\" level=\"1\" point"));
+			string button = "click MapController/back/art/locations/page2/buttons/btn_25";
+			string shown = play.Run(Play.ToMap, "key F11", button, button, "frames 100", "call windowBriffing.Ok", "frames 20");
+			Assert.Contains("[scene] Level", shown);
+			Assert.DoesNotContain("Exception", shown);
 		}
 	}
 }
