@@ -10,8 +10,7 @@ public partial class XmlController : MonoBehaviour {
 
 	/// <summary>
 	/// Coroutine that rebuilds each listed level from its XML, then captures a layout screenshot
-	/// (or a road texture when bgOnly is set). Only level 19 is iterated, so levelCount is not used
-	/// to bound the loop.
+	/// (or a road texture when bgOnly is set), for each of the levelCount levels.
 	/// </summary>
 	public virtual IEnumerator AllLevelLoadFast(bool bgOnly, bool env){
 
@@ -24,7 +23,7 @@ public partial class XmlController : MonoBehaviour {
 
 		// Every pass starts from GameController.Reset so state from the previous level does not
 		// leak into this one.
-		foreach (int level in new int[]{19}) {
+		foreach (int level in Enumerable.Range(1, levelCount)) {
 
 			GameController.instance.Reset();
 

@@ -96,16 +96,17 @@ namespace Game.Tests
 			Near(grass, shown.GetPixel(1800, 540));
 		}
 
-		// The layout shot of level 19 (the level the tool is set to) with its buildings, and no background baked.
+		// The layout shots of the sixty levels (the ten bonus ones too), each loaded with its buildings, and no background baked.
 		[Fact]
-		public void AllLevelLoadFastTakesTheLayoutShotOfLevel19WithItsBuildings()
+		public void AllLevelLoadFastTakesTheLayoutShotOfEachLevelWithItsBuildings()
 		{
 			var play = Start();
 			Editor(play);
-			play.Run("gui AllLevelLoadFast", "frames 90");
-			Assert.Equal("el8level19", GameController.instance.LevelName);
-			Assert.Equal(5, BuildingsController.instance.Buildings.Length);
-			Image(Streaming("Layouts/Game/el8level19.jpg"), 1024, 768);
+			play.Run("gui AllLevelLoadFast", "frames " + (60 * 82));
+			Assert.Equal("el8level60", GameController.instance.LevelName);
+			Assert.Equal(2, BuildingsController.instance.Buildings.Length);
+			foreach (int level in new[] { 1, 19, 60 }) Image(Streaming("Layouts/Game/el8level" + level + ".jpg"), 1024, 768);
+			Assert.False(File.Exists(Streaming("Layouts/Game/el8level61.jpg")));
 			Assert.False(File.Exists(Streaming("Backgrounds/bg/el8level19.jpg")));
 		}
 
