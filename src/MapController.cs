@@ -1017,6 +1017,8 @@ public class MapController : MonoBehaviour {
 		Fade(false, delegate(){
 			print ("cemap");
 			CurrentPage = 5;
+			SetupLocations();
+			UpdateBtnArrows();
 			Fade(true, null);
 		});
 	}

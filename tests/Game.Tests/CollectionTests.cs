@@ -88,6 +88,7 @@ namespace Game.Tests
 
 			Assert.Contains("notification/txt: Win level 50 to open the bonus content.", play.Run("call MenuController.btnPlayCE", "frames 2", "show iUI"));
 			Assert.Contains("[scene] Map", play.Run("call MapController.UnlockBonusContent", "call MenuController.btnPlayCE", "frames 40"));
+			Assert.Contains("buttons/btn_51: active", play.Run("call MapController.CEMap", "frames 40", "show MapController/back/art/buttons/buttons/btn_51"));
 		}
 
 		[Fact]
