@@ -360,7 +360,7 @@ public class MapController : MonoBehaviour {
 		// stay aligned with layers.
 		foreach(Transform tr in layers) {
 			if(!tr)layersPos = layersPos.Concat(new Vector3[]{Vector3.zero}).ToArray();
-			else layersPos = layersPos.Concat(new Vector3[]{((Transform)tr).position}).ToArray();
+			else layersPos = layersPos.Concat(new Vector3[]{((Transform)tr).localPosition}).ToArray();
 		}
 		
 		// Runs after Awake, so Locations and MGs already exist.
