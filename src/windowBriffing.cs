@@ -14,6 +14,7 @@ public class windowBriffing : ui_window
     {
         base.Awake();
         instance = this;
+        info = transform.FindChild("window/content/up/info");
     }
  
     public override void Show()
