@@ -7,9 +7,11 @@ namespace Game.Tests
 	public class BonusTests
 	{
 		// From the start to a running level N of a cheater's build: F11 on the map turns the cheats on, so a click opens any level.
-		internal static Play Open(int n, out string shown)
+		// before, when given, runs once the game is built and before the map opens (to change a copy of the level, say).
+		internal static Play Open(int n, out string shown, System.Action before = null)
 		{
 			var play = new Play("GameModes.showLogo=false", "GameModes.Cheater=true");
+			if (before != null) before();
 			string button = "click MapController/back/art/locations/page" + (n - 1) / 10 + "/buttons/btn_" + n;
 			shown = play.Run(Play.ToMap, "key F11", button, button, "frames 100",
 				"call windowBriffing.Ok", "frames 20");

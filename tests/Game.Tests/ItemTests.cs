@@ -89,12 +89,12 @@ namespace Game.Tests
 		[Fact]
 		public void TillianHouseBuiltFromTheStartWithBothIngredientsAtHandStartsWithoutAnError()
 		{
-			var play = new Play("GameModes.showLogo=false", "GameModes.Cheater=true");
-			string level = Path.Combine(Play.CopyAssets(), "StreamingAssets/Levels/el8level25.xml");
-			File.WriteAllText(level, File.ReadAllText(level).Replace("name=\"l22_alchemy\" point", "name=\"l22_alchemy\" level=\"1\" point"));
-			string button = "click MapController/back/art/locations/page2/buttons/btn_25";
-			string shown = play.Run(Play.ToMap, "key F11", button, button, "frames 100", "call windowBriffing.Ok", "frames 20");
-			Assert.Contains("[scene] Level", shown);
+			string shown;
+			BonusTests.Open(25, out shown, () =>
+			{
+				string level = Path.Combine(Play.CopyAssets(), "StreamingAssets/Levels/el8level25.xml");
+				File.WriteAllText(level, File.ReadAllText(level).Replace("name=\"l22_alchemy\" point", "name=\"l22_alchemy\" level=\"1\" point"));
+			});
 			Assert.DoesNotContain("Exception", shown);
 		}
 	}
